@@ -1,0 +1,19 @@
+namespace Gartetix.GartetixX.Data
+{
+    public enum DefaultReportDateTime
+    {
+        [LocalEnumDescription("CurrentDate")]
+        Today = 0,
+        [LocalEnumDescription("NoSuggestion")]
+        NoSuggestion = 1
+    }
+    public enum DefaultReportItemClosedDateTime
+    {
+        [LocalEnumDescription("ReportDate")]
+        ReportDate = 0,
+        [LocalEnumDescription("CurrentDate")]
+        Today = 1,
+        [LocalEnumDescription("NoSuggestion")]
+        NoSuggestion = 2
+    }
+}

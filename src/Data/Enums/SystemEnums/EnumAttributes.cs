@@ -1,0 +1,18 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Gartetix.GartetixX.Data
+{
+    public enum FunctionMode
+    {
+        Unspecified = 0,
+        Allowed = 1,
+        Disallowed = 2
+    }
+    public enum FunctionType
+    {
+        [LocalEnumDescription("Company")]
+        Company = 0,
+        [LocalEnumDescription("Employee")]
+        Employee = 1
+    }
+}

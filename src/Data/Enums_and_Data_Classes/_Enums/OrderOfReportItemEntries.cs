@@ -1,0 +1,12 @@
+using GartetixX.Localization;
+
+namespace Gartetix.GartetixX.Data
+{
+    public enum OrderOfReportItemEntries
+    {
+        [LocalEnumDescription("Ascending")]
+        Ascending,
+        [LocalEnumDescription("Descending")]
+        Descending
+    }
+}

@@ -1,0 +1,11 @@
+using GartetixX.Localization;
+
+namespace Gartetix.GartetixX.Data;
+
+public enum PageCounterPositionForReport
+{        
+    [LocalEnumDescription("LowerRight")]
+    LowerRight,
+    [LocalEnumDescription("UpperRight")]
+    UpperRight
+}

@@ -1,0 +1,11 @@
+using GartetixX.Localization;
+
+namespace Gartetix.GartetixX.Data;
+
+public enum PrintLayoutForFooterPageCount
+{
+    [LocalEnumDescription("PrintLayoutForFooterPageCount_Default")]
+    Default = 0,
+    [LocalEnumDescription("PrintLayoutForFooterPageCount_UseXFromY")]
+    UseXFromY = 1
+}

@@ -1,0 +1,14 @@
+using GartetixX.Localization;
+
+namespace Gartetix.GartetixX.Data
+{
+    public enum ProjectExport_ExportAttachments
+    {
+        [LocalEnumDescription("AllAttachmentsToDB")]
+        AllAttachmentsToDB,
+        [LocalEnumDescription("OnlyDBAttachments")]
+        OnlyDBAttachments,
+        [LocalEnumDescription("NoAttachments")]
+        NoAttachments
+    }
+}

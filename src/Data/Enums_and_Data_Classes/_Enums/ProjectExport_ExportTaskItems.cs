@@ -1,0 +1,12 @@
+using GartetixX.Localization;
+
+namespace Gartetix.GartetixX.Data
+{
+    public enum ProjectExport_ExportTaskItems
+    {
+        [LocalEnumDescription("NoTaskItems")]
+        NoTaskItems,
+        [LocalEnumDescription("AllTaskItems")]
+        AllTaskItems
+    }
+}

@@ -1,0 +1,8 @@
+using DevExpress.XtraEditors;
+
+namespace Gartetix.GartetixX.Data
+{
+    public partial class AttributeCollectionEditorForm : XtraForm
+    {
+    }
+}

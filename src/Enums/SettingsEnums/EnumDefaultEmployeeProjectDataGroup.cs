@@ -1,0 +1,9 @@
+namespace Gartetix.GartetixX.Data
+{
+    public enum DefaultEmployeeProjectDataGroup
+    {
+        AllParticipantsGroup,
+        AllEmployeeProjectDataGroup,
+        None
+    }
+}

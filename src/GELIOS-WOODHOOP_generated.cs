@@ -1,0 +1,82 @@
+using System;
+using System.Data.Entity;
+using EntityFramework.DynamicFilters;
+using Gartetix.GartetixX.Log;
+using Gartetix.GartetixX.Message;
+
+namespace Gartetix.GartetixX.Data
+{
+    public static partial class XControllerCleanDatabase
+    {
+
+        public static bool CleanUpUnusedBinaries_SQLCE(CurrentUserEnvironment aEnvironment, bool aUseMessageProgress, Entities aContext)
+        {
+            if (RightsManager.IsInOfflineMode)
+            {
+                aEnvironment.Log(ErrorLogLevel.NotificationTrace, "XControllerCleanDatabase.CleanUpUnusedBinaries", "IsInLaptopMode - binaries not deleted", null);
+                return true;
+            }
+            Boolean lWeDidOpenTransaction = false;
+            try
+            {
+                aEnvironment.Log(ErrorLogLevel.NotificationTrace, "XControllerCleanDatabase.CleanUpUnusedBinaries", "Start", null);
+                aContext.DisableAllFilters();
+                aContext.Configuration.AutoDetectChangesEnabled = false;
+                DbContextTransaction lTransaction = aContext.Database.CurrentTransaction;
+                lWeDidOpenTransaction = lTransaction == null;
+                if (lTransaction == null)
+                {
+                    lTransaction = aContext.Database.BeginTransaction();
+                }
+                aContext.Database.ExecuteSqlCommand("update taskitemdocuments set binarydocumentid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update reportitemdocuments set binarydocumentid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update storeddocuments set storeddocumentbinaryid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("delete from binarydocuments where binarydocumentid not in (select binarydocumentid from taskitemdocuments) and binarydocumentid not in (select binarydocumentid from reportitemdocuments) and binarydocumentid not in (select storeddocumentbinaryid from storeddocuments);");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update companies set companyimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update companyprojectdatas set binaryimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update employeeprojectdatas set binaryimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update employees set employeeimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update images set binaryimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update planversions set binaryimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update projectheaderfooterimages set binaryimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update reportcollectionheaderfooterimages set binaryimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update reportitemimages set binaryimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("update taskitemimages set binaryimageid = NULL where isdeleted = 1;");
+                if (aUseMessageProgress) MessageProgress.Step();
+                aContext.Database.ExecuteSqlCommand("delete from binaryimages where binaryimageid not in (select companyimageid from companies) and binaryimageid not in (select binaryimageid from companyprojectdatas) and binaryimageid not in (select binaryimageid from employeeprojectdatas) and binaryimageid not in (select employeeimageid from employees) and binaryimageid not in (select binaryimageid from images) and binaryimageid not in (select binaryimageid from planversions) and binaryimageid not in (select binaryimageid from projectheaderfooterimages) and binaryimageid not in (select binaryimageid from reportcollectionheaderfooterimages) and binaryimageid not in (select binaryimageid from reportitemimages) and binaryimageid not in (select binaryimageid from taskitemimages);");
+                if (aUseMessageProgress) MessageProgress.Step();
+                if (lWeDidOpenTransaction == true)
+                {
+                    aContext.CommitAndDispose(lTransaction);
+                }
+                if (aUseMessageProgress) MessageProgress.Step();
+                return true;
+            }
+            catch (Exception e)
+            {
+                aEnvironment.Log(ErrorLogLevel.NotificationError, "XControllerCleanDatabase.CleanUpUnusedBinaries", "Error while deleting unused binaries data", e);
+                return false;
+            }
+            finally
+            {
+                aContext.EnableAllFilters();
+                aContext.Configuration.AutoDetectChangesEnabled = true;
+                aEnvironment.Log(ErrorLogLevel.NotificationTrace, "XControllerCleanDatabase.CleanUpUnusedBinaries", "End", null);
+            }
+        }
+
+    }
+}

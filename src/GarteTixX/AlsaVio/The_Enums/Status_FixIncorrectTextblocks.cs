@@ -1,0 +1,7 @@
+namespace Gartetix.GartetixX.Data
+{
+    public enum Status_FixIncorrectTextblocks
+    {
+        NoErrors = 0,
+    }
+}

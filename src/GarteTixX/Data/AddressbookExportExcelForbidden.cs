@@ -1,0 +1,8 @@
+using System;
+
+namespace Gartetix.GartetixX.Data
+{
+    public class AddressbookExportExcelForbidden : Attribute
+    {
+    }
+}

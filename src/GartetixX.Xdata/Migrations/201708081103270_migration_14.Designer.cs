@@ -1,0 +1,28 @@
+namespace Gartetix.GartetixX.Data
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class migration_14 : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(migration_14));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201708081103270_migration_14"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

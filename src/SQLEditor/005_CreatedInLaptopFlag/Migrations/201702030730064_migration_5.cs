@@ -1,0 +1,151 @@
+namespace Gartetix.GartetixX.Data
+{
+    using System;
+    using System.Data.Entity.Migrations;
+    
+    public partial class migration_5 : DbMigration
+    {
+        public override void Up()
+        {
+            AlterColumn("dbo.CompanyProjectDatas", "ProjectID", c => c.Int(nullable: false));
+            DropIndex("dbo.CompanyProjectDatas", new[] { "Project_ProjectID" });
+            DropForeignKey("dbo.CompanyProjectDatas", "Project_ProjectID", "dbo.Projects");
+            DropColumn("dbo.CompanyProjectDatas", "Project_ProjectID");
+            AddColumn("dbo.AttributeOptions", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Attributes", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Users", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Projects", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.CompanyProjectDatas", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Companies", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.CompanyAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.CompanyFunctions", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Functions", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.EmployeeFunctions", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Employees", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Departments", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.EmployeeAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.EmployeeProjectDatas", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.BinaryImages", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.EmployeeProjectDataGroups", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Reports", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ParticipantMailingItems", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportCollections", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Chapters", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportItems", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.InvolvedEntities", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportItemStatus", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportItemAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportItemDocuments", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.BinaryDocuments", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportItemImages", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Folders", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.FolderAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ImageCollections", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ImageCollectionAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Images", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ImageAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Plans", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.PlanAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.PlanCollections", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.PlanCollectionAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.PlanVersions", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Markers", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.MarkerAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportCollectionHeaderFooterImages", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportCollectionAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportCollectionSettings", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportCollectionTextBlocks", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.TextBlockTemplates", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportImages", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ReportTextBlocks", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.EmployeeProjectDataMailAddresses", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.EmployeeProjectDataTelephones", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.EmployeeMailAddresses", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.EmployeeTelephones", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.CompanyMailAddresses", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.CompanyTelephones", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.CompanyProjectDataMailAddresses", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.CompanyProjectDataTelephones", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ProjectHeaderFooterImages", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.ProjectAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.QRCodes", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.QRCodeAttributeValues", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Roles", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.RightsAssignments", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Settings", "CreatedInLaptopMode", c => c.Boolean(nullable: false));
+        }
+        
+        public override void Down()
+        {
+            DropIndex("dbo.CompanyProjectDatas", new[] { "ProjectID" });
+            AlterColumn("dbo.CompanyProjectDatas", "ProjectID", c => c.Int());
+            DropColumn("dbo.Settings", "CreatedInLaptopMode");
+            DropColumn("dbo.RightsAssignments", "CreatedInLaptopMode");
+            DropColumn("dbo.Roles", "CreatedInLaptopMode");
+            DropColumn("dbo.QRCodeAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.QRCodes", "CreatedInLaptopMode");
+            DropColumn("dbo.ProjectAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.ProjectHeaderFooterImages", "CreatedInLaptopMode");
+            DropColumn("dbo.CompanyProjectDataTelephones", "CreatedInLaptopMode");
+            DropColumn("dbo.CompanyProjectDataMailAddresses", "CreatedInLaptopMode");
+            DropColumn("dbo.CompanyTelephones", "CreatedInLaptopMode");
+            DropColumn("dbo.CompanyMailAddresses", "CreatedInLaptopMode");
+            DropColumn("dbo.EmployeeTelephones", "CreatedInLaptopMode");
+            DropColumn("dbo.EmployeeMailAddresses", "CreatedInLaptopMode");
+            DropColumn("dbo.EmployeeProjectDataTelephones", "CreatedInLaptopMode");
+            DropColumn("dbo.EmployeeProjectDataMailAddresses", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportTextBlocks", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportImages", "CreatedInLaptopMode");
+            DropColumn("dbo.TextBlockTemplates", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportCollectionTextBlocks", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportCollectionSettings", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportCollectionAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportCollectionHeaderFooterImages", "CreatedInLaptopMode");
+            DropColumn("dbo.MarkerAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.Markers", "CreatedInLaptopMode");
+            DropColumn("dbo.PlanVersions", "CreatedInLaptopMode");
+            DropColumn("dbo.PlanCollectionAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.PlanCollections", "CreatedInLaptopMode");
+            DropColumn("dbo.PlanAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.Plans", "CreatedInLaptopMode");
+            DropColumn("dbo.ImageAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.Images", "CreatedInLaptopMode");
+            DropColumn("dbo.ImageCollectionAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.ImageCollections", "CreatedInLaptopMode");
+            DropColumn("dbo.FolderAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.Folders", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportItemImages", "CreatedInLaptopMode");
+            DropColumn("dbo.BinaryDocuments", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportItemDocuments", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportItemAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportItemStatus", "CreatedInLaptopMode");
+            DropColumn("dbo.InvolvedEntities", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportItems", "CreatedInLaptopMode");
+            DropColumn("dbo.Chapters", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportCollections", "CreatedInLaptopMode");
+            DropColumn("dbo.ReportAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.ParticipantMailingItems", "CreatedInLaptopMode");
+            DropColumn("dbo.Reports", "CreatedInLaptopMode");
+            DropColumn("dbo.EmployeeProjectDataGroups", "CreatedInLaptopMode");
+            DropColumn("dbo.BinaryImages", "CreatedInLaptopMode");
+            DropColumn("dbo.EmployeeProjectDatas", "CreatedInLaptopMode");
+            DropColumn("dbo.EmployeeAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.Departments", "CreatedInLaptopMode");
+            DropColumn("dbo.Employees", "CreatedInLaptopMode");
+            DropColumn("dbo.EmployeeFunctions", "CreatedInLaptopMode");
+            DropColumn("dbo.Functions", "CreatedInLaptopMode");
+            DropColumn("dbo.CompanyFunctions", "CreatedInLaptopMode");
+            DropColumn("dbo.CompanyAttributeValues", "CreatedInLaptopMode");
+            DropColumn("dbo.Companies", "CreatedInLaptopMode");
+            DropColumn("dbo.CompanyProjectDatas", "CreatedInLaptopMode");
+            DropColumn("dbo.Projects", "CreatedInLaptopMode");
+            DropColumn("dbo.Users", "CreatedInLaptopMode");
+            DropColumn("dbo.Attributes", "CreatedInLaptopMode");
+            DropColumn("dbo.AttributeOptions", "CreatedInLaptopMode");
+            AddColumn("dbo.CompanyProjectDatas", "Project_ProjectID", c => c.Int(nullable: false));
+            AddForeignKey("dbo.CompanyProjectDatas", "Project_ProjectID", "dbo.Projects");
+            CreateIndex("dbo.CompanyProjectDatas", "Project_ProjectID");
+        }
+    }
+}

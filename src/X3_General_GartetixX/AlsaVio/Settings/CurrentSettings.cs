@@ -1,0 +1,14 @@
+using System;
+using System.Net.Sockets;
+
+using Gartetix.GartetixX.Data.Backups;
+using Gartetix.GartetixX.Data.Crypt;
+using Gartetix.GartetixX.Log;
+
+namespace Gartetix.GartetixX.Data.Settings
+{
+    public static class CurrentSettings
+    {
+        public static Boolean AutoSpellChecker = true;
+    }
+}

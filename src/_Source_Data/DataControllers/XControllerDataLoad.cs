@@ -1,0 +1,6 @@
+namespace Gartetix.GartetixX.Data
+{
+    public static partial class XControllerDataLoad
+    {
+    }
+}
