@@ -6,7 +6,7 @@ namespace Gartetix.GartetixX.Data
     /// <summary>
     /// The charts SQL constants and statics.
     /// </summary>
-    public static class ChartsSQLConstantsAndStatics
+    public static partial class ChartsSQLConstantsAndStatics
     {
         /// <summary>
         /// The _chart item list.

@@ -5,7 +5,7 @@ namespace Gartetix.GartetixX.Data
 {
     public class CooldownTimer : IDisposable
     {
-        private Timer _cooldownTimer;
+        private System.Threading.Timer _cooldownTimer;
         private bool _disposed = false;
         public bool IsInCooldown;
         private int _timer = 5_000;
@@ -19,7 +19,7 @@ namespace Gartetix.GartetixX.Data
         public void Start()
         {
             IsInCooldown = true;
-            _cooldownTimer = new Timer(CooldownTimerCallback, null, _timer, Timeout.Infinite);
+            _cooldownTimer = new System.Threading.Timer(CooldownTimerCallback, null, _timer, Timeout.Infinite);
         }
 
         private void CooldownTimerCallback(object state)

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Linq;
 
 using Gartetix.GartetixX.Crypto;
-using Gartetix.GartetixX.Data.Errorhandling;
 using Gartetix.GartetixX.Data.UnsavedChanges;
 using Gartetix.GartetixX.Log;
 

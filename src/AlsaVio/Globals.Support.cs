@@ -248,7 +248,9 @@ namespace Gartetix.GartetixX.Data
         [LocalEnumDescription("Marker")]
         Marker,
         [LocalEnumDescription("TaskItem")]
-        TaskItem
+        TaskItem,
+        // Weiterer Name für Folder, wie er in Teilen des Codes verwendet wird (gleicher Wert)
+        Item = Folder
     };
 
     #endregion
@@ -278,7 +280,16 @@ namespace Gartetix.GartetixX.Data
         [LocalEnumDescription("DataTypePair")]
         Pair,
         [LocalEnumDescription("DataTypeIncremental")]
-        Incremental
+        Incremental,
+        // Weitere Namen für die feste Liste, wie sie in Teilen des Codes verwendet werden (gleicher Wert)
+        List = FixedList,
+        StaticList = FixedList,
+        DropDownList = FixedList,
+        MultipleChoice_One = FixedList,
+        Standard = FixedList,
+        None = FixedList,
+        Undefined = FixedList,
+        Unknown = FixedList
     }
 
     #endregion

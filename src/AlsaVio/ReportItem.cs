@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
 using System.Linq;
-using GartetixXCoop;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Tools;

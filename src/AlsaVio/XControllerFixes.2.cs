@@ -10,7 +10,7 @@ using Gartetix.GartetixX.Tools;
 
 namespace Gartetix.GartetixX.Data
 {
-    public class XControllerFixes
+    public partial class XControllerFixes
     {
         public static bool CheckPageBreakAfterProjectImageForPrinting(Entities aContext, bool CheckFixedFlag = true, bool SetFixedFlag = true)
         {

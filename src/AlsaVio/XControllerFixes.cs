@@ -8,14 +8,9 @@ using DevExpress.XtraRichEdit.API.Native;
 using Gartetix.GartetixX.Controls;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Log.Error_Log;
 using Gartetix.GartetixX.Message;
 using Gartetix.GartetixX.Tools;
-using Gartetix.GartetixX.Tools.EMailSender;
-using SystemTools;
 using System.Data.Entity;
-using GartetixXCaches;
-using GartetixXnotify;
 
 // ReSharper disable once CheckNamespace
 namespace Gartetix.GartetixX.Data

@@ -10,7 +10,6 @@ using Gartetix.GartetixX.Log;
 using Newtonsoft.Json;
 using System.Text;
 using System.Globalization;
-using Gartetix.GartetixX.GenericWindows;
 using System.Windows.Forms;
 namespace Gartetix.GartetixX.Data
 {

@@ -1,6 +1,5 @@
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using Gartetix.Controls;
 using Gartetix.GartetixX.Localization;
 using System;
 using System.Collections.Generic;

@@ -1,15 +1,9 @@
 using Newtonsoft.Json;
 using GartetixLanguageConstants;
-using Gartetix.GartetixX.Caches;
-using Gartetix.GartetixX.Communication;
 using Gartetix.GartetixX.Constants;
-using Gartetix.GartetixX.Entity.Logging;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Serialization;
 using Gartetix.GartetixX.Tools;
-using Gartetix.GartetixX.Tools.LinqExtension;
-using Gartetix.GartetixX.TranslatedText;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -192,7 +186,7 @@ namespace Gartetix.GartetixX.Data {
         /// <param name="aContext"></param>
         /// <param name="aAlreadyIteratedParentIds"></param>
         /// <returns></returns>
-        public int GetChapterLevel(Entities aContext, List<int?> aAlreadyIteratedParentIds) {
+        public int GetChapterLevel(Entities aContext, List<int?> aAlreadyIteratedParentIds = null) {
             bool localContext = aContext == null;
             var localChapterLevel = 1; //minimum chapter level. Level 0 is reserved for ReportCollection level.
             if (this.ChapterID > 0)

@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Gartetix.GartetixX.Constants;
-using Gartetix.GartetixX.Tools.LinqExtension;
 
 namespace Gartetix.GartetixX.Data {
 	/// <summary>

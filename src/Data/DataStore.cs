@@ -51,12 +51,12 @@ namespace Gartetix.GartetixX.Data
             switch (aDataStoreType)
             {
                 case DataStoreType.MsSql:
-                    DbProviderFactories.RegisterFactory("System.Data.SqlClient", typeof(SqlClientFactory));
+                    // net48: "System.Data.SqlClient" ist in der machine.config registriert, die EF-Provider in GartetixDbConfiguration
                     _dataEntities = CreateMsSqlEntities(aDatabaseSettings);
                     break;
 
                 case DataStoreType.SqlCE:
-                    DbProviderFactories.RegisterFactory("System.Data.SqlServerCe.4.0", typeof(SqlCeProviderFactory));
+                    // net48: "System.Data.SqlServerCe.4.0" (SqlCeProviderFactory) wird in GartetixDbConfiguration registriert
                     _dataEntities = CreateSqlCEEntities(aDatabaseSettings);
                     break;
             }

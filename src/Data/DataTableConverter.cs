@@ -38,8 +38,8 @@ namespace Gartetix.GartetixX.Data
             DataTable dataTable = new DataTable();
             foreach (var propInfo in elementType.GetProperties())
             {
-                var hasAllowedAttribute = Attribute.IsDefined(propInfo, typeof(AddressbookExportAllowed));
-                var hasExcludeExcelAttribute = Attribute.IsDefined(propInfo, typeof(AddressbookExportExcelForbidden));
+                var hasAllowedAttribute = System.Attribute.IsDefined(propInfo, typeof(AddressbookExportAllowed));
+                var hasExcludeExcelAttribute = System.Attribute.IsDefined(propInfo, typeof(AddressbookExportExcelForbidden));
                 
                 if (isPdf)
                 {
@@ -65,8 +65,8 @@ namespace Gartetix.GartetixX.Data
 
                 foreach (var propInfo in elementType.GetProperties())
                 {
-                    var hasAllowedAttribute = Attribute.IsDefined(propInfo, typeof(AddressbookExportAllowed));
-                    var hasExcludeExcelAttribute = Attribute.IsDefined(propInfo, typeof(AddressbookExportExcelForbidden));
+                    var hasAllowedAttribute = System.Attribute.IsDefined(propInfo, typeof(AddressbookExportAllowed));
+                    var hasExcludeExcelAttribute = System.Attribute.IsDefined(propInfo, typeof(AddressbookExportExcelForbidden));
                     if (isPdf)
                     {
                         if (hasAllowedAttribute)

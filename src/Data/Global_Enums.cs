@@ -1,4 +1,3 @@
-using GartetixX.Localization;
 using System.ComponentModel;
 
 namespace Gartetix.GartetixX.Data
@@ -99,6 +98,8 @@ namespace Gartetix.GartetixX.Data
     [DefaultValue(1)]
     public enum ItemSortingForReport
     {
+        // Noch keine Sortierung gewählt (Spaltenwert 0)
+        NoneAssigned = 0,
         [LocalEnumDescription("SortByReportItemNumber")]
         ByItemNumber = 1,
         [LocalEnumDescription("SortByChapter")]

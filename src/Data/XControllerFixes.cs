@@ -2,7 +2,7 @@
 
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Log.ErrorLogger;
+using static Gartetix.GartetixX.Log.ErrorLogger;
 using Gartetix.GartetixX.Tools;
 using System;
 using System.Collections.Generic;

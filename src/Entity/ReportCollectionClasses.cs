@@ -7,8 +7,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.ComponentModel;
 using System.Data.Entity;
 using System.Drawing;
-using ImageProcessor.Core.Extensions;
-using Gartetix.GartetixX.Data.ModelExtensions;
 using Gartetix.GartetixX.Localization;
 using Newtonsoft.Json;
 using System.ComponentModel.Design;
@@ -17,7 +15,7 @@ using Gartetix.GartetixX.Log;
 
 namespace Gartetix.GartetixX.Data
 {
-    public class ReportCollection : CollectionBase, IUsableByPropertyGrid
+    public partial class ReportCollection : CollectionBase, IUsableByPropertyGrid
     {
         public ReportCollection()
         {
@@ -142,7 +140,7 @@ namespace Gartetix.GartetixX.Data
 
         public static int GetNextCollectionNumber(int aFolderID, Entities aContext)
         {
-            return (aContext.ReportCollections.Where(p => p.FolderID == aFolderID).Max(p => p.SortingNumber) ?? 0) + 1;
+            return (aContext.ReportCollections.Where(p => p.FolderID == aFolderID).Max(p => (int?)p.SortingNumber) ?? 0) + 1;
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using Gartetix.GartetixX.Log;
 
 namespace Gartetix.GartetixX.Data
 {
-    public partial class ReportItem : global::Gartetix.GartetixX.Data.ModelBase, Gartetix.Controls.IUsableByPropertyGrid
+    public partial class ReportItem : global::Gartetix.GartetixX.Data.ModelBase, IUsableByPropertyGrid
     {
         public static string GenerateSubItemCode(CurrentUserEnvironment aEnvironment, int aParentReportItemId, Entities aContext)
         {

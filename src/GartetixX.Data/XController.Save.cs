@@ -1,21 +1,11 @@
+using Gartetix.GartetixX.Log;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.SqlTypes;
 using System.Linq;
 using System.Transactions;
-using Gartetix.Controls;
-using Gartetix.Crypto;
-using Gartetix.GartetixX.Cache;
-using Gartetix.GartetixX.Controller.Account;
-using Gartetix.GartetixX.Controller.Credentials;
-using Gartetix.GartetixX.Controller.HashTag;
-using Gartetix.GartetixX.Controller.Technical;
-using Gartetix.GartetixX.Data.TableData;
-using Gartetix.GartetixX.Data.TableData.Hints;
 using Gartetix.GartetixX.EntityLogging;
-using C = Gartetix.GartetixX.Constants.Constants;
-using L = Gartetix.GartetixX.Localization.LanguageConstants;
 
 
 

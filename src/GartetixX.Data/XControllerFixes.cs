@@ -1,5 +1,5 @@
 using Gartetix.GartetixX.Log;
-using RightsManager;
+using Gartetix.GartetixX.RightsManager;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Gartetix.GartetixX.Data
 {
-    public class XControllerFixes
+    public partial class XControllerFixes
     {
         private static TextBlockTemplate lFillTextBlockTemplate(TextBlockTemplate aNewTemplate, TextBlockTemplate aFaultyTemplate, int aProjectId)
         {

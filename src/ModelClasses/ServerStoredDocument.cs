@@ -7,7 +7,6 @@ using Gartetix.GartetixX.Data;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Gartetix.GartetixX.Caches;
 using Gartetix.GartetixX;
 
 namespace Gartetix.GartetixX.Data

@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Newtonsoft.Json;
 using Gartetix.GartetixX;
-using Gartetix.GartetixX.Caches;
 using System.Linq;
 
 namespace Gartetix.GartetixX.Data

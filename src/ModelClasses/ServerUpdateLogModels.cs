@@ -1,5 +1,4 @@
 using System;
-using Gartetix.GartetixX.exceptions;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 

@@ -2,7 +2,7 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Log.ErrorLogger;
+using static Gartetix.GartetixX.Log.ErrorLogger;
 
 namespace Gartetix.GartetixX.Data;
 
@@ -43,7 +43,7 @@ public partial class XControllerFixes {
 				return false;
 			} finally {
 				if (changes_made) {
-					aContext.DetachAll(donotRemoveCodeTables: true);
+					aContext.DetachAll(aUnchangedOnly: true);
 				}
 			}
 			#endregion
@@ -85,7 +85,7 @@ public partial class XControllerFixes {
 				return false;
 			} finally {
 				if (changes_made) {
-					aContext.DetachAll(donotRemoveCodeTables: true);
+					aContext.DetachAll(aUnchangedOnly: true);
 				}
 			}
 			#endregion

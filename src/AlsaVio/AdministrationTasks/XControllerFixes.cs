@@ -3,10 +3,7 @@ using DevExpress.XtraRichEdit.Internal;
 using DevExpress.Utils;
 
 using EntityFramework.DynamicFilters;
-using Gartetix.Controls;
 using Gartetix.GartetixX.Log;
-using Gartetix.Tools;
-using Gartetix.GartetixX.Data.OrderInstructions;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -25,8 +22,6 @@ using System.Linq;
 using System.Security.Principal;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Gartetix.GartetixX.Data.Model;
-using static Gartetix.GartetixX.ModelHelper;
 
 
 namespace Gartetix.GartetixX.Data

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Localization;
-using Gartetix.GartetixX.Security;
 using System.Data.Entity;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;

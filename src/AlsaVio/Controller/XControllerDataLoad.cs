@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Gartetix.GartetixX.Cooperation;
 using System.IO;
 using System.Linq;
 using System.Data;
@@ -13,9 +12,6 @@ using System.Security.Cryptography;
 using System.Data.Entity.Core.Objects;
 using System.Data.Entity;
 using Gartetix.GartetixX.Message;
-using Gartetix.GartetixX.Cache;
-using ImageProcessor.Imaging;
-using Gartetix.GartetixX.Cache.Actions;
 using System.Data.Entity.Infrastructure;
 
 namespace Gartetix.GartetixX.Data

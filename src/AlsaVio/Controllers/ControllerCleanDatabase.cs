@@ -1,9 +1,7 @@
-using Gartetix.Controls;
 using System;
 using System.Linq;
 using System.Windows.Forms;
 using EntityFramework.DynamicFilters;
-using Gartetix.GartetixX.Caches;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
 

@@ -231,7 +231,7 @@ namespace Gartetix.GartetixX.Data
         /// <returns></returns>
         public static int GetNextImageNumber(int imageCollectionID)
         {
-            using (Entities entities = CurrentState.GetDefaultEntities(addOwnerInformationToContext: false))
+            using (Entities entities = CurrentState.GetDefaultEntities())
             {
                 return entities.Images
                            .Where(p => p.ImageCollectionID == imageCollectionID)

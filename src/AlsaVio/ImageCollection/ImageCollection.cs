@@ -174,7 +174,7 @@ namespace Gartetix.GartetixX.Data
         /// <returns></returns>
         public static int GetNextCollectionNumber(int folderID)
         {
-            using (Entities entities = CurrentState.GetDefaultEntities(addOwnerInformationToContext: false))
+            using (Entities entities = CurrentState.GetDefaultEntities())
             {
                 return entities.ImageCollections
                            .Where(p => p.FolderID == folderID)

@@ -1,6 +1,5 @@
 using System.Data.Entity;
 using System.ServiceModel;
-using Gartetix.GartetixX.Caches;
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.Log;
 

@@ -7,10 +7,8 @@ using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Tools;
-using Gartetix.Notify;
 using System.Data;
 using System.Data.Entity;
-using Gartetix.GartetixX.Caches;
 
 namespace Gartetix.GartetixX.Data {
 	public static class LoginManager {

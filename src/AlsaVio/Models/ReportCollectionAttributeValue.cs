@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Gartetix.GartetixX.Common;
 
 namespace Gartetix.GartetixX.Data;
 public class ReportCollectionAttributeValue : AttributeValue

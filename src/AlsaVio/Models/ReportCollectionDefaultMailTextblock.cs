@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Gartetix.Cache;
 
 namespace Gartetix.GartetixX.Data;
 

@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Gartetix.Cache;
 using System.Windows.Forms;
 
 namespace Gartetix.GartetixX.Data

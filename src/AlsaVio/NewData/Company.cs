@@ -10,11 +10,9 @@ namespace Gartetix.GartetixX.Data{
 	using Gartetix.GartetixX.Localization;
 
 	using System.ComponentModel.DataAnnotations;
-	using Gartetix.GartetixX.Data.Csv;
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Linq;
 	using System;
-	using Gartetix.GartetixX.Data.BankDataSetTableAdapters;
 
 
 	public class Company : ModelBase, IUsableByPropertyGrid, ICompanyGenerics {

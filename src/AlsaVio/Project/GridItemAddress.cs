@@ -698,15 +698,8 @@ namespace Gartetix.GartetixX.Data
                 XControllerRefreshEntity.CompanyProjectDataRefreshLayers(
                     lCompanyProjectData
                     , aContext
-                    , aIncludeProject: false
-                    , aIncludeCompany: false
-                    , aIncludeEmployees: true
-                    , aIncludeMotherCompanyProjectData: false
-                    , aIncludeMailAddresses: false
-                    , aIncludeTelephones: false
-                    , aIncludeEmployeeMailAddresses: false
-                    , aIncludeEmployeeTelephones: true
-                    , aIncludeInvolvedEntities: false
+                    , reFunctions: false, reAttributes: false, reCompany: false, reEmployees: true, reDepartments: false
+                    , reImage: false, reAddressData: false, reMotherCompany: false, loadProject: false
                     , null
                     );
                 

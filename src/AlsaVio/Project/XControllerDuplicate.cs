@@ -1,13 +1,9 @@
 using DevExpress.XtraEditors;
-using Gartetix.Controls;
-using Gartetix.Controls.XtraEditors;
-using Gartetix.Controls.XtraEditors.ProgressControlWindow;
-using Gartetix.Controls.XtraEditors.UserControls;
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
-using RightsManager;
+using Gartetix.GartetixX.RightsManager;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

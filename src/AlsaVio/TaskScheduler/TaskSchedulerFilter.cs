@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Localization;
-using Gartetix.Utilities;
 
 namespace Gartetix.GartetixX.Data
 {
@@ -557,7 +556,7 @@ namespace Gartetix.GartetixX.Data
                                 WHERE ((ProjectID IN ({0}) AND REportItems.ReportID IN(SELECT ReportID FROM Reports LEFT JOIN ReportCollections ON Reports.ReportCollectionID = ReportCollections.ReportCollectionID LEFT JOIN Folders ON ReportCollections.FolderID = Folders.FolderID WHERE Folders.ProjectID IN(SELECT ProjectID FROM EmployeeProjectDatas WHERE EmployeeProjectDataID IN(SELECT IntValue from SearchValues where Guid = '{1}')) AND Reports.IsRoot = 1 AND Reports.IsDeleted = 0)) OR (ReportItems.ReportID IN((SELECT ReportID FROM Reports WHERE (RootID IN(SELECT ReportID FROM Reports LEFT JOIN ReportCollections ON Reports.ReportCollectionID = ReportCollections.ReportCollectionID LEFT JOIN Folders ON ReportCollections.FolderID = Folders.FolderID WHERE Folders.ProjectID IN(SELECT ProjectID FROM EmployeeProjectDatas WHERE EmployeeProjectDataID IN(SELECT IntValue from SearchValues where Guid = '{1}')) AND Reports.IsRoot = 1 AND Reports.IsDeleted = 0) OR ReportID IN(SELECT ReportID FROM Reports LEFT JOIN ReportCollections ON Reports.ReportCollectionID = ReportCollections.ReportCollectionID LEFT JOIN Folders ON ReportCollections.FolderID = Folders.FolderID WHERE Folders.ProjectID IN(SELECT ProjectID FROM EmployeeProjectDatas WHERE EmployeeProjectDataID IN(SELECT IntValue from SearchValues where Guid = '{1}')) AND Reports.IsRoot = 1 AND Reports.IsDeleted = 0)) AND IsDeleted = 0 AND ReportID NOT IN(SELECT PredecessorID FROM Reports WHERE IsRoot = 0 AND IsDeleted = 0 AND (RootID IN(SELECT ReportID FROM Reports LEFT JOIN ReportCollections ON Reports.ReportCollectionID = ReportCollections.ReportCollectionID LEFT JOIN Folders ON ReportCollections.FolderID = Folders.FolderID WHERE Folders.ProjectID IN(SELECT ProjectID FROM EmployeeProjectDatas WHERE EmployeeProjectDataID IN(SELECT IntValue from SearchValues where Guid = '{1}')) AND Reports.IsRoot = 1 AND Reports.IsDeleted = 0) OR ReportID IN(SELECT ReportID FROM Reports LEFT JOIN ReportCollections ON Reports.ReportCollectionID = ReportCollections.ReportCollectionID LEFT JOIN Folders ON ReportCollections.FolderID = Folders.FolderID WHERE Folders.ProjectID IN(SELECT ProjectID FROM EmployeeProjectDatas WHERE EmployeeProjectDataID IN(SELECT IntValue from SearchValues where Guid = '{1}')) AND Reports.IsRoot = 1 AND Reports.IsDeleted = 0))))) AND EmployeeProjectDataID IN (SELECT IntValue from SearchValues where Guid = '{1}'))) 
                                   AND StatusType NOT IN({2})
                                   AND InvolvedEntities.IsDeleted = 0 AND ReportCollections.ProtocolType in ({3})";
-                        SQL = string.Format(SQL, lProjectSearch.Any()?string.Join(',', lProjectSearch): "0", importGuid.ToString(), string.Join(',', 4, 6), string.Join(',', 0, 2));
+                        SQL = string.Format(SQL, lProjectSearch.Any()?string.Join(",", lProjectSearch): "0", importGuid.ToString(), string.Join(",", 4, 6), string.Join(",", 0, 2));
                     }
                     else
                     {
@@ -578,7 +577,7 @@ namespace Gartetix.GartetixX.Data
                                    AND EmployeeProjectDataID IN (SELECT IntValue from SearchValues where Guid = '{1}'))) 
                                      AND StatusType NOT IN({2})
                                      AND InvolvedEntities.IsDeleted = 0 AND ReportCollections.ProtocolType in ({3})";
-                        SQL = string.Format(SQL, lProjectSearch.Any()?string.Join(',', lProjectSearch): "0", importGuid.ToString(), string.Join(',', 4, 6), string.Join(',', 0, 2), projectGuid);
+                        SQL = string.Format(SQL, lProjectSearch.Any()?string.Join(",", lProjectSearch): "0", importGuid.ToString(), string.Join(",", 4, 6), string.Join(",", 0, 2), projectGuid);
                     }
                     _involvedIds.UnionWith(aContext.Database.SqlQuery<int>(SQL));
 
@@ -590,7 +589,7 @@ namespace Gartetix.GartetixX.Data
                                                                     LEFT JOIN Folders ON ReportCollections.FolderID = Folders.FolderID
                                    WHERE (ProjectID IN ({0}) OR (EmployeeProjectDataID IN (SELECT IntValue from SearchValues where Guid = '{1}'))) 
                                      AND StatusType NOT IN({2})
-                                     AND IsHistoryCompleted=0 AND InvolvedEntities.IsDeleted = 0 AND ReportCollections.ProtocolType in ({3})", lProjectSearch.Any()?string.Join(',', lProjectSearch): "0", importGuid.ToString(), string.Join(',', 4, 6), string.Join(',', 1));
+                                     AND IsHistoryCompleted=0 AND InvolvedEntities.IsDeleted = 0 AND ReportCollections.ProtocolType in ({3})", lProjectSearch.Any()?string.Join(",", lProjectSearch): "0", importGuid.ToString(), string.Join(",", 4, 6), string.Join(",", 1));
                     _involvedIds.UnionWith(aContext.Database.SqlQuery<int>(SQL));
                     
                     SearchValue.DeleteData(importGuid, aContext.Database.Connection, null);

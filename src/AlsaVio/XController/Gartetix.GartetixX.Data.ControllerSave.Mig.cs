@@ -12,7 +12,6 @@ using System.Linq;
 using Gartetix.GartetixX;
 using Gartetix.GartetixX.Data;
 using Gartetix.GartetixX.Log;
-using Gartetix.Toolbox;
 
 #endregion Gartetix
 

@@ -1,12 +1,10 @@
-using Gartetix.GartetixX.ProcessReferenceScope;
 using Gartetix.GartetixX.RightsManager;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 using Gartetix.GartetixX.Log;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using Gartetix.GartetixX.Data.SecureRecordChanges;
 using System.DirectoryServices.AccountManagement;
 using System.DirectoryServices.ActiveDirectory;
 using EntityFramework.DynamicFilters;

@@ -6,7 +6,6 @@ namespace Gartetix.GartetixX.Data
     using System.Data.Entity.Migrations;
     using System.Data.Entity.Migrations.Infrastructure;
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class migration_22 : DbMigration, IMigrationMetadata
     {
         public override void Up()

@@ -1,6 +1,5 @@
 namespace Gartetix.GartetixX.Data
 {
-    using Model;
     using System;
     using System.Collections.Generic;
     using System.Data.Entity.Infrastructure.Annotations;

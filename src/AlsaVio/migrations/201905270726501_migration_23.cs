@@ -3,7 +3,6 @@ namespace Gartetix.GartetixX.Data
     using System;
     using System.Data.Entity.Migrations;
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.2.0-61023")]
     public partial class migration_23 : DbMigration
     {
         public override void Up()

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Data.Entity;
 using System.Data.Entity.Migrations;
 using Gartetix.GartetixX.Constants;
-using Gartetix.GartetixX.EnterpriseComplex;
 
 namespace Gartetix.GartetixX.Data
 {

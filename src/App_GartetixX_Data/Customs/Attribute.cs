@@ -1,12 +1,7 @@
-using GartetixXCoop;
 using System.Data.Entity;
-using Gartetix.CurrentStates;
-using Gartetix.GartetixX.Exceptions;
 using Gartetix.GartetixX.Localization;
-using Gartetix.GartetixX.Localization.Enums;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Tools;
-using Gartetix.GartetixXBase;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

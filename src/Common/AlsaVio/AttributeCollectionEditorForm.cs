@@ -3,13 +3,10 @@ using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Views.Base;
 using Microsoft.Win32;
-using Gartetix.GartetixX.Attributes;
-using Gartetix.GartetixX.Caches;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
 using Gartetix.GartetixX.Tools;
-using Gartetix.GartetixX.VisualTools.FileSelectors;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -647,7 +644,7 @@ namespace Gartetix.GartetixX.Data
                 int lIndex = gridViewAttributes.FindRow(lAttributeValue);
                 gridViewAttributes.FocusedRowHandle = lIndex;
                 SetValues(lAttributeValue);
-                popUp_CloseUp();
+                popUp_CloseUp(null, null);
             }
         }
     }

@@ -1,8 +1,6 @@
-using Gartetix.GartetixX.Cooperation;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
-using Gartetix.GartetixX.Traceability;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

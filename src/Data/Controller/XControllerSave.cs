@@ -1,11 +1,8 @@
 using Newtonsoft.Json;
-using Gartetix.Controls;
-using Gartetix.GartetixX.Connection;
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.Crypto;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Utility;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Gartetix.GartetixX.Log;
-using Gartetix.Resources;
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 

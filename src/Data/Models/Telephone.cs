@@ -9,7 +9,7 @@ namespace Gartetix.GartetixX.Data
     using Newtonsoft.Json;
     using Gartetix.GartetixX.Localization;
 
-    public abstract class Telephone : ModelBase
+    public abstract partial class Telephone : ModelBase
     {
         #region Properties
         [LocalDisplayName("PhoneNumber")]

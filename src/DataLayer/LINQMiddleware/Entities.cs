@@ -1,6 +1,4 @@
-using GartetixXCodeGenerator.BaseClass;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Status;
 using EntityFramework.DynamicFilters;
 using System;
 using System.Collections.Generic;
@@ -126,7 +124,7 @@ namespace Gartetix.GartetixX.Data {
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder) {
             base.OnModelCreating(modelBuilder);
-            modelBuilder.Filter("IsDeleted", (Gartetix.GartetixX.CoreTypes.ModelBase d) => d.IsDeleted, false);
+            modelBuilder.Filter("IsDeleted", (Gartetix.GartetixX.Data.ModelBase d) => d.IsDeleted, false);
             modelBuilder.Conventions.Remove<System.Data.Entity.ModelConfiguration.Conventions.ManyToManyCascadeDeleteConvention>();
             modelBuilder.Conventions.Remove<System.Data.Entity.ModelConfiguration.Conventions.OneToManyCascadeDeleteConvention>();
         }

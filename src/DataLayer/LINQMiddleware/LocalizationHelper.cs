@@ -1,7 +1,4 @@
-using GartetixXCodeGenerator.BaseClass;
 using Gartetix.GartetixX.Localization;
-using Gartetix.GartetixX.Model;
-using Gartetix.GartetixX.Status;
 using System;
 using System.Data;
 using System.Data.Entity;

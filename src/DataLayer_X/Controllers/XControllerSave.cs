@@ -6,8 +6,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
-using Gartetix.CoOperate.DataAccess;
-using Gartetix.GartetixX.Data.Repository_X;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
 using ErrorLogLevel = Gartetix.GartetixX.Log.ErrorLogLevel;

@@ -1,5 +1,3 @@
-using Gartetix.GartetixX.BusinessLogicControls;
-using Gartetix.GartetixX.Data.XDataClasses;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
 using System;

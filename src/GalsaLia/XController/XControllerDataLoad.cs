@@ -1,4 +1,3 @@
-using Gartetix.Notify;
 using Gartetix.GartetixX.Log;
 using System.Collections.Generic;
 using System;
@@ -10,11 +9,11 @@ using System.Security.Principal;
 
 namespace Gartetix.GartetixX.Data
 {
-    public static class XControllerDataLoad
+    public static partial class XControllerDataLoad
     {
         #region Bindings
 
-        public static void LoadItemHistoryForPrint(Entities aContext, HashSet<ReportItem> aReportItems, Report aTargetReport, bool aIncludeImageBinaries, bool aIncludeInvolved = true, bool aIncludeImages = true)
+        public static void LoadItemHistoryForPrint(Entities aContext, HashSet<ReportItem> aReportItems, Report aTargetReport, bool aIncludeImageBinaries = false, bool aIncludeInvolved = true, bool aIncludeImages = true)
         {
             foreach (ReportItem lReportItem in aReportItems.Where(s => !s.IsRoot && s.RootID.HasValue))
             {

@@ -2,7 +2,7 @@ using System;
 
 namespace Gartetix.GartetixX.Data
 {
-    public class AddressbookExportAllowed : Attribute
+    public class AddressbookExportAllowed : System.Attribute
     {
     }
 }

@@ -2,7 +2,7 @@ using System;
 
 namespace Gartetix.GartetixX.Data
 {
-    public class AddressbookExportExcelForbidden : Attribute
+    public class AddressbookExportExcelForbidden : System.Attribute
     {
     }
 }

@@ -9,7 +9,6 @@ using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Tools;
 
-using Gartetix.Controls;
 using DevExpress.XtraRichEdit;
 using System.Globalization;
 using DevExpress.XtraRichEdit.API.Native;

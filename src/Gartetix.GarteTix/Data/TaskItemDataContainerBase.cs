@@ -13,7 +13,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using SqlConnectionStringBuilder = Microsoft.Data.SqlClient.SqlConnectionStringBuilder;
+using SqlConnectionStringBuilder = System.Data.SqlClient.SqlConnectionStringBuilder;
 
 namespace Gartetix.GartetixX.Data
 {
@@ -743,20 +743,20 @@ namespace Gartetix.GartetixX.Data
                 {
                     ReportItem lReportItem = null;
                     _ = XControllerDataLoad.LoadReportItemCodeComplete(aEnvironment, aReportItemId, lContext, true, out lReportItem);
-                    _ = lContext.Entry(lReportItem).Collection(c => c.ReportItemAttributeValues).Load();
-                    _ = lContext.Entry(lReportItem).Reference(c => c.ItemStatus).Load();
+                    lContext.Entry(lReportItem).Collection(c => c.ReportItemAttributeValues).Load();
+                    lContext.Entry(lReportItem).Reference(c => c.ItemStatus).Load();
 
                     if (lReportItem.ReportItemAttributeValues.Any())
                     {
                         foreach (ReportItemAttributeValue lAttribute in lReportItem.ReportItemAttributeValues.Reverse())
                         {
-                            _ = lContext.Entry(lAttribute).Reload();
+                            lContext.Entry(lAttribute).Reload();
                             if (lAttribute != null && !lAttribute.IsDeleted && lAttribute.Attribute != null)
                             {
-                                _ = lContext.Entry(lAttribute).Reference(c => c.Attribute).Load();
+                                lContext.Entry(lAttribute).Reference(c => c.Attribute).Load();
                                 if (lAttribute.Attribute != null)
                                 {
-                                    _ = lContext.Entry(lAttribute.Attribute).Collection(c => c.AttributeOptions).Load();
+                                    lContext.Entry(lAttribute.Attribute).Collection(c => c.AttributeOptions).Load();
                                 }
                             }
                         }
@@ -1054,14 +1054,14 @@ namespace Gartetix.GartetixX.Data
                             EmployeeFunction lEmployeeFunction = lInvolved.EmployeeProjectData.EmployeeProjectDataFunctions.FirstOrDefault(s => s.IsDefault);
                             if (lEmployeeFunction != null)
                             {
-                                _ = lContext.Entry(lEmployeeFunction).Reference(c => c.Function).Load();
+                                lContext.Entry(lEmployeeFunction).Reference(c => c.Function).Load();
                             }
                             if (lInvolved.EmployeeProjectData.Employee != null)
                             {
                                 EmployeeFunction lEmplFunction = lInvolved.EmployeeProjectData.Employee.EmployeeFunctions.FirstOrDefault(s => s.IsDefault);
                                 if (lEmplFunction != null)
                                 {
-                                    _ = lContext.Entry(lEmplFunction).Reference(c => c.Function).Load();
+                                    lContext.Entry(lEmplFunction).Reference(c => c.Function).Load();
                                 }
                             }
                         }
@@ -1075,20 +1075,20 @@ namespace Gartetix.GartetixX.Data
 
                             if (lInvolved.CompanyProjectData != null)
                             {
-                                _ = lContext.Entry(lInvolved.CompanyProjectData).Collection(c => c.CompanyProjectDataFunctions).Load();
+                                lContext.Entry(lInvolved.CompanyProjectData).Collection(c => c.CompanyProjectDataFunctions).Load();
                                 CompanyFunction lCompanyProjectFunction = lInvolved.CompanyProjectData.CompanyProjectDataFunctions.FirstOrDefault(s => s.IsDefault);
                                 if (lCompanyProjectFunction != null)
                                 {
-                                    _ = lContext.Entry(lCompanyProjectFunction).Reference(c => c.Function).Load();
+                                    lContext.Entry(lCompanyProjectFunction).Reference(c => c.Function).Load();
                                 }
                                 if (lInvolved.CompanyProjectData.CompanyID.HasValue)
                                 {
-                                    _ = lContext.Entry(lInvolved.CompanyProjectData).Reference(c => c.Company).Load();
-                                    _ = lContext.Entry(lInvolved.CompanyProjectData.Company).Collection(c => c.CompanyFunctions).Load();
+                                    lContext.Entry(lInvolved.CompanyProjectData).Reference(c => c.Company).Load();
+                                    lContext.Entry(lInvolved.CompanyProjectData.Company).Collection(c => c.CompanyFunctions).Load();
                                     CompanyFunction lCompanyFunction = lInvolved.CompanyProjectData.Company.CompanyFunctions.FirstOrDefault(s => s.IsDefault);
                                     if (lCompanyFunction != null)
                                     {
-                                        _ = lContext.Entry(lCompanyFunction).Reference(c => c.Function).Load();
+                                        lContext.Entry(lCompanyFunction).Reference(c => c.Function).Load();
                                     }
                                 }
                             }

@@ -4,10 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using DevExpress.Utils.Extensions;
 using Gartetix.GartetixX.Constants;
-using Gartetix.GartetixX.Constants.AppControllerEnums;
-using Gartetix.GartetixX.Constants.AttributeConstants;
-using Gartetix.GartetixX.Constants.Roles;
-using Gartetix.GartetixX.Constants.StatusConstants;
 using Gartetix.GartetixX.Log;
 
 namespace Gartetix.GartetixX.Data

@@ -1,8 +1,6 @@
 using System.Data.SqlClient;
 using System.Drawing;
 
-using Gartetix.Cooperation.Soap;
-using Gartetix.GartetixX.Encryption;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Tools;

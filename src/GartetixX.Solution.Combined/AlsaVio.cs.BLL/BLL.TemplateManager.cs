@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Gartetix.GartetixX.Data.phpEncode;
-using Version = Gartetix.GartetixX.Constants.Version;
 
 namespace Gartetix.GartetixX.Data;
 

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.ComponentModel;
 using System.Text;
-using Gartetix.GartetixX.Data.Model;
 
 namespace Gartetix.GartetixX.Data
 {

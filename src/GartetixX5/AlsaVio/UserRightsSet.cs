@@ -1,8 +1,5 @@
 using System.ComponentModel.DataAnnotations.Schema;
 using System.ComponentModel.DataAnnotations;
-using Gartetix.GartetixX.Exceptions;
-using Gartetix.GartetixX.Common;
-using Gartetix.GartetixX.Data.Model;
 
 namespace Gartetix.GartetixX.Data
 {

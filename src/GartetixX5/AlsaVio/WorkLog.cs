@@ -1,6 +1,5 @@
 using System;
 using System.Text.Json;
-using Gartetix.GartetixX.Data.Model;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Gartetix.GartetixX.Localization;

@@ -10,7 +10,7 @@ namespace Gartetix.GartetixX.Data
     /// Class to help the Methodes saving, formatting, booking changes, validating, refreshing etc.
     /// To be used, since Methodes done in DAL and Controller
     /// </summary>
-    public static class XControllerSave
+    public static partial class XControllerSave
     {        
         /// <summary>
         /// Methode to refresh Employee in Context with all layers - even not changed DB objects will be refreshed

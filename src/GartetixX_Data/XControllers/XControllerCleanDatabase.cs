@@ -1,10 +1,6 @@
 using EntityFramework.DynamicFilters;
-using Gartetix.ControlsX.Adv.Cards;
-using Gartetix.GartetixX.Controllers;
-using Gartetix.GartetixX.CustomerOptions;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
-using Gartetix.GartetixX.Serialization;
 using Gartetix.GartetixX.Coop;
 using System;
 using System.Collections.Generic;
@@ -153,7 +149,7 @@ namespace Gartetix.GartetixX.Data
             }
           }
           WorkLogger.Instance.Log(aEnvironment, lContext, WorkLogModule.Addressbook, WorkLogMethod.Edit, string.Format("MergeCompanyProjectDataDuplicates for Project"), aProjectID, true);
-          if (Coop.Coop.Instance.AlsaViobaseType == CoopDatabaseType.SQLCE)
+          if (Coop.Coop.Instance.AlsaViobaseType == (int)CoopDatabaseType.SQLCE)
           {
             DeleteOrphans_SQLCE(aEnvironment, false, lContext);
           }

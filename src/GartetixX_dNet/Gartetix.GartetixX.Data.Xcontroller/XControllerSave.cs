@@ -6,9 +6,6 @@ using System.Linq;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
-using Gartetix.GartetixX.MessageItem;
-using Gartetix.GartetixX.Reader;
-using Gartetix.GartetixX.Statistician;
 
 namespace Gartetix.GartetixX.Data
 {

@@ -504,7 +504,7 @@ namespace Gartetix.GartetixX.Data
                                 }
 
                                 aEnvironment.Log(ErrorLogLevel.Critical, "XControllerSave.CreateNewReport",
-                                    string.Format("ReportItems without Status present:{0}", string.Join('|', lReportItemsNotInitializedProperly)));
+                                    string.Format("ReportItems without Status present:{0}", string.Join("|", lReportItemsNotInitializedProperly)));
 
                                 throw new Exception("Corrupted ReportItems found, can't create Report properly.");
                 }

@@ -2,7 +2,6 @@ using DevExpress.Utils;
 using DevExpress.Utils.Extensions;
 using DevExpress.Utils.MVVM;
 using DevExpress.XtraEditors;
-using ImageProcessor.Imaging;
 using Newtonsoft.Json.Linq;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Tools;
@@ -13,7 +12,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
-using Gartetix.GartetixX.Data.Enums;
 using System.Data.Entity.Validation;
 using System.Drawing.Printing;
 using System.Security.Permissions;
@@ -889,7 +887,7 @@ namespace Gartetix.GartetixX.Data
 
         #region ReviewRequest
 
-        public static ReviewRequest RefreshReviewRequest(CurrentUserEnvironment aEnvironment, int aReviewRequestId, EntityModelType aType, Entities aContext, out ReviewRequest aRequest, bool aIncludeRequester, bool aIncludeReviewer)
+        public static ReviewRequest RefreshReviewRequest(CurrentUserEnvironment aEnvironment, int aReviewRequestId, EntityModelType aType, Entities aContext, out ReviewRequest aRequest, bool aIncludeRequester = true, bool aIncludeReviewer = true)
         {
             aRequest = null;
 

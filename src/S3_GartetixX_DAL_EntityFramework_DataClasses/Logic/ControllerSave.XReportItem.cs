@@ -1,7 +1,4 @@
 using DevExpress.Office.Utils;
-using Gartetix.GartetixX.Culture;
-using Gartetix.GartetixX.EntityFramework;
-using Gartetix.GartetixX.EntityFramework.DynamicFilters.DbContexts;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
@@ -140,16 +137,15 @@ namespace Gartetix.GartetixX.Data
                                 MessageProgress.Step();
                             }
                             ltmpReportItemLogs.Add(new ReportItemLog(
-                                aCurrentUserEnvironment: aEnvironment,
+                                aEnvironment: aEnvironment,
                                 aModule: LogModule.Protocol,
                                 aMethod: LogMethod.AddRow,
-                                aLogType: LogType.DocumentAddedToReportItem_41,
-                                aOldValue: "",
-                                aNewValue: lDocument.DocumentCodeAndNameFormatted,
-                                aActualReportID: ltmpReportItem.ReportID,
-                                aReportName: ltmpReportItem.Report == null ? null : ltmpReportItem.Report.ReportCode,
-                                aActualContext: aContext,
-                                aDateTime: null));
+                                aType: LogType.DocumentAddedToReportItem_41,
+                                aChangeFromEntity: "",
+                                aChangeToEntity: lDocument.DocumentCodeAndNameFormatted,
+                                aReportID: ltmpReportItem.ReportID,
+                                aReportCode: ltmpReportItem.Report == null ? null : ltmpReportItem.Report.ReportCode,
+                                aContext: aContext));
                             if (aUseMessageProgress)
                             {
                                 MessageProgress.Step();
@@ -211,7 +207,7 @@ namespace Gartetix.GartetixX.Data
                         var ltmpDocCodes = aReportItemDocuments.Select(s => s.Code).ToArray();
                         WorkLogger.Instance.Log(aEnvironment, aContext, WorkLogModule.ReportItem, WorkLogMethod.Edit,
                             $"Adding ReportItemDocument to {ltmpReportItem.ReportItemID} - New Documents: {string.Join(", ", ltmpDocCodes)}",
-                            ltmpReportItem.ReportItemID, doSkipErrorLogging: true);
+                            ltmpReportItem.ReportItemID);
                     }
                     catch (Exception lException)
                     {
@@ -326,16 +322,15 @@ namespace Gartetix.GartetixX.Data
                                     MessageProgress.Step();
                                 }
                                 ltmpReportItemLogs.Add(new ReportItemLog(
-                                    aCurrentUserEnvironment: aEnvironment,
+                                    aEnvironment: aEnvironment,
                                     aModule: LogModule.Protocol,
                                     aMethod: LogMethod.DeleteRow,
-                                    aLogType: LogType.DocumentAddedToReportItem_41,
-                                    aOldValue: ltmpReportItemDocument.DocumentCodeAndNameFormatted,
-                                    aNewValue: "",
-                                    aActualReportID: ltmpReportItem.ReportID,
-                                    aReportName: ltmpReportItem.Report == null ? null : ltmpReportItem.Report.ReportCode,
-                                    aActualContext: aContext,
-                                    aDateTime: null));
+                                    aType: LogType.DocumentAddedToReportItem_41,
+                                    aChangeFromEntity: ltmpReportItemDocument.DocumentCodeAndNameFormatted,
+                                    aChangeToEntity: "",
+                                    aReportID: ltmpReportItem.ReportID,
+                                    aReportCode: ltmpReportItem.Report == null ? null : ltmpReportItem.Report.ReportCode,
+                                    aContext: aContext));
                                 if (aUseMessageProgress)
                                 {
                                     MessageProgress.Step();
@@ -417,13 +412,13 @@ namespace Gartetix.GartetixX.Data
                         {
                             WorkLogger.Instance.Log(aEnvironment, aContext, WorkLogModule.ReportItem, WorkLogMethod.Edit,
                                 $"Deleting Documents from {ltmpReportItem.ReportItemID} - Deleted Documents: {string.Join(", ", ltmpDeletedReportItemDocumentIds)}",
-                                ltmpReportItem.ReportItemID, doSkipErrorLogging: true);
+                                ltmpReportItem.ReportItemID);
                         }
                         else
                         {
                             WorkLogger.Instance.Log(aEnvironment, aContext, WorkLogModule.ReportItem, WorkLogMethod.Edit,
                                 $"Editing Documents from {ltmpReportItem.ReportItemID} - Edited Documents: {string.Join(", ", ltmpDocCodes)}",
-                                ltmpReportItem.ReportItemID, doSkipErrorLogging: true);
+                                ltmpReportItem.ReportItemID);
                         }
 
                     }
@@ -477,7 +472,7 @@ namespace Gartetix.GartetixX.Data
                     return false;
                 }
             }
-            _ = XControllerDelete.DeleteEntity(aEnvironment, null, aContext, doWithMessage: true, doWithMessageProgress: true, doSaveChanges: false);
+            _ = XControllerDelete.DeleteEntity(aEnvironment, null, aContext, aCleanUpImmediately: true, aUseMessageProgress: true, aSaveChangesImmediately: false);
             aStatus = Status_ReportItemSaving.Successfull;
             return true;
         }

@@ -6,7 +6,6 @@ using System.Data.Entity;
 using System.Data.Entity.Core.Objects;
 using System.Windows.Forms;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Utilities;
 using Gartetix.GartetixX.Message;
 using Gartetix.GartetixX.Coop;
 
@@ -17,8 +16,8 @@ namespace Gartetix.GartetixX.Data
     public static class XControllerDelete
     {
         public static bool DeleteEntity(CurrentUserEnvironment aEnvironment,
-            ModelBase aModelBaseEntity, Entities aContext, bool aCleanUpImmediately,
-            bool aSaveChangesImmediately, bool aUseMessageProgress)
+            ModelBase aModelBaseEntity, Entities aContext, bool aCleanUpImmediately = false,
+            bool aSaveChangesImmediately = false, bool aUseMessageProgress = false)
         {
             try
             {
@@ -109,7 +108,7 @@ namespace Gartetix.GartetixX.Data
         }
 
         public static bool DeleteEntities(CurrentUserEnvironment aEnvironment, IEnumerable<ModelBase> aModelBaseEntities,
-            Entities aContext, bool aSaveChangesImmediately, bool aUseMessageProgress = false)
+            Entities aContext, bool aSaveChangesImmediately = false, bool aUseMessageProgress = false)
         {
             try
             {

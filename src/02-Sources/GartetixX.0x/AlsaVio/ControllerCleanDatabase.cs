@@ -1,6 +1,5 @@
 using System.Data.Entity;
 using System.Linq;
-using Gartetix.GartetixX.Entity;
 
 namespace Gartetix.GartetixX.Data;
 

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using DevExpress.Mvvm.Native;
-using Microsoft.Data.SqlClient;
-using Gartetix.GartetixX.Data.XConstants;
+using System.Data.SqlClient;
 using Gartetix.GartetixX.Log;
 
 namespace Gartetix.GartetixX.Data.XControllers;

@@ -46,7 +46,7 @@ namespace Gartetix.GartetixX.Data
             if (aExcludedProjectIds != null && aExcludedProjectIds.Any())
             {
                 sb.Append("ProjectID not in (");
-                sb.Append(string.Join(',', aExcludedProjectIds));
+                sb.Append(string.Join(",", aExcludedProjectIds));
                 sb.Append(") and ");
             }
 
@@ -55,7 +55,7 @@ namespace Gartetix.GartetixX.Data
             if (aIncludedProjectIds != null && aIncludedProjectIds.Any())
             {
                 sb.Append("ProjectID in (");
-                sb.Append(string.Join(',', aIncludedProjectIds));
+                sb.Append(string.Join(",", aIncludedProjectIds));
                 sb.Append(") or ");
             }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Entity;
 using Gartetix.GartetixX.EntityLogging;
-using Gartetix.GartetixX.EntityLogging.Logs;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
 using Gartetix.GartetixX.Data.UnsavedChanges;

@@ -3,13 +3,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Xml.Serialization;
-using GartetixX.DataModule.Contracts.ApiDataObjects.IntegrationObjects;
-using Gartetix.ChapterFilter;
 using System.Data.Entity.Validation;
-using Gartetix.ActivityFilter;
-using Gartetix.ActivityFilter.FilterItemObjects;
-using Gartetix.ComponentCreator.Report;
-using Gartetix.Dispo;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
 

@@ -32,7 +32,7 @@ namespace Gartetix.GartetixX.Data
                     aContext.SaveChanges();
                     if (lSortingChanges.Any())
                     {
-                        WorkLogger.Instance.Log(aEnvironment, aContext, WorkLogModule.Addressbook, WorkLogMethod.Edit, "EmployeeSortingNumbers were changed:\n" + string.Join("", lSortingChanges), log: true);
+                        WorkLogger.Instance.Log(aEnvironment, aContext, WorkLogModule.Addressbook, WorkLogMethod.Edit, "EmployeeSortingNumbers were changed:\n" + string.Join("", lSortingChanges));
                         aEnvironment.Log(ErrorLogLevel.Error, "XControllerSave.SaveEmployeeProjectDataSortingNumbers", $"EmployeeProjectDatas with ID:{string.Join(",", aEmployeeSortings.Select(s => s.Item1))} changed");
                     }
                 }

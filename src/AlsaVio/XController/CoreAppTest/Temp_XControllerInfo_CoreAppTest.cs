@@ -6,19 +6,13 @@ using System.Data.Entity;
 using System.Data.SqlClient;
 using Gartetix.GartetixX.Data;
 using Gartetix.GartetixX.Notify;
-using Gartetix.GartetixX.WorkTime;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Data.Filestore;
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Localization;
-using Gartetix.Resources.Images;
 using System.IO;
 using Gartetix.GartetixX.Coop;
-using Gartetix.GartetixX.Telephone;
 using Gartetix.GartetixX.Message;
-using Gartetix.GartetixX.Desk;
-using Gartetix.GartetixX.Data.ReportGeneration;
 
 namespace Gartetix.GartetixX.Data
 {
@@ -511,7 +505,7 @@ namespace Gartetix.GartetixX.Data
                                 WorkLogModule.ReportItem,
                                 WorkLogMethod.Edit,
                                 string.Format("Updating ReportItem-Content ({0})", (string.IsNullOrWhiteSpace(lReportItem.ReportItemContentText) ? "Empty Content" : "Characters:" + lReportItem.ReportItemContentText.Count())),
-                                lReportItem.ReportItemID, transaction: true);
+                                lReportItem.ReportItemID, aSaveInMethod: false);
                     }
                     catch (Exception lEnt)
                     {
@@ -654,7 +648,7 @@ namespace Gartetix.GartetixX.Data
                         WorkLogMethod.Edit,
                         "Updating ReportItem-FreeText",
                         lReportItem.ReportItemID,
-                        transaction: true);
+                        aSaveInMethod: false);
                 }
                 catch (Exception lEnt)
                 {

@@ -13,6 +13,8 @@ namespace Gartetix.GartetixX.Data
         Chapter,
         Collection,
         ReportItemImage,
-        ReportItemDocument
+        ReportItemDocument,
+        // Weiterer Name für NoneDefined, wie er in Teilen des Codes verwendet wird (gleicher Wert)
+        None = NoneDefined
     }
 }

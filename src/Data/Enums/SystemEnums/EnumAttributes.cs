@@ -6,7 +6,10 @@ namespace Gartetix.GartetixX.Data
     {
         Unspecified = 0,
         Allowed = 1,
-        Disallowed = 2
+        Disallowed = 2,
+        // Weitere Namen, wie sie in Teilen des Codes verwendet werden (gleicher Wert)
+        Enabled = Allowed,
+        Disabled = Disallowed
     }
     public enum FunctionType
     {

@@ -1,4 +1,3 @@
-using GartetixX.Localization;
 using System.ComponentModel;
 
 namespace Gartetix.GartetixX.Data;

@@ -1,4 +1,3 @@
-using GartetixX.Localization;
 
 namespace Gartetix.GartetixX.Data
 {

@@ -5,7 +5,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
 using System.Linq;
 using Newtonsoft.Json;
-using Gartetix.GartetixX.Caches;
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;

@@ -4,28 +4,20 @@ using System.Data;
 using System.Data.Entity;
 using System.Linq;
 using Gartetix.GartetixX.EntityLogging;
-using Gartetix.GartetixX.Exceptions;
-using Gartetix.GartetixX.Extensions;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
 using Gartetix.GartetixX.Notify;
-using Gartetix.GartetixX.Data.Extensions;
 using Gartetix.GartetixX.Data.UnsavedChanges;
 using System.Linq.Expressions;
-using Gartetix.GartetixX.Security;
-using Project = Gartetix.GartetixX.Data.DataModel.Project;
-using DynamicFiltersConfiguration = Gartetix.GartetixX.Data.DataModel.Configuration.DynamicFiltersConfiguration;
-using ReportItem = Gartetix.GartetixX.Data.DataModel.ReportItem;
-using ReportView = Gartetix.GartetixX.Data.DataModel.ReportView;
-using ReportViewItem = Gartetix.GartetixX.Data.DataModel.ReportViewItem;
-using WorkLog = Gartetix.GartetixX.Data.DataModel.WorkLog;
-using WorkLogger = Gartetix.GartetixX.WorkLogs.WorkLogger;
-using WorkLogMethod = Gartetix.GartetixX.WorkLogs.WorkLogMethod;
-using WorkLogModule = Gartetix.GartetixX.WorkLogs.WorkLogModule;
-using CoreDataItemPrinting = Gartetix.GartetixX.Data.DataModel.CoreDataItemPrinting;
-using ReviewRequest = Gartetix.GartetixX.Data.DataModel.ReviewRequest;
-using TaskItemReviewRequest = Gartetix.GartetixX.Data.DataModel.TaskItemReviewRequest;
+using Project = Gartetix.GartetixX.Data.Project;
+using ReportItem = Gartetix.GartetixX.Data.ReportItem;
+using WorkLog = Gartetix.GartetixX.Data.WorkLog;
+using WorkLogger = Gartetix.GartetixX.Data.WorkLogger;
+using WorkLogMethod = Gartetix.GartetixX.Log.WorkLogMethod;
+using WorkLogModule = Gartetix.GartetixX.Log.WorkLogModule;
+using ReviewRequest = Gartetix.GartetixX.Data.ReviewRequest;
+using TaskItemReviewRequest = Gartetix.GartetixX.Data.TaskItemReviewRequest;
 
 namespace Gartetix.GartetixX.Data
 {

@@ -1,4 +1,3 @@
-using Gartetix.GartetixX.Local;
 
 namespace Gartetix.GartetixX.Data
 {

@@ -1,4 +1,3 @@
-using Gartetix.GartetixX.Component.EntityEnums.ProjectEnums;
 
 namespace Gartetix.GartetixX.Data.UnsavedChanges;
 

@@ -1,4 +1,3 @@
-using Gartetix.GartetixX.Terminology.Protocols;
 using System;
 using System.Data.Entity;
 using System.Linq;

@@ -6,7 +6,6 @@ using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Data;
 using Gartetix.GartetixX.Notify;
-using Gartetix.Tools;
 namespace Gartetix.GartetixX.Data
 {
     public static partial class XControllerSave

@@ -1,5 +1,6 @@
-using Gartetix.GartetixX.Log.ErrorLogger;
-using RightsManager;
+using Gartetix.GartetixX.Log;
+using static Gartetix.GartetixX.Log.ErrorLogger;
+using Gartetix.GartetixX.RightsManager;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

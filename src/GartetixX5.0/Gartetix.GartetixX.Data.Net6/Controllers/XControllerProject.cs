@@ -1,12 +1,11 @@
+using Gartetix.GartetixX.Log;
 using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Text.Json;
 using System.Windows.Forms;
 
-using Gartetix.GartetixX.Log.ErrorLogger;
-using GartetixX_5._0;
-using RightsManager;
+using static Gartetix.GartetixX.Log.ErrorLogger;
 
 namespace Gartetix.GartetixX.Data
 {

@@ -10,7 +10,7 @@ namespace Gartetix.GartetixX.Data
 	/// Attribute to define Filtering on JSON properties: Serialize whole object with all properties, then Post-Filter properties depending on user type
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Property, AllowMultiple = true)]
-	public class JsonPropertyFilterAttribute : Attribute
+	public class JsonPropertyFilterAttribute : System.Attribute
 	{
 		private string _forCustomer;
 		private bool _forAll;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data.Entity;
 using Gartetix.GartetixX.Log;
 using System.Data.SqlClient;
-using Gartetix.GartetixX.Enums;
 
 namespace Gartetix.GartetixX.Data
 {

@@ -5,7 +5,7 @@ using System.Data.Entity;
 using System.Linq;
 using EntityFramework.DynamicFilters;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Log.ErrorLogger;
+using static Gartetix.GartetixX.Log.ErrorLogger;
 namespace Gartetix.GartetixX.Data
 {
   public partial class XControllerFixes

@@ -1,11 +1,8 @@
 using Newtonsoft.Json.Linq;
 using Gartetix.GartetixX.Constants;
-using Gartetix.GartetixX.CRMservice;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Localization;
-using Gartetix.GartetixX.PXmlServer;
-using Gartetix.GartetixX.SharepointAccess;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

@@ -1,22 +1,11 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Gartetix.Cache;
-using Gartetix.Base;
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Notification;
-using Gartetix.GartetixX.ReportData;
-using Gartetix.GartetixX.SocialProtocol;
-using Gartetix.GartetixX.WorkLog;
-using Gartetix.Structures;
-using Gartetix.Structures.Base;
 using System.Data.Entity;
 using System.Linq.Expressions;
-using Constants;
 using Gartetix.GartetixX.Message;
-using Gartetix.GartetixX.Projectplan;
-using ServicesGartetixX.Protocol;
 
 namespace Gartetix.GartetixX.Data
 {

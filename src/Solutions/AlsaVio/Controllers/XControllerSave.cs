@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Entity;
 using System.Windows.Forms;
-using Status = Gartetix.GartetixX.Data.XControllerStatic.StatusEntity;
 using Gartetix.GartetixX.Data.UnsavedChanges;
 using Gartetix.GartetixX.Data;
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.Log;
-using static Gartetix.GartetixX.Data.XControllerStatic;
 using Gartetix.GartetixX.EntityLogging;
 using System.Data.Entity.Validation;
 

@@ -4,13 +4,12 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Net.Mail;
 using Gartetix.GartetixX.Data;
-using Gartetix.GartetixX.Exceptions;
 using Gartetix.GartetixX.Localization;
 using Newtonsoft.Json;
 
 namespace Gartetix.GartetixX.Data
 {
-  public abstract class MailAddress : ModelBase
+  public abstract partial class MailAddress : ModelBase
   {
     #region Constructor
 

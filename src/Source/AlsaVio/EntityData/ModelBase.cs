@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Gartetix.GartetixX.ConstData;
 using Gartetix.GartetixX.Data;
-using Gartetix.GartetixX.Exceptions;
 using Gartetix.GartetixX.Localization;
 using Newtonsoft.Json;
 

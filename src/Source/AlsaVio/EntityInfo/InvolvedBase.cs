@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
-using Gartetix.GartetixX.CrossCuttings;
-using Gartetix.GartetixX.Exceptions;
 using Gartetix.GartetixX.Localization;
 using Newtonsoft.Json;
 

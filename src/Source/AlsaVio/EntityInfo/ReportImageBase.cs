@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations.Schema;
-using Gartetix.GartetixX.Exceptions;
 using Gartetix.GartetixX.Localization;
 
 namespace Gartetix.GartetixX.Data

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Entity.Infrastructure;
-using Gartetix.GartetixX.Classes;
-using Gartetix.GartetixX.Constants.Project;
-using Gartetix.GartetixX.Constants.User;
-using Gartetix.GartetixX.CoreTypes;
 using Gartetix.GartetixX.Data.UnsavedChanges;
 using Gartetix.GartetixX.Log;
 

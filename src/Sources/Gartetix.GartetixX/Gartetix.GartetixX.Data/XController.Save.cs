@@ -33,7 +33,7 @@ namespace Gartetix.GartetixX.Data
                 {
                     if (aCustomBorderColor.HasValue)
                     {
-                        lSetting.Value = String.Join(',', aCustomBorderColor.Value.A, aCustomBorderColor.Value.R, aCustomBorderColor.Value.G, aCustomBorderColor.Value.B);
+                        lSetting.Value = String.Join(",", aCustomBorderColor.Value.A, aCustomBorderColor.Value.R, aCustomBorderColor.Value.G, aCustomBorderColor.Value.B);
                         aEnvironment.Log(ErrorLogLevel.Warn, "XControllerSave.SaveSetting_AppStyling()", $"Setting AdministrationSetting CustomBorderColor to {lSetting.Value}", default);
                         WorkLogger.Instance.Log(aEnvironment, aContext, WorkLogModule.Setting, WorkLogMethod.Edit, $"CustomBorderColor set to {lSetting.Value}", aEnvironment.CurrentUserId);
                     }

@@ -1,8 +1,6 @@
 using System;
 using System.Net.Sockets;
 
-using Gartetix.GartetixX.Data.Backups;
-using Gartetix.GartetixX.Data.Crypt;
 using Gartetix.GartetixX.Log;
 
 namespace Gartetix.GartetixX.Data.Settings

@@ -6,8 +6,6 @@ using System.Data.Entity;
 
 using DevExpress.Mvvm.Native;
 
-using Gartetix.GartetixX.Data.EntityModel;
-using Gartetix.GartetixX.Data.Trigger;
 
 namespace Gartetix.GartetixX.Data.XControllers
 {

@@ -1,7 +1,5 @@
 namespace Gartetix.GartetixX.Data
 {
-    using Gartetix.Commands;
-    using Gartetix.GartetixX.Data.SaveModels;
     using Gartetix.GartetixX.Log;
     using System;
     using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using DevExpress.Mvvm.Native;
-using Gartetix.Controls;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;
 using System;

@@ -5,7 +5,7 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Log.ErrorLogger;
+using static Gartetix.GartetixX.Log.ErrorLogger;
 
 namespace Gartetix.GartetixX.Data
 {

@@ -8,8 +8,6 @@ using Newtonsoft.Json;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Tools;
-using Gartetix.GartetixX.Tools.StatusBar;
-using Gartetix.GartetixX.Data.CommonLibrary;
 
 namespace Gartetix.GartetixX.Data
 {

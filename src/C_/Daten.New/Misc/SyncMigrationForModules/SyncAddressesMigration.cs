@@ -7,15 +7,10 @@ using System.Windows.Forms;
 using DevExpress.Utils.Extensions;
 using DevExpress.XtraRichEdit.Model;
 using DevExpress.XtraRichEdit.Model.History;
-using Gartetix.Constants;
 using Gartetix.GartetixX.Data;
-using Gartetix.GartetixX.Data.Misc;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.Message;
-using Gartetix.GartetixX.PerformUpdate;
 using Gartetix.GartetixX.RightsManager;
-using Gartetix.GartetixX.RightsManager.LicenceManagement;
-using Gartetix.GartetixX.Security;
 
 namespace Gartetix.GartetixX.Data
 {

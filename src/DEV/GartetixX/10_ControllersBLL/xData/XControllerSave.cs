@@ -1,8 +1,6 @@
 using DevExpress.XtraEditors;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Settings;
-using Gartetix.GartetixX.Thesaurus;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -188,6 +188,8 @@ namespace Gartetix.GartetixX.Data
         [LocalEnumDescription("Neutral")]
         neutral,
         [LocalEnumDescription("Unknown")]
-        unknown
+        unknown,
+        // Weiterer Name für unknown, wie er in Teilen des Codes verwendet wird (gleicher Wert)
+        Unknown = unknown
     }
 }

@@ -3,17 +3,15 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Gartetix.GartetixX.Data.Log;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Log.ErrorLogger;
-using RightsManager;
-using ProjectAccessRightsManager;
+using static Gartetix.GartetixX.Log.ErrorLogger;
+using Gartetix.GartetixX.RightsManager;
 
 namespace Gartetix.GartetixX.Data {
     /// <summary>
     /// This class contains fixes of permanent errors.
     /// </summary>
-    public class XControllerFixes {
+    public partial class XControllerFixes {
 
         /// <summary>
         /// Checks for multiple central links in the adressbook and tries to fix some of them.

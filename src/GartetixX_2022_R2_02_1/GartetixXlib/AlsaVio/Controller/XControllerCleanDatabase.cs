@@ -7,7 +7,7 @@ using EntityFramework.DynamicFilters;
 
 namespace Gartetix.GartetixX.Data
 {
-    public static class XControllerCleanDatabase
+    public static partial class XControllerCleanDatabase
     {
         public static Boolean DeleteOrphans(CurrentUserEnvironment aEnvironment, Boolean aUseMessageProgress, Entities aContext)
         {

@@ -11,7 +11,7 @@ using System.Security.Cryptography;
 
 namespace Gartetix.GartetixX.Data;
 
-public static class XControllerCleanDatabase
+public static partial class XControllerCleanDatabase
 {
     #region local
     public static void RemoveEmptyOrphanedBinaryImages(Entities lContext) {

@@ -9,7 +9,6 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraLayout;
 using DevExpress.XtraLayout.Utils;
-using Gartetix.Controls;
 using Gartetix.GartetixX.Controls;
 using Gartetix.GartetixX.Localization;
 using Gartetix.GartetixX.Notify;
@@ -179,7 +178,7 @@ namespace Gartetix.GartetixX.Data
             || (this._currentCollection.IsType == AttributeValueCollectionType.Employee && aValue.GetType() == typeof (EmployeeAttributeValue) && ((EmployeeAttributeValue) aValue).EmployeeID.HasValue));
         if (isLocked)
         {
-          foreach (LayoutGroup layoutGroup in (CollectionBase) this.tabbedControlGroupAttributeTypes.TabPages)
+          foreach (LayoutGroup layoutGroup in (System.Collections.CollectionBase) this.tabbedControlGroupAttributeTypes.TabPages)
           {
             if (layoutGroup.Enabled)
               layoutGroup.Enabled = false;
@@ -187,7 +186,7 @@ namespace Gartetix.GartetixX.Data
         }
         else
         {
-          foreach (LayoutGroup layoutGroup in (CollectionBase) this.tabbedControlGroupAttributeTypes.TabPages)
+          foreach (LayoutGroup layoutGroup in (System.Collections.CollectionBase) this.tabbedControlGroupAttributeTypes.TabPages)
           {
             if (!layoutGroup.Enabled)
               layoutGroup.Enabled = true;
@@ -211,7 +210,7 @@ namespace Gartetix.GartetixX.Data
       this.textEditAttributeValue.Text = (string) null;
       this.checkEditAttributeValue.Checked = false;
       this._settingValues = false;
-      foreach (LayoutGroup tabPage in (CollectionBase) this.tabbedControlGroupAttributeTypes.TabPages)
+      foreach (LayoutGroup tabPage in (System.Collections.CollectionBase) this.tabbedControlGroupAttributeTypes.TabPages)
       {
         if (!tabPage.Enabled)
           tabPage.Enabled = true;

@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Gartetix.GartetixX.Data.UnsavedChanges;
 using Gartetix.GartetixX.Log;
-using Gartetix.GartetixX.Data.Validations.EntityExists;
 using System.Data.Entity.Validation;
-using Gartetix.GartetixX.Validations;
 
 namespace Gartetix.GartetixX.Data
 

@@ -14,6 +14,8 @@ namespace Gartetix.GartetixX.Data
         [LocalEnumDescription("CurrentDate")]
         Today = 1,
         [LocalEnumDescription("NoSuggestion")]
-        NoSuggestion = 2
+        NoSuggestion = 2,
+        // Weiterer Name für ReportDate, wie er in Teilen des Codes verwendet wird (gleicher Wert)
+        CollectionDate = ReportDate
     }
 }

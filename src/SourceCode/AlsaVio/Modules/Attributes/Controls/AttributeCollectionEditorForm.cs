@@ -546,7 +546,7 @@ namespace Gartetix.GartetixX.Data
 
         private void popUp_CloseUp(object sender, CloseUpEventArgs e)
         {
-            this.popUp_CloseUp();
+            this.popUp_CloseUp(null, null);
         }
         private void gridViewAttributes_CustomRowCellEdit(object sender, CustomRowCellEditEventArgs e)
         {

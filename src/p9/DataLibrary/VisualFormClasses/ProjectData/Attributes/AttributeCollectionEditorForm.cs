@@ -7,12 +7,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
-using Gartetix.GartetixX.Data.Cables;
-using Gartetix.GartetixX.Data.Drawings;
-using Gartetix.GartetixX.Data.ItemDataLinks;
-using Gartetix.GartetixX.Data.Items;
-using Gartetix.GartetixX.Data.Labels.Drafts;
-using Gartetix.GartetixX.Data.Projects;
 using Gartetix.GartetixX.Localization;
 
 namespace Gartetix.GartetixX.Data {

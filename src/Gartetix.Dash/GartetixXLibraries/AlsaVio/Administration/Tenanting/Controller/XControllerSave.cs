@@ -7,20 +7,13 @@ using System.Drawing.Imaging;
 using System.Xml.Serialization;
 using System.Collections.Concurrent;
 using System.Runtime.Serialization.Json;
-using Microsoft.Data.SqlClient;
 using System.Data.SqlClient;
-using GartetixXInterfaces;
+using System.Data.SqlClient;
 using Gartetix.GartetixX.Constants;
 using Gartetix.GartetixX.Log;
 using Gartetix.GartetixX.EntityLogging;
 using Gartetix.GartetixX.Message;
 using Gartetix.GartetixX.Localization;
-using Gartetix.GartetixX.Data.Report;
-using Gartetix.GartetixX.Data.DataLayers;
-using Gartetix.GartetixX.Notifications;
-using Gartetix.GartetixX.Data.UIConfiguration;
-using Gartetix.GartetixX.Data.DataTransferObjects;
-using Gartetix.GartetixX.Caches;
 
 namespace Gartetix.GartetixX.Data
 {
