@@ -51,12 +51,12 @@ namespace Gartetix.GartetixX.Data
             switch (aDataStoreType)
             {
                 case DataStoreType.MsSql:
-                    // net48: "System.Data.SqlClient" ist in der machine.config registriert, die EF-Provider in GartetixDbConfiguration
+                    // net48: "System.Data.SqlClient" ist in der machine.config registriert, die EF-Provider in SqlServerConfig
                     _dataEntities = CreateMsSqlEntities(aDatabaseSettings);
                     break;
 
                 case DataStoreType.SqlCE:
-                    // net48: "System.Data.SqlServerCe.4.0" (SqlCeProviderFactory) wird in GartetixDbConfiguration registriert
+                    // net48: "System.Data.SqlServerCe.4.0" (SqlCeProviderFactory) wird in SqlServerConfig registriert
                     _dataEntities = CreateSqlCEEntities(aDatabaseSettings);
                     break;
             }

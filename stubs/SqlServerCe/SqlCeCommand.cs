@@ -71,7 +71,11 @@ namespace System.Data.SqlServerCe
         private T Run<T>(Func<SqliteCommand, T> action)
         {
             string sql = SqliteText();
-            if (SqliteSchemaEditor.IsDirective(sql)) return (T)(object)SqliteSchemaEditor.Run(Connection, Transaction ?? Connection.CurrentTransaction, sql);
+            if (SqliteSchemaEditor.IsDirective(sql)) // emitted by SqlCeMigrationSqlGenerator, run with ExecuteNonQuery
+            {
+                int n = SqliteSchemaEditor.Run(Connection, Transaction ?? Connection.CurrentTransaction, sql);
+                return typeof(T) == typeof(int) ? (T)(object)n : default(T);
+            }
             var cmd = Build(sql);
             try { return action(cmd); }
             catch (SqliteException e) { cmd.Dispose(); throw SqlCeException.From(e, sql); }
@@ -288,23 +292,14 @@ namespace System.Data.SqlServerCe
             return Convert.ChangeType(v, type, CultureInfo.InvariantCulture);
         }
 
-        internal static DbType ToDbType(SqlDbType t)
+        internal static DbType ToDbType(SqlDbType t) => t switch
         {
-            switch (t)
-            {
-                case SqlDbType.BigInt: return DbType.Int64;
-                case SqlDbType.Int: return DbType.Int32;
-                case SqlDbType.SmallInt: return DbType.Int16;
-                case SqlDbType.TinyInt: return DbType.Byte;
-                case SqlDbType.Bit: return DbType.Boolean;
-                case SqlDbType.Decimal: case SqlDbType.Money: case SqlDbType.SmallMoney: return DbType.Decimal;
-                case SqlDbType.Float: return DbType.Double;
-                case SqlDbType.Real: return DbType.Single;
-                case SqlDbType.DateTime: case SqlDbType.SmallDateTime: case SqlDbType.DateTime2: case SqlDbType.Date: return DbType.DateTime;
-                case SqlDbType.UniqueIdentifier: return DbType.Guid;
-                case SqlDbType.Binary: case SqlDbType.VarBinary: case SqlDbType.Image: case SqlDbType.Timestamp: return DbType.Binary;
-                default: return DbType.String;
-            }
-        }
+            SqlDbType.BigInt => DbType.Int64, SqlDbType.Int => DbType.Int32, SqlDbType.SmallInt => DbType.Int16, SqlDbType.TinyInt => DbType.Byte,
+            SqlDbType.Bit => DbType.Boolean, SqlDbType.Float => DbType.Double, SqlDbType.Real => DbType.Single, SqlDbType.UniqueIdentifier => DbType.Guid,
+            SqlDbType.Decimal or SqlDbType.Money or SqlDbType.SmallMoney => DbType.Decimal,
+            SqlDbType.DateTime or SqlDbType.SmallDateTime or SqlDbType.DateTime2 or SqlDbType.Date => DbType.DateTime,
+            SqlDbType.Binary or SqlDbType.VarBinary or SqlDbType.Image or SqlDbType.Timestamp => DbType.Binary,
+            _ => DbType.String
+        };
     }
 }

@@ -238,23 +238,5 @@ namespace System.Data.SqlServerCe
         public override DbParameter CreateParameter() => new SqlCeParameter();
         public override DbConnectionStringBuilder CreateConnectionStringBuilder() => new SqlCeConnectionStringBuilder();
         public override bool CanCreateDataSourceEnumerator => false;
-
-        /// <summary>
-        /// Makes DbProviderFactories.GetFactory("System.Data.SqlServerCe.4.0") work without an app.config entry
-        /// (net48's reference assemblies have no RegisterFactory). Adds a row to the provider table that GetFactory reads:
-        /// the cached table (mono) and/or the "system.data" config section (.NET Framework).
-        /// </summary>
-        public static void Register()
-        {
-            DbProviderFactories.GetFactoryClasses(); // loads the provider table
-            var cached = typeof(DbProviderFactories).GetField("_providerTable", Reflection.BindingFlags.NonPublic | Reflection.BindingFlags.Static)?.GetValue(null) as DataTable;
-            var cm = Type.GetType("System.Configuration.ConfigurationManager, System.Configuration, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
-            var section = (cm?.GetMethod("GetSection", new[] { typeof(string) })?.Invoke(null, new object[] { "system.data" }) as DataSet)?.Tables["DbProviderFactories"];
-            foreach (var table in new[] { cached, section })
-            {
-                if (table == null || table.Rows.Cast<DataRow>().Any(r => string.Equals(r["InvariantName"] as string, InvariantName, StringComparison.OrdinalIgnoreCase))) continue;
-                table.Rows.Add("SQL Server Compact 4.0 (SQLite stand-in)", "SQL Server Compact stand-in", InvariantName, typeof(SqlCeProviderFactory).AssemblyQualifiedName);
-            }
-        }
     }
 }

@@ -9,11 +9,12 @@ namespace System.Data.SqlServerCe
     internal static class SqliteUdfs
     {
         private static bool _registered;
+        private static readonly object Gate = new object();
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
         internal static void RegisterAll()
         {
-            lock (Inv)
+            lock (Gate)
             {
                 if (_registered) return;
                 foreach (var t in typeof(SqliteUdfs).GetNestedTypes(Reflection.BindingFlags.NonPublic).Where(t => typeof(Udf).IsAssignableFrom(t) && !t.IsAbstract))

@@ -57,7 +57,7 @@ namespace System.Data.SqlServerCe
             Split(t);
             string result = Join(t);
             if (Cache.Count > 4096) Cache.Clear();
-            Cache[sql] = result;
+            if (sql.Length < 65536) Cache[sql] = result; // migration-history inserts carry large model blobs
             return result;
         }
 

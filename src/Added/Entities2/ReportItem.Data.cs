@@ -15,6 +15,7 @@ namespace Gartetix.GartetixX.Data
     {
         #region fields
         private ICollection<ReportItem> _childReportItems;
+        private ICollection<ReportItem> _chainReportItems;
         private ICollection<InvolvedEntity> _involvedEntities;
         private ICollection<ReportItemImage> _reportItemImages;
         private ICollection<ReportItemDocument> _reportItemDocuments;
@@ -101,6 +102,17 @@ namespace Gartetix.GartetixX.Data
         {
             get { return _childReportItems ?? (_childReportItems = new HashSet<ReportItem>()); }
             set { _childReportItems = value; }
+        }
+
+        /// <summary>
+        /// Die späteren Versionen dieses Wurzelpunkts (Punkte mit RootID = ReportItemID). Gegenstück zu Root;
+        /// ohne diese Navigation deutet EF Root und Predecessor als ein 1:1-Paar und kann das Modell nicht bauen.
+        /// </summary>
+        [InverseProperty("Root")]
+        public virtual ICollection<ReportItem> ChainReportItems
+        {
+            get { return _chainReportItems ?? (_chainReportItems = new HashSet<ReportItem>()); }
+            set { _chainReportItems = value; }
         }
 
         [InverseProperty("ReportItem")]
