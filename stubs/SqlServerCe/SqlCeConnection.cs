@@ -62,7 +62,7 @@ namespace System.Data.SqlServerCe
             if (!File.Exists(path))
                 throw new SqlCeException("The database file cannot be found. Check the path to the database. [ Data Source = " + path + " ]", 25046);
             int timeout = Math.Max(1, csb.DefaultLockTimeout / 1000);
-            _inner = new SqliteConnection("Data Source=" + path + ";Version=3;Default Timeout=" + timeout + ";");
+            _inner = new SqliteConnection("Data Source=" + path + ";Version=3;Enlist=False;Default Timeout=" + timeout + ";");
             try
             {
                 _inner.Open();

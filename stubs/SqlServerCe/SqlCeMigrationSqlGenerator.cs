@@ -47,19 +47,22 @@ namespace System.Data.Entity.SqlServerCompact
                 _folded.Add(fk);
                 items.Add(ForeignKey(fk));
             }
-            Statement("CREATE TABLE " + Q(Table(op.Name)) + " (\n  " + string.Join(",\n  ", items) + "\n)");
+            Statement(Guard(op.Name, "notable", "CREATE TABLE " + Q(Table(op.Name)) + " (\n  " + string.Join(",\n  ", items) + "\n)"));
+            foreach (var c in op.Columns.Where(c => c != identity))
+                Statement(Guard(op.Name, "nocol:" + c.Name, "ALTER TABLE " + Q(Table(op.Name)) + " ADD COLUMN " + ColumnDef(c, true)));
         }
 
         protected override void Generate(AddColumnOperation op)
         {
             var c = op.Column;
-            Statement("ALTER TABLE " + Q(Table(op.Table)) + " ADD COLUMN " + ColumnDef(c, true));
+            var sql = "ALTER TABLE " + Q(Table(op.Table)) + " ADD COLUMN " + ColumnDef(c, true);
             if (!string.IsNullOrWhiteSpace(c.DefaultValueSql))
-                Statement("UPDATE " + Q(Table(op.Table)) + " SET " + Q(c.Name) + " = (" + TSqlRewriter.Rewrite(c.DefaultValueSql) + ")");
+                sql += ";\nUPDATE " + Q(Table(op.Table)) + " SET " + Q(c.Name) + " = (" + TSqlRewriter.Rewrite(c.DefaultValueSql) + ")";
+            Statement(Guard(op.Table, "table,nocol:" + c.Name, sql));
         }
 
         protected override void Generate(DropColumnOperation op) =>
-            Statement(SqliteSchemaEditor.Directive("dropcol", Table(op.Table), op.Name));
+            Statement(Guard(op.Table, "col:" + op.Name, SqliteSchemaEditor.Directive("dropcol", Table(op.Table), op.Name)));
 
         protected override void Generate(AlterColumnOperation op)
         {
@@ -67,33 +70,34 @@ namespace System.Data.Entity.SqlServerCompact
             string table = Table(op.Table), fill = "";
             if (c.IsNullable == false && (c.DefaultValue != null || !string.IsNullOrWhiteSpace(c.DefaultValueSql)))
                 fill = "UPDATE " + Q(table) + " SET " + Q(c.Name) + " = " + DefaultOf(c) + " WHERE " + Q(c.Name) + " IS NULL";
-            Statement(SqliteSchemaEditor.Directive("altercol", table, c.Name, ColumnDef(c, false), fill));
+            Statement(Guard(op.Table, "col:" + c.Name, SqliteSchemaEditor.Directive("altercol", table, c.Name, ColumnDef(c, false), fill)));
         }
 
         protected override void Generate(AddForeignKeyOperation op)
         {
-            if (!_folded.Contains(op)) Statement(SqliteSchemaEditor.Directive("addfk", Table(op.DependentTable), ForeignKey(op)));
+            if (!_folded.Contains(op))
+                Statement(Guard(op.DependentTable, string.Join(",", op.DependentColumns.Select(c => "col:" + c)), SqliteSchemaEditor.Directive("addfk", Table(op.DependentTable), ForeignKey(op))));
         }
 
         protected override void Generate(DropForeignKeyOperation op) =>
-            Statement(SqliteSchemaEditor.Directive("dropfk", Table(op.DependentTable), op.Name, string.Join(",", op.DependentColumns), Table(op.PrincipalTable)));
+            Statement(Guard(op.DependentTable, "table", SqliteSchemaEditor.Directive("dropfk", Table(op.DependentTable), op.Name, string.Join(",", op.DependentColumns), Table(op.PrincipalTable))));
 
         protected override void Generate(CreateIndexOperation op) =>
-            Statement("CREATE " + (op.IsUnique ? "UNIQUE " : "") + "INDEX " + Q(IndexName(op.Table, op.Name)) + " ON " + Q(Table(op.Table)) +
-                      " (" + string.Join(", ", op.Columns.Select(Q)) + ")");
+            Statement(Guard(op.Table, string.Join(",", op.Columns.Select(c => "col:" + c)), "CREATE " + (op.IsUnique ? "UNIQUE " : "") + "INDEX IF NOT EXISTS " +
+                      Q(IndexName(op.Table, op.Name)) + " ON " + Q(Table(op.Table)) + " (" + string.Join(", ", op.Columns.Select(Q)) + ")"));
 
         protected override void Generate(DropIndexOperation op) => Statement("DROP INDEX IF EXISTS " + Q(IndexName(op.Table, op.Name)));
 
         protected override void Generate(RenameIndexOperation op) =>
-            Statement(SqliteSchemaEditor.Directive("renameindex", Table(op.Table), IndexName(op.Table, op.Name), IndexName(op.Table, op.NewName)));
+            Statement(Guard(op.Table, "table", SqliteSchemaEditor.Directive("renameindex", Table(op.Table), IndexName(op.Table, op.Name), IndexName(op.Table, op.NewName))));
 
         protected override void Generate(RenameColumnOperation op) =>
-            Statement("ALTER TABLE " + Q(Table(op.Table)) + " RENAME COLUMN " + Q(op.Name) + " TO " + Q(op.NewName));
+            Statement(Guard(op.Table, "col:" + op.Name + ",nocol:" + op.NewName, "ALTER TABLE " + Q(Table(op.Table)) + " RENAME COLUMN " + Q(op.Name) + " TO " + Q(op.NewName)));
 
         protected override void Generate(RenameTableOperation op) =>
-            Statement("ALTER TABLE " + Q(Table(op.Name)) + " RENAME TO " + Q(Table(op.NewName)));
+            Statement(Guard(op.Name, "table", Guard(op.NewName, "notable", "ALTER TABLE " + Q(Table(op.Name)) + " RENAME TO " + Q(Table(op.NewName)))));
 
-        protected override void Generate(DropTableOperation op) => Statement("DROP TABLE " + Q(Table(op.Name)));
+        protected override void Generate(DropTableOperation op) => Statement("DROP TABLE IF EXISTS " + Q(Table(op.Name)));
 
         /// <summary>SQLite cannot change a rowid table's primary key in place; these are left out.</summary>
         protected override void Generate(AddPrimaryKeyOperation op) { }
@@ -103,6 +107,12 @@ namespace System.Data.Entity.SqlServerCompact
         protected override string Generate(DateTime defaultValue) => "'" + defaultValue.ToString(SqlCeValues.DateFormat, CultureInfo.InvariantCulture) + "'";
         protected override string Generate(DateTimeOffset defaultValue) => "'" + defaultValue.ToString(SqlCeValues.OffsetFormat, CultureInfo.InvariantCulture) + "'";
         protected override string Generate(Guid defaultValue) => "'" + defaultValue.ToString("D") + "'";
+
+        /// <summary>
+        /// Schema steps run only where the schema allows them ("table"/"notable", "col:X"/"nocol:X"): the first commit's migrations
+        /// do not build on one another (their initial schema is missing), so a step whose table or column is missing, or already there, is left out.
+        /// </summary>
+        private static string Guard(string table, string conditions, string sql) => SqliteSchemaEditor.Directive("guard", Table(table), conditions, sql);
 
         private string ColumnDef(ColumnModel c, bool forAddColumn)
         {

@@ -23,7 +23,8 @@ namespace System.Data.SqlServerCe
         private static readonly Regex InlineRefRx = new Regex(@"\s+REFERENCES\s+.*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         internal static bool IsDirective(string sql) => sql != null && sql.StartsWith(Marker, StringComparison.Ordinal);
-        internal static string Directive(string op, params string[] args) => Marker + "\n" + op + "\n" + string.Join("\n", args.Select(a => (a ?? "").Replace("\n", " ")));
+        internal static string Directive(string op, params string[] args) =>
+            Marker + "\n" + op + "\n" + string.Join("\n", args.Select((a, i) => op == "guard" && i == args.Length - 1 ? a : (a ?? "").Replace("\n", " ")));
 
         private static string Unquote(string s) => s.Length > 1 && (s[0] == '[' || s[0] == '"' || s[0] == '`') ? s.Substring(1, s.Length - 2) : s;
         private static bool Same(string a, string b) => string.Equals(Unquote(a ?? ""), Unquote(b ?? ""), StringComparison.OrdinalIgnoreCase);
@@ -83,6 +84,20 @@ namespace System.Data.SqlServerCe
                     if (sql == null) return 0;
                     Exec(inner, tx, "DROP INDEX [" + p[3] + "]");
                     Exec(inner, tx, Regex.Replace(sql, @"^(\s*CREATE\s+(UNIQUE\s+)?INDEX\s+)" + Ident, m => m.Groups[1].Value + "[" + p[4] + "]", RegexOptions.IgnoreCase));
+                    return 0;
+                case "guard": // table, conditions, statement (SQL or a directive, may span lines)
+                    var columns = Query(inner, tx, "SELECT name FROM pragma_table_info(@t)", table);
+                    bool exists = Query(inner, tx, "SELECT name FROM sqlite_master WHERE type = 'table' AND name = @t COLLATE NOCASE", table).Any();
+                    foreach (var cond in p[3].Split(','))
+                    {
+                        var kv = cond.Split(':');
+                        bool holds = kv[0] == "table" ? exists : kv[0] == "notable" ? !exists :
+                                     kv[0] == "col" ? columns.Any(c => Same(c, kv[1])) : exists && !columns.Any(c => Same(c, kv[1]));
+                        if (!holds) return 0;
+                    }
+                    string statement = string.Join("\n", p.Skip(4));
+                    if (IsDirective(statement)) return Run(conn, tx, statement);
+                    Exec(inner, tx, TSqlRewriter.Rewrite(statement));
                     return 0;
                 default:
                     throw new NotSupportedException("Unknown schema directive '" + op + "'.");

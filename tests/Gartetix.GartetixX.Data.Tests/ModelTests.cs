@@ -10,6 +10,7 @@ namespace Gartetix.GartetixX.Data.Tests
     public class ModelTests
     {
         // Baut das Modell von Entities wie EF es tut: jede DbSet-Eigenschaft registriert, dann OnModelCreating
+        [DbConfigurationType(typeof(SqlServerConfig))]
         private class ModelProbe : Entities
         {
             public DbModel Build(string aProvider, string aManifestToken)

@@ -183,6 +183,7 @@ namespace Gartetix.GartetixX.Data
 				{
 					var ReportItemStatus = new ReportItemStatus();
 					ReportItemStatus.ItemStatusName = Gartetix.GartetixX.Data.EnumHelper.GetDescription(statusType) + "_" + Gartetix.GartetixX.Localization.ProLocalization.resMan.GetString("Default"); ;
+					ReportItemStatus.ReportCollectionID = aReportCollectionID;
 					ReportItemStatus.StatusType = statusType;
 					ReportItemStatus.FontName = "Calibri";
 					ReportItemStatus.Alignment = Gartetix.GartetixX.Data.Alignment.Left;

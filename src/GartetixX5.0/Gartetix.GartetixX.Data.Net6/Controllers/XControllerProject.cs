@@ -45,7 +45,7 @@ namespace Gartetix.GartetixX.Data
             UserRightsSet lUserRight = new();                       // Projektrechte für User speichern
             lUserRight.UserID = aEnvironment.CurrentUserId;
             lUserRight.SetRight(BasicProjectRight.IsOwner);
-            aProjectToAdd.UserRightsProject.Add(lUserRight);
+            lProject.UserRightsProject.Add(lUserRight);
 
             try
             {
