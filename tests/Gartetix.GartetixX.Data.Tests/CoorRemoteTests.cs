@@ -13,8 +13,18 @@ namespace Gartetix.GartetixX.Data.Tests
             return new CoorRemoteClient(new BasicHttpBinding { AllowCookies = true }, new EndpointAddress(aHost.Address));
         }
 
+        // mono's WCF-Client lässt auf seinem Thread einen abgeschlossenen TransactionScope zurück: eigener Thread je Test
+        private static void OnOwnThread(System.Action aTest)
+        {
+            System.Exception vError = null;
+            var vThread = new System.Threading.Thread(() => { try { aTest(); } catch (System.Exception ex) { vError = ex; } });
+            vThread.Start();
+            vThread.Join();
+            if (vError != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(vError).Throw();
+        }
+
         [Fact]
-        public void WriteContact_IsReadBackAfterLogOn()
+        public void WriteContact_IsReadBackAfterLogOn() => OnOwnThread(() =>
         {
             using (var vHost = new DevXAdapter.BkmService.CoorRemoteHost())
             {
@@ -30,10 +40,10 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.Throws<FaultException>(() => vClient.ReadContact(null));
                 vClient.Close();
             }
-        }
+        });
 
         [Fact]
-        public void ReadContact_BeforeLogOn_FailsWithTheServicesFault()
+        public void ReadContact_BeforeLogOn_FailsWithTheServicesFault() => OnOwnThread(() =>
         {
             using (var vHost = new DevXAdapter.BkmService.CoorRemoteHost())
             {
@@ -42,6 +52,6 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.Equal("not logged on", vFault.Message);
                 vClient.Abort();
             }
-        }
+        });
     }
 }
