@@ -217,7 +217,7 @@ namespace Gartetix.GartetixX.Data
                                                                              aContext));
                                         }
                                     }
-                                    AddReportItemLogsToRoot(aEnvironment, lReportItem, logs, aContext, out aStatus);
+                                    AddReportItemLogsToRoot(aEnvironment, lSubReportItem, lChildLogs, aContext, out aStatus);
 
                                     lSubReportItem.ItemStatus = lItemStatus;
                                     lSubReportItem.ItemStatusID = aReportItemStatusId;

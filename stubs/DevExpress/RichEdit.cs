@@ -12,7 +12,8 @@ using DevExpress.XtraRichEdit.API.Native.Implementation;
 namespace DevExpress.XtraRichEdit
 {
     /// <summary>Headless rich text document. Holds plain text only: character formatting and
-    /// pictures are not kept; RtfText/HtmlText convert from and to that text.</summary>
+    /// pictures are not kept; RtfText/HtmlText convert from and to that text (RTF that was set is
+    /// handed on to RtfPipe for HtmlText while the text is unchanged).</summary>
     public class RichEditDocumentServer
     {
         public Document Document { get; } = new Document();
@@ -305,19 +306,44 @@ namespace DevExpress.XtraRichEdit.API.Native
         public NativeReadOnlyShapeCollection Get(DocumentRange range) => new NativeReadOnlyShapeCollection();
     }
 
-    /// <summary>The document: plain text with paragraphs separated by "\r\n".</summary>
+    /// <summary>The document: plain text with paragraphs separated by "\r\n". RTF set through <see cref="RtfText"/>
+    /// is kept until the text changes, so that <see cref="HtmlText"/> can hand it on to RtfPipe with its formatting.</summary>
     public class Document
     {
         private string _text = string.Empty;
+        private string _rtf;
 
         public string Text
         {
             get => _text;
-            set => _text = TextFormats.NormalizeNewLines(value);
+            set { _text = TextFormats.NormalizeNewLines(value); _rtf = null; }
         }
 
-        public string RtfText { get => TextFormats.ToRtf(_text); set => _text = TextFormats.FromRtf(value); }
-        public string HtmlText { get => TextFormats.ToHtml(_text); set => _text = TextFormats.FromHtml(value); }
+        public string RtfText
+        {
+            get => TextFormats.ToRtf(_text);
+            set
+            {
+                _text = TextFormats.FromRtf(value);
+                _rtf = value != null && value.TrimStart().StartsWith(@"{\rtf", StringComparison.Ordinal) ? value : null;
+            }
+        }
+
+        /// <summary>HTML of the document: RTF content is converted by RtfPipe (formatting, tables, lists);
+        /// plain text, or RTF that RtfPipe cannot read, by <see cref="TextFormats.ToHtml"/>.</summary>
+        public string HtmlText
+        {
+            get
+            {
+                if (_rtf != null)
+                {
+                    try { return RtfPipe.Rtf.ToHtml(_rtf); }
+                    catch (Exception) { }
+                }
+                return TextFormats.ToHtml(_text);
+            }
+            set { _text = TextFormats.FromHtml(value); _rtf = null; }
+        }
 
         public DocumentRange Range => new DocumentRange(0, _text.Length);
 
@@ -361,6 +387,7 @@ namespace DevExpress.XtraRichEdit.API.Native
             int at = Clamp(position.Offset);
             string insert = TextFormats.NormalizeNewLines(text);
             _text = _text.Insert(at, insert);
+            _rtf = null;
             return new DocumentRange(at, insert.Length);
         }
 

@@ -49,10 +49,20 @@ namespace DevExpress.Utils
         public ToolTipItem Contents { get; } = new ToolTipItem();
     }
 
+    /// <summary>Tool tip with a title and a text; the editor it is set on shows it while the mouse rests on it.</summary>
     public class SuperToolTip
     {
-        // Tool tips are never shown here.
-        public void Setup(SuperToolTipSetupArgs args) { }
+        public string Title { get; private set; }
+        public string Contents { get; private set; }
+
+        internal event EventHandler Changed;
+
+        public void Setup(SuperToolTipSetupArgs args)
+        {
+            Title = args?.Title.Text;
+            Contents = args?.Contents.Text;
+            Changed?.Invoke(this, EventArgs.Empty);
+        }
     }
 
     /// <summary>Only the type name is used (as a <c>using</c> alias target).</summary>
@@ -83,7 +93,13 @@ namespace DevExpress.Utils.Menu
 {
     public class DXMenuItem
     {
+        public DXMenuItem() { }
+        public DXMenuItem(string caption, EventHandler click) { Caption = caption; Click += click; }
+
         public string Caption { get; set; }
+        public event EventHandler Click;
+
+        internal void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
     }
 
     public class DXMenuItemCollection : Collection<DXMenuItem> { }

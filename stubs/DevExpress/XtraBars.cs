@@ -1,9 +1,11 @@
-// Stand-in for DevExpress XtraBars (not available here): only what Gartetix.GartetixX.Data calls.
-#pragma warning disable CS0067 // UI events: nothing raises them here (no UI is shown)
+// Stand-in for DevExpress XtraBars (not available here) over Windows Forms: only what Gartetix.GartetixX.Data calls.
+// A dock control takes the room of the visible bars docked at its side (none: no room); a popup menu shows its item links as a
+// context menu, and choosing one raises the item's ItemClick.
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace DevExpress.XtraBars
@@ -16,6 +18,8 @@ namespace DevExpress.XtraBars
         public string Name { get; set; }
         public string Caption { get; set; }
         public event ItemClickEventHandler ItemClick;
+
+        public void PerformClick() => ItemClick?.Invoke(this, new ItemClickEventArgs(this));
     }
 
     public class BarButtonItem : BarItem { }
@@ -50,9 +54,20 @@ namespace DevExpress.XtraBars
         public bool Visible { get; set; } = true;
     }
 
+    /// <summary>Edge of the form holding the bars docked there; empty (zero thick) when no visible bar is docked at its side.</summary>
     public class BarDockControl : Control
     {
+        private const int BarHeight = 24;
+
         public BarManager Manager { get; set; }
+
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            int lBars = Manager == null ? 0 : Manager.Bars.Count(b => b.Visible && b.DockStyle != BarDockStyle.None && Dock == DockStyle.Top);
+            if (Dock == DockStyle.Top || Dock == DockStyle.Bottom) height = lBars * BarHeight;
+            else if (Dock == DockStyle.Left || Dock == DockStyle.Right) width = 0;
+            base.SetBoundsCore(x, y, width, height, specified);
+        }
     }
 
     public class BarManager : Component, ISupportInitialize
@@ -88,7 +103,17 @@ namespace DevExpress.XtraBars
         public BarManager Manager { get; set; }
         public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
 
-        public void ShowPopup(Point screenPosition) { }
+        public void ShowPopup(Point screenPosition)
+        {
+            var lMenu = new ContextMenuStrip();
+            foreach (var lLink in LinksPersistInfo)
+            {
+                BarItem lItem = lLink.Item;
+                lMenu.Items.Add(lItem.Caption ?? lItem.Name, null, (s, e) => lItem.PerformClick());
+            }
+            lMenu.Closed += (s, e) => lMenu.BeginInvoke(new Action(lMenu.Dispose));
+            lMenu.Show(screenPosition);
+        }
 
         void ISupportInitialize.BeginInit() { }
         void ISupportInitialize.EndInit() { }

@@ -35,7 +35,13 @@ namespace System.Data.SqlServerCe
         public override bool IsClosed => _inner.IsClosed;
         public override int RecordsAffected => _inner.RecordsAffected;
         public override string GetName(int i) => _inner.GetName(i);
-        public override int GetOrdinal(string name) => _inner.GetOrdinal(name);
+        // like SqlCeDataReader/SqlDataReader: an unknown column name throws (SQLite gives -1), so EF maps only the columns a SqlQuery<T> returns
+        public override int GetOrdinal(string name)
+        {
+            int i = _inner.GetOrdinal(name);
+            if (i < 0) throw new IndexOutOfRangeException(name);
+            return i;
+        }
         public override string GetDataTypeName(int i) => _inner.GetDataTypeName(i);
         public override Type GetFieldType(int i) => _inner.GetFieldType(i);
         public override DataTable GetSchemaTable() => _inner.GetSchemaTable();

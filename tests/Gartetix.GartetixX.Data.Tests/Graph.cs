@@ -57,7 +57,7 @@ namespace Gartetix.GartetixX.Data.Tests
                 lContext.SaveChanges();
                 lIds.ReportID = lReport.ReportID;
                 var lOpen = ReportItemStatus.GetOrCreateDefaultOpenStatus(lIds.ReportCollectionID, lContext);
-                var lItem = new ReportItem { ReportID = lReport.ReportID, ItemStatusID = lOpen.ItemStatusID, ReportItemCode = "1", LastModifiedByID = lIds.User.UserID, LastModifiedDate = DateTime.Now };
+                var lItem = new ReportItem { ReportID = lReport.ReportID, ItemStatusID = lOpen.ItemStatusID, ReportItemCode = "1", IsRoot = true, LastModifiedByID = lIds.User.UserID, LastModifiedDate = DateTime.Now };
                 lContext.ReportItems.Add(lItem);
                 lContext.SaveChanges();
                 lIds.ReportItemID = lItem.ReportItemID;

@@ -18,9 +18,9 @@ namespace Gartetix.GartetixX.Data.Tests
             lStore.InitializeDatabase(true);
             Assert.NotNull(lStore.Data.Users.ToList());
 
-            // angewandt: jede Migration, dazu der automatische Schritt, der vor init das Modell anlegt
+            // angewandt: jede Migration, dazu die automatischen Schritte vor init (legt das Modell an) und nach migration_43 (gleicht es ab)
             Assert.True(Store.Open(lFile).CheckMigrations(out lLocal, out lApplied, out lPending));
-            Assert.Equal(lLocal + 1, lApplied);
+            Assert.Equal(lLocal + 2, lApplied);
             Assert.Equal(0, lPending);
         }
 

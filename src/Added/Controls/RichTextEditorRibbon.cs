@@ -14,19 +14,45 @@ namespace Gartetix.GartetixX.Controls
     {
         private readonly RichEditControl _richEditControl = new RichEditControl();
         private CultureInfo _spellCheckCulture = CultureInfo.CurrentUICulture;
+        // Anzeige und Bearbeitung des Dokuments; erst mit dem Fenster angelegt, ohne Anzeige (XControllerSave) nur das Dokument
+        private RichTextBox _editor;
+        private bool _updatingEditor;
 
         public Document Document => _richEditControl.Document;
 
         public string RtfText
         {
             get => Document.RtfText;
-            set => Document.RtfText = value;
+            set { Document.RtfText = value; ShowDocument(); }
         }
 
         public string HtmlText
         {
             get => Document.HtmlText;
-            set => Document.HtmlText = value;
+            set { Document.HtmlText = value; ShowDocument(); }
+        }
+
+        protected override void OnHandleCreated(System.EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (_editor == null)
+            {
+                _editor = new RichTextBox { Dock = DockStyle.Fill, BorderStyle = BorderStyle.FixedSingle };
+                if (StandardFont != null)
+                    _editor.Font = StandardFont;
+                _editor.TextChanged += (s, a) => { if (!_updatingEditor) Document.Text = _editor.Text; };
+                Controls.Add(_editor);
+                ShowDocument();
+            }
+        }
+
+        private void ShowDocument()
+        {
+            if (_editor == null || _editor.Text == Document.Text)
+                return;
+            _updatingEditor = true;
+            try { _editor.Text = Document.Text; }
+            finally { _updatingEditor = false; }
         }
 
         public bool BarTextBlocksVisibility { get; set; }

@@ -228,7 +228,7 @@ namespace Gartetix.GartetixX.Data {
 							}
 							if(foundUser != null) {
 								string hashedPassword = PasswordHash.CreateHash(aPassword);
-								if(!aSupportLogin && PasswordHash.ValidatePasswordHash(hashedPassword, foundUser.Password) || String.IsNullOrWhiteSpace(aPassword) && String.IsNullOrWhiteSpace(foundUser.Password)) {
+								if(!aSupportLogin && PasswordHash.ValidatePasswordHash(aPassword, foundUser.Password) || String.IsNullOrWhiteSpace(aPassword) && String.IsNullOrWhiteSpace(foundUser.Password)) {
 									aEnvironment.CurrentUser = foundUser;
 									RightsManager.CurrentUser = foundUser;
 									string inputPasswordMasked = String.Empty;

@@ -104,7 +104,7 @@ namespace Gartetix.GartetixX.Data
 
 
                     // Message shows in separate thread, wait until task chain ends
-                    Task.Factory.StartNew(
+                    Task lDuplicateTask = Task.Factory.StartNew(
                         duplicateAction).ContinueWith(
                         (prevTask) =>
                         {
@@ -124,6 +124,7 @@ namespace Gartetix.GartetixX.Data
                     MessageProgress.Show(
                         localization: ProLocalization.resMan.GetString("CopyEmployee") + " ...",
                         showCancelButton: false);
+                    lDuplicateTask.Wait();
 
                 }
             }
@@ -228,7 +229,7 @@ namespace Gartetix.GartetixX.Data
                     };
 
                     // Message shows in separate thread, wait until task chain ends
-                    Task.Factory.StartNew(
+                    Task lDuplicateTask = Task.Factory.StartNew(
                         duplicateAction).ContinueWith(
                         (prevTask) =>
                         {
@@ -247,6 +248,7 @@ namespace Gartetix.GartetixX.Data
                     MessageProgress.Show(
                         localization: ProLocalization.resMan.GetString("CopyEmployee") + " ...",
                         showCancelButton: false);
+                    lDuplicateTask.Wait();
                 }
             }
 

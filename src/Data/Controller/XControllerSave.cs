@@ -285,7 +285,7 @@ namespace Gartetix.GartetixX.Data
                 #endregion
             }
 
-            if (aStatus != Status_LicenceCoreSave.NoErrors)
+            if (aStatus == Status_LicenceCoreSave.NoErrors)
                 aStatus = Status_LicenceCoreSave.Successfull;
             return true;
         }

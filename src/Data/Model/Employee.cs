@@ -383,7 +383,7 @@ namespace Gartetix.GartetixX.Data
                                     newShortName += splittedShortname[j];
                             }
                         }
-                        newShortName.Trim();
+                        newShortName = newShortName.Trim();
                     }
                 }
                 

@@ -211,8 +211,8 @@ namespace Gartetix.GartetixX.Data
 						.Settings
 						.FirstOrDefault(
 							s =>
-							s.SettingCategory == "Application"
-							&& s.SettingGroup == "General"
+							s.SettingCategory == "Database"
+							&& s.SettingGroup == "Storing"
 							&& s.SettingName == "MaxAttachmentSize");
 
 					if (setting != null)

@@ -151,7 +151,7 @@ namespace Gartetix.GartetixX.Data
                 try
                 {
                     bool attributeValuesListExist = aEmployee.EmployeeAttributeValues.Any();
-                    aContext.EmployeeAttributeValues.Where(e => e.EmployeeProjectDataID == aEmployeeId).Include(av => av.Attribute.AttributeOptions).Load();
+                    aContext.EmployeeAttributeValues.Where(e => e.EmployeeID == aEmployeeId).Include(av => av.Attribute.AttributeOptions).Load();
                     if (attributeValuesListExist)
                     {
                         foreach (var lAttributeValue in aEmployee.EmployeeAttributeValues.Reverse())

@@ -19,13 +19,15 @@ namespace Gartetix.GartetixX.Data
     {
       if (RightsManager.IsInOfflineMode == false)
       {
+        DbContextTransaction lDbContextTransaction = null;
+        bool lIsNewTransaction = false;
         try
         {
           aEnvironment.Log(ErrorLogLevel.Info, "XControllerCleanDatabase.CleanUpUnusedBinaries", "Start");
           aContext.DisableAllFilters();
           aContext.Configuration.AutoDetectChangesEnabled = false;
-          DbContextTransaction lDbContextTransaction = aContext.Database.CurrentTransaction;
-          bool lIsNewTransaction = lDbContextTransaction == null;
+          lDbContextTransaction = aContext.Database.CurrentTransaction;
+          lIsNewTransaction = lDbContextTransaction == null;
           if (lDbContextTransaction == null)
           {
             lDbContextTransaction = aContext.Database.BeginTransaction();
@@ -62,6 +64,11 @@ namespace Gartetix.GartetixX.Data
         catch (Exception ex)
         {
           aEnvironment.Log(ErrorLogLevel.Error, "XControllerCleanDatabase.CleanUpUnusedBinaries", "Error while deleting unused binaries data", ex);
+          // selbst geöffnete Transaktion zurückrollen, sonst bleibt der Kontext in ihr und jede weitere BeginTransaction scheitert
+          if (lIsNewTransaction && lDbContextTransaction != null)
+          {
+            lDbContextTransaction.Dispose();
+          }
           return false;
         }
         finally

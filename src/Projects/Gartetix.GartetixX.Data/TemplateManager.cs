@@ -202,6 +202,12 @@ namespace Gartetix.GartetixX.Data
                     FileName = lBatFilePath,
                     UseShellExecute = false
                 };
+                // Ohne Windows (mono) gibt es kein cmd.exe, das die bat-Datei ausführt: das Werkzeug mit denselben Argumenten direkt starten
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    lStartInfo.FileName = lLegacyPath;
+                    lStartInfo.Arguments = $"\"{lConStringLegacy}\" {Coop.Coop.Instance.OldTemplateDatabaseType} \"{lLegacyTempFile}\"";
+                }
                 using (Process lProcess = new Process()
                 {
                     StartInfo = lStartInfo

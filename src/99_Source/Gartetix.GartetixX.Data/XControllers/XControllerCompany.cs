@@ -21,6 +21,7 @@ public static class XControllerCompany
         int? aProjectId = null)
     {
         Company lCompany = aDbContext.Companies.Find(aCompanyId);
+        if (lCompany == null) return null;
 
         aDbContext.CompanyAttributeValues.Where(c => c.CompanyID == lCompany.CompanyID)
             .Include(r => r.Attribute.AttributeOptions)
@@ -92,7 +93,7 @@ public static class XControllerCompany
 
             aDbContext.Departments.Add(lDepartment);
             lCompany.Departments.Add(lDepartment);
-            aDbContext.Entry(lDepartment).State = System.Data.Entity.EntityState.Unchanged;
+            aDbContext.Entry(lDepartment).State = System.Data.Entity.EntityState.Added;
         }
 
         //----------------------------------------------------------------------
@@ -128,7 +129,7 @@ public static class XControllerCompany
             lCompanyMailAddress.CreatedByID      = aEnvironment.CurrentUserId;
             lCompanyMailAddress.CreationDate     = DateTime.Now;
             aDbContext.CompanyMailAddresses.Add(lCompanyMailAddress);
-            aDbContext.Entry(lCompanyMailAddress).State = System.Data.Entity.EntityState.Unchanged;
+            aDbContext.Entry(lCompanyMailAddress).State = System.Data.Entity.EntityState.Added;
         }
 
         //----------------------------------------------------------------------
@@ -140,7 +141,7 @@ public static class XControllerCompany
             lCompanyTelephone.CreatedByID      = aEnvironment.CurrentUserId;
             lCompanyTelephone.CreationDate     = DateTime.Now;
             aDbContext.CompanyTelephones.Add(lCompanyTelephone);
-            aDbContext.Entry(lCompanyTelephone).State = System.Data.Entity.EntityState.Unchanged;
+            aDbContext.Entry(lCompanyTelephone).State = System.Data.Entity.EntityState.Added;
         }
 
         //----------------------------------------------------------------------
@@ -278,7 +279,7 @@ public static class XControllerCompany
 
             aDbContext.Departments.Add(lDepartment);
             lCompany.Departments.Add(lDepartment);
-            aDbContext.Entry(lDepartment).State = System.Data.Entity.EntityState.Unchanged;
+            aDbContext.Entry(lDepartment).State = System.Data.Entity.EntityState.Added;
         }
 
         List<int> lDepartmentsToDelete = lCompany.Departments.Where(d => !aDataToUpdate.Departments.Any(p => d.DepartmentID == p.DepartmentID)).Select(p => p.DepartmentID).ToList();
@@ -356,7 +357,7 @@ public static class XControllerCompany
                 lCompanyMailAddress.CreationDate = DateTime.Now;
 
                 aDbContext.CompanyMailAddresses.Add(lCompanyMailAddress);
-                aDbContext.Entry(lCompanyMailAddress).State = System.Data.Entity.EntityState.Unchanged;
+                aDbContext.Entry(lCompanyMailAddress).State = System.Data.Entity.EntityState.Added;
             }
         }
 
@@ -389,7 +390,7 @@ public static class XControllerCompany
                 lCompanyTelephone.CreationDate = DateTime.Now;
 
                 aDbContext.CompanyTelephones.Add(lCompanyTelephone);
-                aDbContext.Entry(lCompanyTelephone).State = System.Data.Entity.EntityState.Unchanged;
+                aDbContext.Entry(lCompanyTelephone).State = System.Data.Entity.EntityState.Added;
             }
         }
 

@@ -321,7 +321,8 @@ namespace Gartetix.GartetixX.Data
                                     }
                                 }
                             }
-                            if (!(lNewSucessorItem.ItemStatusID != null))
+                            // ItemStatusID ist im Modell int (nicht int?): "noch kein Status" ist 0
+                            if (lNewSucessorItem.ItemStatusID == 0)
                             {
                                 lNewSucessorItem.StatusText = lSourceItem.StatusText;
                                 lNewSucessorItem.ItemStatusID = lSourceItem.ItemStatusID;

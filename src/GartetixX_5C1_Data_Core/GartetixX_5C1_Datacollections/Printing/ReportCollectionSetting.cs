@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace Gartetix.GartetixX.Data
 {
-    public class ReportCollectionSetting : ModelBase
+    public partial class ReportCollectionSetting : ModelBase
     {
         [Key]
         [ForeignKey(nameof(ReportCollection))]

@@ -219,6 +219,7 @@ namespace Gartetix.GartetixX.Data
                                     }
                                     #endregion
 
+                                    isSuccess = true;
 
                                 }
                                 else

@@ -546,7 +546,7 @@ namespace Gartetix.GartetixX.Data
 
         private void popUp_CloseUp(object sender, CloseUpEventArgs e)
         {
-            this.popUp_CloseUp(null, null);
+            // der Aufruf seiner selbst lief endlos (StackOverflow nach jedem Hinzufügen); was hier geschehen sollte, ist nicht überliefert
         }
         private void gridViewAttributes_CustomRowCellEdit(object sender, CustomRowCellEditEventArgs e)
         {

@@ -54,7 +54,7 @@ namespace Gartetix.GartetixX.Data
 
                     if (lDeferredAndResubmissionItems != null)
                     {
-                        if (lDeferredAndResubmissionItems.Any(s => s._IsSubReportItem))
+                        if (lDeferredAndResubmissionItems.Any())
                         {
                             if (aReportItemIdsToLoad != null && aReportItemIdsToLoad.Any())
                             {
