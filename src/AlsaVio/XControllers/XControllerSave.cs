@@ -315,7 +315,8 @@ namespace Gartetix.GartetixX.Data
                 catch (Exception aEx)
                 {
                     RollbackTransactions(saveTransaction);
-                    aStatus = Status_ReportingSettingSaving.Error_Unspecified;
+                    if (aStatus == Status_ReportingSettingSaving.NoErrors)
+                        aStatus = Status_ReportingSettingSaving.Error_Unspecified;
                     aEnvironment.Log(ErrorLogLevel.Error, "XControllerSave.SaveReportingSetting()", string.Format(@"Unspecified Error while saving ReportingSetting."), aEx);
                 }
             }

@@ -321,7 +321,8 @@ namespace Gartetix.GartetixX.Data
                                 (SELECT BinaryImageID FROM PlanVersions WHERE BinaryImageID IS NOT NULL) AND BinaryImageID NOT IN
                                 (SELECT BinaryImageID FROM ProjectHeaderFooterImages WHERE BinaryImageID IS NOT NULL) AND BinaryImageID NOT IN
                                 (SELECT BinaryImageID FROM ReportCollectionHeaderFooterImages WHERE BinaryImageID IS NOT NULL) AND BinaryImageID NOT IN
-                                (SELECT BinaryImageID FROM ReportItemImages WHERE BinaryImageID IS NOT NULL)");
+                                (SELECT BinaryImageID FROM ReportItemImages WHERE BinaryImageID IS NOT NULL) AND BinaryImageID NOT IN
+                                (SELECT BinaryImageID FROM TaskItemImages WHERE BinaryImageID IS NOT NULL)");
 
 
                 string selCommandText = @"select 
