@@ -101,10 +101,13 @@ namespace Gartetix.GartetixX.Data.Tests
         public void SaveReportItem_ChangedStatus_LogsTheChangeAndWritesStatusHistory()
         {
             var lGraph = NewGraph();
+            int lId;    // neuer, nie bearbeiteter Punkt: SaveNewReportItem setzt nur CreatedByID
+            using (var lContext = Store.Context())
+                lId = XControllerSave.SaveNewReportItem(lGraph.Environment, lGraph.ReportID, null, null, null, lContext.ReportCollectionSettings.Find(lGraph.ReportCollectionID), lContext, out _).ReportItemID;
             using (var lContext = Store.Context())
             {
                 var lSetting = lContext.ReportCollectionSettings.Find(lGraph.ReportCollectionID);
-                var lItem = lContext.ReportItems.Include("ItemStatus").Include("Report").First(s => s.ReportItemID == lGraph.ReportItemID);
+                var lItem = lContext.ReportItems.Include("ItemStatus").Include("Report").First(s => s.ReportItemID == lId);
                 int lOld = lItem.ItemStatusID;
                 var lDone = StatusOf(lContext, lGraph, ReportItemStatusType.Completed);
                 lItem.ItemStatus = lDone;
@@ -113,10 +116,10 @@ namespace Gartetix.GartetixX.Data.Tests
 
                 Assert.True(XControllerSave.SaveReportItem(lGraph.Environment, lItem, null, false, lItem.ChapterID, lItem.NotPrintWholeItem, lItem.ReportItemShort, lSetting, lContext, out var lStatus), lStatus.ToString());
 
-                var lLogs = LogsOf(lContext, lGraph.ReportItemID);
+                var lLogs = LogsOf(lContext, lId);
                 Assert.Contains(lLogs, l => l.TypeChange == LogType.ReportItemStatusChanged && l.ChangeToEntity == lDone.DisplayName);
                 Assert.Contains(lLogs, l => l.TypeChange == LogType.ReportItemCompletedDayChanged);
-                Assert.Contains(lContext.StatusHistory.ToList(), h => h.ReportItemID == lGraph.ReportItemID && h.ChangedFromID == lOld && h.ChangedToID == lDone.ItemStatusID);
+                Assert.Contains(lContext.StatusHistory.ToList(), h => h.ReportItemID == lId && h.ChangedFromID == lOld && h.ChangedToID == lDone.ItemStatusID && h.ChangedByID == lGraph.User.UserID);
             }
         }
 

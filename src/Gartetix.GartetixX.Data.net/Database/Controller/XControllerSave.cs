@@ -98,6 +98,8 @@ namespace Gartetix.GartetixX.Data
                         WorkLogger.Instance.LogBulkAppend(WorkLogModule.ReportItem, WorkLogMethod.Edit, "PrintOption changed to: " + aReportItem.NotPrintWholeItem, aReportItem.ReportItemID);
                     }
 
+                    aReportItem.LastModifiedByID = aEnvironment.CurrentUserId;
+                    aReportItem.LastModifiedDate = DateTime.Now;
                     aContext.Entry(aReportItem).State = EntityState.Modified;
                 }
             }
