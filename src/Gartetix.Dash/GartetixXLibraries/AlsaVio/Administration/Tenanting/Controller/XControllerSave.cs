@@ -240,7 +240,7 @@ namespace Gartetix.GartetixX.Data
                                         lReportItem.StatusText = lDefaultDeferredStatus.LocalizedItemStatusName;
                                     }
 
-                                    var lReportItemTextblockForRoot = aContext.ReportCollections.Include(s => s.ReportItemTextblockForItemsThatAreNotRoot)
+                                    var lReportItemTextblockForRoot = aContext.ReportCollections.Include(s => s.ReportItemTextblockForRoot)
                                         .FirstOrDefault(s => s.ReportCollectionID == lTargetReport.ReportCollectionID).ReportItemTextblockForRoot;
 
                                     if (lReportItemTextblockForRoot != null)
