@@ -245,6 +245,7 @@ namespace Gartetix.GartetixX.Data.Tests
                 var lItem = lContext.ReportItems.Find(lIds.ReportItemID);
                 lItem.ItemStatusID = lContext.ReportItemStatus.First(s => s.ReportCollectionID == lIds.ReportCollectionID && s.StatusType == ReportItemStatusType.Deferred).ItemStatusID;
                 lItem.DeferredUntil = DateTime.Today;
+                lContext.ReportCollections.Find(lIds.ReportCollectionID).ReportItemTextblockForRoot = new TextBlockTemplate { ProjectID = lIds.ProjectID, TextBlockTemplateName = "Wurzel", ContentText = "Vorlage" };
                 lContext.SaveChanges();
                 lNewest = NewFollowUpReport(lContext, lIds, DateTime.Today);
             }
@@ -262,6 +263,7 @@ namespace Gartetix.GartetixX.Data.Tests
             {
                 var lNew = lContext.ReportItems.Single(ri => ri.ReportID == lNewest);
                 Assert.Equal(lIds.ReportItemID, lNew.RootID);
+                Assert.Equal("Vorlage", lNew.ReportItemContentText);    // Textbaustein der Sammlung für Wurzelpunkte
                 Assert.Equal(ReportItemStatusType.Open, lContext.ReportItemStatus.Find(lNew.ItemStatusID).StatusType);
                 Assert.True(lContext.ReportItems.Find(lIds.ReportItemID).Reactivated);
                 Assert.False(XControllerDataLoad.CheckForDeferredOrResubmissionItemsInReportChain(lIds.Environment, lContext, lContext.Reports.Find(lNewest)));
@@ -402,6 +404,9 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.Contains(lMacros, m => m.Item1 == "<<CollectionShort>>" && m.Item2 == "BS");
                 Assert.Contains(lMacros, m => m.Item1 == "<<ReportCode>>" && m.Item2 == "2");
                 Assert.Equal(lContext.Projects.Find(lIds.ProjectID).ProjectShort + "-2", StringTools.ExchangeMacroForText(lMacros, "<<ProjectShort>>-<<ReportCode>>"));
+                // Makro-Entitäten eines Folgeprotokolls: der Vorgänger, mit und ohne Nachverfolgung
+                Assert.Equal(lIds.ReportID, lReport.GetMacroEntities(lContext, true).Item2.ReportID);
+                Assert.Equal(lIds.ReportID, lReport.GetMacroEntities(lContext, false).Item2.ReportID);
             }
         }
         #endregion

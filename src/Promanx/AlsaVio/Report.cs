@@ -1319,6 +1319,7 @@ namespace Gartetix.GartetixX.Data
             Project lProject = null;
             Agenda lFirstAgenda = null;
             Report lFirstPredecessor = null;
+            int lPredecessorId = this.PredecessorID.GetValueOrDefault();
 
 
             if (aAsNoTracking)
@@ -1336,7 +1337,7 @@ namespace Gartetix.GartetixX.Data
                  lFirstPredecessor = null;
                 if (this.PredecessorID != null)
                 {
-                    lFirstPredecessor = aContext.Reports.AsNoTracking().FirstOrDefault(ri => ri.ReportID == this.PredecessorID.GetValueOrDefault());
+                    lFirstPredecessor = aContext.Reports.AsNoTracking().FirstOrDefault(ri => ri.ReportID == lPredecessorId);
                 }
             }
             else
@@ -1357,7 +1358,7 @@ namespace Gartetix.GartetixX.Data
 
                 if (this.PredecessorID != null)
                 {
-                    this.Predecessor = aContext.Reports.FirstOrDefault(ri => ri.ReportID == this.PredecessorID.GetValueOrDefault());
+                    this.Predecessor = aContext.Reports.FirstOrDefault(ri => ri.ReportID == lPredecessorId);
                     lFirstPredecessor = this.Predecessor;
                 }
             }
