@@ -248,16 +248,20 @@ namespace Gartetix.GartetixX.Data
             {
                 List<Project> lProjectIDs = aContext.Projects.Where(s => !s.IsDeleted).ToList();
                 List<int> lOldproJectIDsToExecuteFixFor = new List<int>();
-                foreach (int lProjectId in lProjectIDs.Select(s => s.ProjectNumber))
+                List<int> lNewProjectIDs = new List<int>();
+                foreach (Project lProject in lProjectIDs)
                 {
-                    if (aCheckFixedFlag && TableUpgrade.KeyExists("UpdateReportItemAdditionalChanges", lProjectId, aContext))
+                    if (aCheckFixedFlag && TableUpgrade.KeyExists("UpdateReportItemAdditionalChanges", lProject.ProjectNumber, aContext))
                         continue;
                     else
-                        lOldproJectIDsToExecuteFixFor.Add(lProjectId);
+                    {
+                        lOldproJectIDsToExecuteFixFor.Add(lProject.ProjectNumber);
+                        lNewProjectIDs.Add(lProject.ProjectID);
+                    }
                 }
 
                 ErrorLogger.StaticLogger.Log(ErrorLogLevel.Info, nameof(XControllerFixes) + "." + nameof(UpdateReportItemAdditionalChangesWereMade), "Applying fix for Old-ProjectIDs: " + string.Join(",", lOldproJectIDsToExecuteFixFor));
-                string lSql = string.Format("UPDATE ReportItems SET AdditionalChangesWereMade = 1 WHERE ReportItemID in (SELECT ReportItemID FROM ReportItems JOIN Reports ON ReportItems.ReportID = Reports.ReportID JOIN ReportCollections ON Reports.ReportCollectionID = ReportCollections.ReportCollectionID JOIN Folders ON ReportCollections.FolderID = Folders.FolderID WHERE ReportItemComment is not null AND ReportItemComment not like '' AND Folders.ProjectID IN({0}))", string.Join(",", lOldproJectIDsToExecuteFixFor));
+                string lSql = string.Format("UPDATE ReportItems SET AdditionalChangesWereMade = 1 WHERE ReportItemID in (SELECT ReportItemID FROM ReportItems JOIN Reports ON ReportItems.ReportID = Reports.ReportID JOIN ReportCollections ON Reports.ReportCollectionID = ReportCollections.ReportCollectionID JOIN Folders ON ReportCollections.FolderID = Folders.FolderID WHERE ReportItemComment is not null AND ReportItemComment not like '' AND Folders.ProjectID IN({0}))", string.Join(",", lNewProjectIDs));
                 if (lOldproJectIDsToExecuteFixFor.Count > 0)
                     aContext.Database.ExecuteSqlCommand(lSql);
 

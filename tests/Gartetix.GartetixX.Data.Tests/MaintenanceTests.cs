@@ -85,7 +85,7 @@ namespace Gartetix.GartetixX.Data.Tests
         {
             using (new LoggedIn())
             {
-                var lGraph = Graph.NewProject();
+                var lGraph = Graph.NewReportItem();
                 int lOldProjectId = new Random().Next(100000, 900000);
                 using (var lContext = Store.Context())
                 {
@@ -93,6 +93,7 @@ namespace Gartetix.GartetixX.Data.Tests
                     lContext.Projects.Find(lGraph.ProjectID).ProjectNumber = lOldProjectId;
                     foreach (var lStatus in lContext.ReportItemStatus.Where(s => s.ReportCollectionID == lGraph.ReportCollectionID && s.StatusType == ReportItemStatusType.Resubmission))
                         lStatus.IsDeleted = true;
+                    lContext.ReportItems.Find(lGraph.ReportItemID).ReportItemComment = "Notiz";   // Punkt mit Kommentar
                     lContext.SaveChanges();
                 }
                 for (int i = 0; i < 2; i++)
@@ -102,6 +103,7 @@ namespace Gartetix.GartetixX.Data.Tests
                         Assert.True(XControllerFixes.ApplyProjectFixesAndUpdates(lOldProjectId, lGraph.ProjectID, lContext, true, out List<ErrorCodes> lErrors));
                         Assert.Single(lContext.ReportItemStatus.Where(s => s.ReportCollectionID == lGraph.ReportCollectionID && s.StatusType == ReportItemStatusType.Resubmission && s.IsDefaultType).ToList());
                         Assert.True(TableUpgrade.KeyExists("FixDefaultResubmission", lOldProjectId, lContext));
+                        Assert.True(lContext.ReportItems.AsNoTracking().Single(r => r.ReportItemID == lGraph.ReportItemID).AdditionalChangesWereMade);
                     }
                 }
             }
