@@ -1688,6 +1688,17 @@ namespace Gartetix.GartetixX.Data
 
                     lReturnValue = DuplicateProject(aEnvironment, aContext, aNewContext, aSourceProjectId, aTargetProjectId, lAttributeList,
                         lFunctionsList, lEmployeeProjectDatalist, lReportCollectionList, lTextBlockList, lCompDataIds);
+                    if (lReturnValue)
+                    {
+                        // Auftraggeber, Verfasser und Projektadresse des Zielprojekts auf die kopierten Firmen setzen
+                        Project lTargetProject = aNewContext.Projects.FirstOrDefault(aP => aP.ProjectID == aTargetProjectId);
+                        int lCopyId;
+                        if (lCompDataIds.TryGetValue(lSourceProject.ClientID ?? 0, out lCopyId) && lCopyId > 0) lTargetProject.ClientID = lCopyId;
+                        if (lCompDataIds.TryGetValue(lSourceProject.ProjectAuthorID ?? 0, out lCopyId) && lCopyId > 0) lTargetProject.ProjectAuthorID = lCopyId;
+                        if (lCompDataIds.TryGetValue(lSourceProject.ProjectAddressID ?? 0, out lCopyId) && lCopyId > 0) lTargetProject.ProjectAddressID = lCopyId;
+                        aNewContext.Entry(lTargetProject).State = EntityState.Modified;
+                        aNewContext.SaveChanges();
+                    }
                     DuplicateProjectHeaderFooterImage(aEnvironment, aContext, aSourceProjectId, aTargetProjectId, HeaderOrFooter.Header);
                     DuplicateProjectHeaderFooterImage(aEnvironment, aContext, aSourceProjectId, aTargetProjectId, HeaderOrFooter.Center);
                     DuplicateProjectHeaderFooterImage(aEnvironment, aContext, aSourceProjectId, aTargetProjectId, HeaderOrFooter.Footer);
@@ -1719,6 +1730,8 @@ namespace Gartetix.GartetixX.Data
             ICollection<int> aTextBlockTemplateList, Dictionary<int, int> aCompanyProjectDataIdMapping)
         {
             _idMapping.Clear();
+            // Die Quelle wird nur gelesen: ihre Entitäten gehen mit Schlüssel 0 in den neuen Kontext, daher auch im Quellkontext keine Änderungserkennung
+            aContext.Configuration.AutoDetectChangesEnabled = false;
             int lAttributesOk = 0;
             var lAttributesResult = DuplicateAttributes(aEnvironment, anAttributeList, aContext, aNewContext, aTargetProjectId);
             if (lAttributesResult != null)

@@ -9,7 +9,7 @@ namespace Gartetix.GartetixX.Data.Tests
     // Projekt mit Struktur kopieren (XControllerCopy) und Mitarbeiter duplizieren (XControllerDuplicate)
     public class CopyTests
     {
-        // Quellprojekt: 3 Merkmale (eines mit 2 Optionen), 2 Funktionen, Textbaustein, 2 Sammlungen mit Kapiteln, Auftraggeber mit Mitarbeiter, Kopfbild
+        // Quellprojekt: 3 Merkmale (eines mit 2 Optionen), 2 Funktionen, Textbaustein, 2 Sammlungen mit Kapiteln, Auftraggeber (auch Verfasser) mit Mitarbeiter, Projektadresse, Kopfbild
         private static Graph.Ids NewSourceProject(bool aWithHeaderImage)
         {
             var lGraph = Graph.NewProject();
@@ -37,8 +37,12 @@ namespace Gartetix.GartetixX.Data.Tests
                 {
                     lContext.ProjectHeaderFooterImages.Add(new ProjectHeaderFooterImage { ProjectID = lProjectId, ImagePositionIsHeaderOrFooter = HeaderOrFooter.Header, ImageWidthPrintInMM = 40, BinaryImage = new BinaryImage { OriginalImage = new byte[] { 1, 2, 3 } } });
                 }
+                var lAddress = new CompanyProjectData { ProjectID = lProjectId, CompanyShort = "BS", CompanyLong = "Baustelle" };
+                lContext.CompanyProjectData.Add(lAddress);
                 lContext.SaveChanges();
-                lContext.Projects.Find(lProjectId).ClientID = lClient.CompanyProjectDataID;
+                var lProject = lContext.Projects.Find(lProjectId);
+                lProject.ClientID = lProject.ProjectAuthorID = lClient.CompanyProjectDataID;
+                lProject.ProjectAddressID = lAddress.CompanyProjectDataID;
                 XControllerReportCollection.AddReportCollection(lGraph.Environment, lContext, new ReportCollection { CollectionShort = "AB", CollectionLong = "Abnahme", FolderID = lGraph.FolderID });
                 lContext.SaveChanges();
             }
@@ -62,7 +66,6 @@ namespace Gartetix.GartetixX.Data.Tests
             using (var lNewContext = Store.Context())
             {
                 // die Quelle wird nur gelesen; Änderungen der Kopie gehen über den zweiten Kontext
-                lContext.Configuration.AutoDetectChangesEnabled = false;
                 Assert.True(XControllerCopy.DuplicateProject(lSource.Environment, lContext, lNewContext, lSource.ProjectID, lTargetId, CopyProjectDataMode.CopyAll));
             }
             using (var lContext = Store.Context())
@@ -85,8 +88,11 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.Equal(2, lContext.Chapters.Count(c => c.ReportCollectionID == lCopy.ReportCollectionID));
                 Assert.Equal(lTemplate.TextBlockTemplateID, lContext.ReportCollectionDefaultTextblocks.Single(t => t.ReportCollectionID == lCopy.ReportCollectionID).TextBlockTemplateID);
 
-                var lClient = lContext.CompanyProjectData.Single(c => c.ProjectID == lTargetId);
-                Assert.Equal("BH", lClient.CompanyShort);
+                var lClient = lContext.CompanyProjectData.Single(c => c.ProjectID == lTargetId && c.CompanyShort == "BH");
+                var lTarget = lContext.Projects.Find(lTargetId);
+                Assert.Equal(lClient.CompanyProjectDataID, lTarget.ClientID);
+                Assert.Equal(lClient.CompanyProjectDataID, lTarget.ProjectAuthorID);
+                Assert.Equal(lContext.CompanyProjectData.Single(c => c.ProjectID == lTargetId && c.CompanyShort == "BS").CompanyProjectDataID, lTarget.ProjectAddressID);
                 var lEmployee = lContext.EmployeeProjectData.Single(e => e.ProjectID == lTargetId);
                 Assert.Equal(lClient.CompanyProjectDataID, lEmployee.CompanyProjectDataID);
                 Assert.Equal(lFunctions.Single(f => f.FunctionShort == "PL").FunctionID, lContext.EmployeeFunctions.Single(f => f.EmployeeProjectDataID == lEmployee.EmployeeProjectDataID).FunctionID);
@@ -105,6 +111,24 @@ namespace Gartetix.GartetixX.Data.Tests
         }
 
         [Fact]
+        public void CopyAllProjectData_CopiesTheProjectAsDuplicateProjectDoes()
+        {
+            var lSource = NewSourceProject(false);
+            int lTargetId = NewEmptyProject(lSource.Environment);
+            using (var lContext = Store.Context())
+            {
+                var lResult = XControllerProject.CopyAllProjectData(lSource.Environment, lContext, lContext.Projects.Find(lTargetId), lSource.ProjectID);
+                Assert.True(lResult.Item1, lResult.Item2);
+            }
+            using (var lContext = Store.Context())
+            {
+                Assert.Equal(3, lContext.Attributes.Count(a => a.ProjectID == lTargetId));
+                Assert.Equal(2, lContext.ReportCollections.Count(c => c.Folder.ProjectID == lTargetId));
+                Assert.Equal("BH", lContext.CompanyProjectData.Find(lContext.Projects.Find(lTargetId).ClientID).CompanyShort);
+            }
+        }
+
+        [Fact]
         public void DuplicateProject_WithoutPartners_IntoASecondDatabase_WritesOnlyThere()
         {
             var lSource = NewSourceProject(false);
@@ -118,7 +142,6 @@ namespace Gartetix.GartetixX.Data.Tests
                 using (var lSecond = Store.Open(lSecondFile).Data)
                 {
                     Store.EnsureMigrated();     // Standardspeicher wieder die gemeinsame Datenbank
-                    lContext.Configuration.AutoDetectChangesEnabled = false;
                     Assert.True(XControllerCopy.DuplicateProject(lSource.Environment, lContext, lSecond, lSource.ProjectID, lTargetId, CopyProjectDataMode.CopyWithoutProjectPartners));
                 }
                 using (var lSecond = Store.Open(lSecondFile).Data)

@@ -63,7 +63,11 @@ namespace Gartetix.GartetixX.Data
 
         public static Tuple<bool, string> CopyAllProjectData(CurrentUserEnvironment aEnvironment, Entities aDbContext, Project aProjectToAdd, int aSourceProjectId)
         {
-            return new Tuple<bool, string>(true, "");
+            using (var lNewContext = CurrentState.GetDefaultEntities(false))
+            {
+                bool lCopied = XControllerCopy.DuplicateProject(aEnvironment, aDbContext, lNewContext, aSourceProjectId, aProjectToAdd.ProjectID, CopyProjectDataMode.CopyAll);
+                return new Tuple<bool, string>(lCopied, lCopied ? "" : "Unable to copy the project data!");
+            }
         }
     }
 }
