@@ -215,7 +215,7 @@ namespace Gartetix.GartetixX.Data
                             foreach (DataRow item in dt.AsEnumerable())
                             {
                                 updatableRecord.SetValue(0, guid);
-                                updatableRecord.SetValue(1, item["IntValue"] ?? 0);
+                                updatableRecord.SetValue(1, item.IsNull("IntValue") ? 0 : item["IntValue"]);
                                 updatableRecord.SetValue(2, item["StringValue"]);
                                 updatableRecord.SetValue(3, currentDate);
                                 resultSet.Insert(updatableRecord);
