@@ -21,6 +21,7 @@ namespace Gartetix.GartetixX.Data.Tests
             lRows.Columns.Add("StringValue", typeof(string));
             lRows.Rows.Add(7, "sieben");
             lRows.Rows.Add(8, "acht");
+            lRows.Rows.Add(DBNull.Value, "null");    // Zeile ohne IntValue wird 0
             using (var lContext = Store.Context())
             {
                 SearchValue.InsertData(lInts, new[] { 1, 2, 2 }, lContext.Database.Connection);
@@ -29,7 +30,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
                 Assert.Equal(new[] { 1, 2 }, Values(lContext, lInts).Select(s => s.IntValue).OrderBy(i => i));
                 Assert.Equal(new[] { "a", "b" }, Values(lContext, lStrings).Select(s => s.StringValue).OrderBy(v => v));
-                Assert.Equal(new[] { "7 sieben", "8 acht" }, Values(lContext, lTable).Select(s => s.IntValue + " " + s.StringValue).OrderBy(v => v));
+                Assert.Equal(new[] { "0 null", "7 sieben", "8 acht" }, Values(lContext, lTable).Select(s => s.IntValue + " " + s.StringValue).OrderBy(v => v));
 
                 SearchValue.DeleteData(lInts, lContext.Database.Connection);
                 Assert.Empty(Values(lContext, lInts));
