@@ -56,9 +56,11 @@ namespace Gartetix.GartetixX.Data.Tests
                 lNew.CompanyMailAddresses.Add(new CompanyMailAddress { Address = "office@acme.at", Type = EmailAddressType.Main, IsDefault = true });
                 lNew.CompanyTelephones.Add(new CompanyTelephone { Number = "+43 316 1", Type = PhoneNumberType.Main, IsDefault = true });
                 lNew.Departments.Add(new Department { DepartmentShort = "EK", DepartmentLong = "Einkauf" });
+                lNew.CompanyFunctions.Add(new CompanyFunction { FunctionID = NewFunction(lContext, FunctionType.Company), IsDefault = true });
                 var lResult = XControllerCompany.AddCompany(lGraph.Environment, lContext, lNew);
                 Assert.True(lResult.Item1, lResult.Item2);
                 lCompanyId = lResult.Item3;
+                Assert.Single(lContext.CompanyFunctions.Where(f => f.CompanyID == lCompanyId).ToList());
             }
             using (var lContext = Store.Context())
             {
@@ -131,8 +133,10 @@ namespace Gartetix.GartetixX.Data.Tests
                 var lNew = new Employee { EmployeeShort = "MM", EmployeeFirstName = "Max", EmployeeLastName = "Muster", CompanyID = lCompanyId };
                 lNew.EmployeeMailAddresses.Add(new EmployeeMailAddress { Address = "max@firma.at", Type = EmailAddressType.Work, IsDefault = true });
                 lNew.EmployeeTelephones.Add(new EmployeeTelephone { Number = "0664 1", Type = PhoneNumberType.Mobile, IsDefault = true });
+                lNew.EmployeeFunctions.Add(new EmployeeFunction { FunctionID = NewFunction(lContext, FunctionType.Employee), IsDefault = true });
                 var lResult = XControllerEmployee.AddEmployee(lGraph.Environment, lContext, lNew);
                 Assert.True(lResult.Item1, lResult.Item2);
+                Assert.Single(lContext.EmployeeFunctions.Where(f => f.EmployeeID == lResult.Item3).ToList());
 
                 var lUpdate = new Employee { Guid = Guid.NewGuid(), EmployeeShort = "MM", EmployeeFirstName = "Maximilian", EmployeeLastName = "Muster" };
                 lUpdate.EmployeeMailAddresses.Add(new EmployeeMailAddress { Address = "maximilian@firma.at", Type = EmailAddressType.Work, IsDefault = true });

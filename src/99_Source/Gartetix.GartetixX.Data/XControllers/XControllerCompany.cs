@@ -100,6 +100,8 @@ public static class XControllerCompany
 
         //--- CompanyFunctions
         aDbContext.CompanyFunctions.AddRange(aDataToAdd.CompanyFunctions.Where(d => d.CompanyFunctionID == 0));
+        foreach(CompanyFunction lNewFunction in aDataToAdd.CompanyFunctions.Where(d => d.CompanyFunctionID == 0))
+            lCompany.CompanyFunctions.Add(lNewFunction);
 
         foreach(CompanyFunction lCompanyFunction in lCompany.CompanyFunctions)
         {
@@ -116,7 +118,7 @@ public static class XControllerCompany
             {
                 lCompanyFunction.CreatedByID              = aEnvironment.CurrentUserId;
                 lCompanyFunction.CreationDate             = DateTime.Now;
-                aDbContext.Entry(lCompanyFunction).State  = System.Data.Entity.EntityState.Unchanged;
+                aDbContext.Entry(lCompanyFunction).State  = System.Data.Entity.EntityState.Added;
             }
         }
 

@@ -100,6 +100,8 @@ namespace Gartetix.GartetixX.Data.XControllers
             }
 
             aDbContext.EmployeeFunctions.AddRange(aNewEmployee.EmployeeFunctions.Where(d => d.EmployeeFunctionID == 0));
+            foreach (EmployeeFunction lNewFunction in aNewEmployee.EmployeeFunctions.Where(d => d.EmployeeFunctionID == 0))
+                lNewEmployee.EmployeeFunctions.Add(lNewFunction);
             var lFunctionsToDelete = lNewEmployee.EmployeeFunctions.Where(d => aNewEmployee.EmployeeFunctions.Any(p => d.EmployeeFunctionID == p.EmployeeFunctionID) == false);
             if (lFunctionsToDelete != null && lFunctionsToDelete.Count() > 0)
                 XControllerDelete.DeleteEntities(aEnvironment, lFunctionsToDelete, aDbContext);
