@@ -7,6 +7,8 @@ using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
+using EntityFramework.DynamicFilters;
 using Xunit;
 
 namespace Gartetix.GartetixX.Data.Tests
@@ -100,6 +102,48 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.Equal("BA 2", Assert.Single(lSaved).Value);
                 Assert.Equal(lAttribute.AttributeID, lSaved[0].AttributeID);
                 Assert.Equal(lGraph.User.UserID, lSaved[0].LastModifiedByID);
+            }
+        }
+
+        [Fact]
+        public void Dialog_DeletesTheValueOfATaskItem()
+        {
+            var lGraph = Graph.NewProject();
+            AttributeValueCollection lCollection;
+            int lValueId;
+            using (var lContext = Store.Context())
+            {
+                RightsManager.UserEnvironment.CurrentUser = lGraph.User;   // Aufgaben-Stammdaten legt der angemeldete Benutzer an
+                XControllerFixes.PrepareTaskItemData(lContext);
+                RightsManager.UserEnvironment.CurrentUser = null;
+                var lTask = new TaskItem { Subject = "Mangel", ProjectID = lGraph.ProjectID, StartDateTime = DateTime.Now, EndDateTime = DateTime.Now, TaskItemStatusID = lContext.TaskItemStatus.First().TaskItemStatusID,
+                                           TaskItemTypeID = lContext.TaskItemTypes.First().TaskItemTypeID, TaskItemPriorityID = lContext.TaskItemPriorities.First().TaskItemPriorityID };
+                var lAttribute = new Attribute { AttributeShort = Graph.Unique("T"), AttributeLong = "Gewerk", AttributeDataType = AttributeDataType.String, IsTaskItem = true, CreationDate = DateTime.Now, LastModifiedDate = DateTime.Now };
+                lTask.TaskItemAttributeValues.Add(new TaskItemAttributeValue { Attribute = lAttribute, Value = "Elektro", CreationDate = DateTime.Now });
+                lContext.TaskItems.Add(lTask);
+                lContext.SaveChanges();
+                lValueId = lTask.TaskItemAttributeValues.Single().TaskItemAttributeValueID;
+                lCollection = new AttributeValueCollection(lTask.TaskItemAttributeValues, lTask.TaskItemID, lGraph.ProjectID);
+            }
+
+            RunOnUiThread(() =>
+            {
+                var lForm = new AttributeCollectionEditorForm(lCollection, lGraph.User.UserID, false, string.Empty, false, lGraph.ProjectID);
+                lForm.Show();
+                Pump();
+                Field<GridView>(lForm, "gridViewAttributes").FocusedRowHandle = 0;
+                Field<DevExpress.XtraBars.BarButtonItem>(lForm, "barButtonItemDeleteAttribute").PerformClick();
+                Pump();
+                lForm.Close();
+                Pump();
+            });
+
+            using (var lContext = Store.Context())
+            {
+                lContext.DisableAllFilters();
+                var lValue = lContext.TaskItemAttributeValues.Find(lValueId);
+                Assert.True(lValue.IsDeleted);
+                Assert.Equal(lGraph.User.UserID, lValue.DeletedByID);
             }
         }
 

@@ -364,13 +364,13 @@ namespace Gartetix.GartetixX.Data
               }
               break;
             case AttributeValueCollectionType.TaskItem:
-              ReportItemAttributeValue taskItemAttributeValue = defaultEntities.ReportItemAttributeValues.Find((object) ((TaskItemAttributeValue) attributeValue).TaskItemAttributeValueID);
+              TaskItemAttributeValue taskItemAttributeValue = defaultEntities.TaskItemAttributeValues.Find((object) ((TaskItemAttributeValue) attributeValue).TaskItemAttributeValueID);
               if (taskItemAttributeValue != null)
               {
                 taskItemAttributeValue.IsDeleted = true;
                 taskItemAttributeValue.DeletedByID = new int?(this._userId);
                 taskItemAttributeValue.DeletionDate = new DateTime?(DateTime.Now);
-                defaultEntities.Entry<ReportItemAttributeValue>(taskItemAttributeValue).State = EntityState.Modified;
+                defaultEntities.Entry<TaskItemAttributeValue>(taskItemAttributeValue).State = EntityState.Modified;
                 break;
               }
               break;
