@@ -644,7 +644,7 @@ namespace Gartetix.GartetixX.Data
                 int lIndex = gridViewAttributes.FindRow(lAttributeValue);
                 gridViewAttributes.FocusedRowHandle = lIndex;
                 SetValues(lAttributeValue);
-                popUp_CloseUp(null, null);
+                popUp_CloseUp();
             }
         }
     }

@@ -546,7 +546,13 @@ namespace Gartetix.GartetixX.Data
 
         private void popUp_CloseUp(object sender, CloseUpEventArgs e)
         {
-            // der Aufruf seiner selbst lief endlos (StackOverflow nach jedem Hinzufügen); was hier geschehen sollte, ist nicht überliefert
+            this.popUp_CloseUp();
+        }
+
+        // Nach dem Schließen eines Werte-Popups (Datum, Liste) oder dem Hinzufügen eines Merkmals: Raster mit den aktuellen Werten neu zeichnen
+        private void popUp_CloseUp()
+        {
+            gridViewAttributes.RefreshData();
         }
         private void gridViewAttributes_CustomRowCellEdit(object sender, CustomRowCellEditEventArgs e)
         {
