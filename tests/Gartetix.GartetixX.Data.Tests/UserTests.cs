@@ -558,6 +558,13 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.Equal(5, lRead.MaxAvailableLicences);
                 Assert.NotEqual("365", lContext.Settings.Single(s => s.SettingCategory == "Licence" && s.SettingName == "LicenceDays").Value);
                 Assert.NotEqual("5", lContext.Settings.Single(s => s.SettingCategory == "Licence" && s.SettingName == "LicenceMaxAvailable").Value);
+
+                // dieselben Daten noch einmal: gleicher Chiffretext, nichts neu geschrieben oder protokolliert
+                string lDays = lContext.Settings.Single(s => s.SettingName == "LicenceDays").Value;
+                int lLogs = lContext.WorkLogs.Count(w => w.LogText.Contains("LicenceDays-Setting set to"));
+                Assert.True(XControllerSave.SaveAndUpdateLicenceCoreData(lAdmin, TestLicence(), lContext, out Status_LicenceCoreSave lStatus));
+                Assert.Equal(lDays, lContext.Entry(lContext.Settings.Single(s => s.SettingName == "LicenceDays")).GetDatabaseValues().GetValue<string>("Value"));
+                Assert.Equal(lLogs, lContext.WorkLogs.Count(w => w.LogText.Contains("LicenceDays-Setting set to")));
             }
         }
 

@@ -9,7 +9,8 @@ namespace Gartetix.GartetixX.Crypto
 {
     /// <summary>
     /// Symmetrische Verschlüsselung von Texten: AES-256-CBC, Schlüssel per PBKDF2 (Rfc2898DeriveBytes, SHA-256)
-    /// aus der Pass-Phrase. Ergebnis = Base64( Salt[16] | IV[16] | Chiffretext ); Salt und IV sind je Aufruf zufällig.
+    /// aus der Pass-Phrase. Ergebnis = Base64( Salt[16] | IV[16] | Chiffretext ); Salt und IV sind aus Pass-Phrase
+    /// und Text abgeleitet (HMAC-SHA256), damit derselbe Text stets gleich verschlüsselt wird (Aufrufer vergleichen Chiffretexte).
     /// </summary>
     public static class StringCipher
     {
@@ -30,13 +31,13 @@ namespace Gartetix.GartetixX.Crypto
             {
                 byte[] lSalt = new byte[cSaltSize];
                 byte[] lIv = new byte[cIvSize];
-                using (RandomNumberGenerator lRandom = RandomNumberGenerator.Create())
-                {
-                    lRandom.GetBytes(lSalt);
-                    lRandom.GetBytes(lIv);
-                }
-
                 byte[] lPlainBytes = Encoding.UTF8.GetBytes(aPlainText ?? string.Empty);
+                using (HMACSHA256 lHmac = new HMACSHA256(Encoding.UTF8.GetBytes(aPassPhrase)))
+                {
+                    byte[] lHash = lHmac.ComputeHash(lPlainBytes);
+                    Buffer.BlockCopy(lHash, 0, lSalt, 0, cSaltSize);
+                    Buffer.BlockCopy(lHash, cSaltSize, lIv, 0, cIvSize);
+                }
                 using (Aes lAes = CreateAes(aPassPhrase, lSalt, lIv))
                 using (ICryptoTransform lEncryptor = lAes.CreateEncryptor())
                 using (MemoryStream lOutput = new MemoryStream())
