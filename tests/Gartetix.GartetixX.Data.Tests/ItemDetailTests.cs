@@ -137,6 +137,7 @@ namespace Gartetix.GartetixX.Data.Tests
             {
                 var lOffered = GridItemAddress.GetEntitiesForAddingToReportItem(lGraph.Environment, lContext, lGraph.ProjectID, lGraph.ReportItemID);
                 Assert.Equal(new[] { lEe }, lOffered.Select(s => s.Entity).OfType<EmployeeProjectData>().Select(s => s.EmployeeProjectDataID));
+                Assert.Equal(new[] { lEe }, XControllerDataLoad.GetAllViableEmployeesForInvolved(lGraph.Environment, lGraph.ProjectID, lGraph.ReportItemID, lContext).Select(s => s.EmployeeProjectDataID));
                 var lAvailable = GridItemAddress.GetAllAvailableInvolved(lGraph.Environment, lContext, lGraph.ProjectID);
                 Assert.Equal(2, lAvailable.Count(s => s.Entity is CompanyProjectData));
                 Assert.Equal(2, lAvailable.Count(s => s.Entity is EmployeeProjectData));

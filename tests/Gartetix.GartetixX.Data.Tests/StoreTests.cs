@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using EntityFramework.DynamicFilters;
 using Gartetix.GartetixX.Log;
@@ -51,6 +52,25 @@ namespace Gartetix.GartetixX.Data.Tests
                 lContext.DisableAllFilters();
                 Assert.Contains(lContext.Users.ToList(), u => u.UserID == lUser.UserID);
             }
+        }
+
+        [Fact]
+        public void BackupSdfAndLogState_CopiesTheSdf_AndWithCheckChangesOnlyAfterAChange()
+        {
+            Graph.NewUser();
+            string lBackup = AdminSettings.DatabaseName + ".bak";
+            File.Delete(lBackup);
+            CurrentState.BackupSdfAndLogState();
+            Assert.True(File.Exists(lBackup));
+
+            var lMarked = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            File.SetLastWriteTimeUtc(lBackup, lMarked);
+            CurrentState.BackupSdfAndLogState(true);   // unverändert: keine neue Sicherung
+            Assert.Equal(lMarked, File.GetLastWriteTimeUtc(lBackup));
+
+            Graph.NewUser();
+            CurrentState.BackupSdfAndLogState(true);
+            Assert.NotEqual(lMarked, File.GetLastWriteTimeUtc(lBackup));
         }
     }
 }

@@ -272,7 +272,8 @@ namespace Gartetix.GartetixX.Data
         public static List<EmployeeProjectData> GetAllViableEmployeesForInvolved(CurrentUserEnvironment aEnvironment, Int32 aProject, Int32 aReportItem, Entities aContext)
         {
             List<EmployeeProjectData> lEmployeeProjectLinkList = new List<EmployeeProjectData>();
-
+            // Personen des Projekts, die am Punkt noch nicht beteiligt sind (wie die Auswahl sie findet, ohne Gruppen)
+            lEmployeeProjectLinkList.AddRange(GridItemAddress.GetEntitiesForAddingToReportItem(aEnvironment, aContext, aProject, aReportItem, null, false).Select(s => (EmployeeProjectData)s.Entity));
             return lEmployeeProjectLinkList;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.Data.SqlServerCe;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Gartetix.GartetixX.Log;
@@ -101,6 +102,26 @@ namespace Gartetix.GartetixX.Data
 
         public static void BackupSdfAndLogState(bool aCheckChanges = false)
         {
+            // Zustand der SQL-CE-Datenbank über die Checksumme protokollieren und die .sdf daneben sichern
+            try
+            {
+                string lSdfFile = AdminSettings.DatabaseName;
+                string lBackupFile = lSdfFile + ".bak";
+                string lChecksum = CheckSdfFileAndGenerateChecksum(new SqlCeConnectionStringBuilder { DataSource = lSdfFile, Password = AdminSettings.DatabasePassword }.ConnectionString, true);
+                ErrorLogger.StaticLogger.Log(ErrorLogLevel.Information, "CurrentState", "Checksum of '" + lSdfFile + "': " + lChecksum, null);
+
+                // mit aCheckChanges nur sichern, wenn sich die Checksumme von der der letzten Sicherung unterscheidet
+                if (aCheckChanges && File.Exists(lBackupFile)
+                    && lChecksum == CheckSdfFileAndGenerateChecksum(new SqlCeConnectionStringBuilder { DataSource = lBackupFile, Password = AdminSettings.DatabasePassword }.ConnectionString, false))
+                    return;
+
+                File.Copy(lSdfFile, lBackupFile, true);
+                ErrorLogger.StaticLogger.Log(ErrorLogLevel.Information, "CurrentState", "Backup written to '" + lBackupFile + "'", null);
+            }
+            catch (Exception ex)
+            {
+                ErrorLogger.StaticLogger.Log(ErrorLogLevel.Error, "CurrentState", "CurrentState.BackupSdfAndLogState()", ex);
+            }
         }
 
         private static string CheckSdfFileAndGenerateChecksum(string aConnectionString, bool aWriteLogInfo)
