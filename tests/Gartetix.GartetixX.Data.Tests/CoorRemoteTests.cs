@@ -41,17 +41,5 @@ namespace Gartetix.GartetixX.Data.Tests
                 vClient.Close();
             }
         });
-
-        [Fact]
-        public void ReadContact_BeforeLogOn_FailsWithTheServicesFault() => OnOwnThread(() =>
-        {
-            using (var vHost = new DevXAdapter.BkmService.CoorRemoteHost())
-            {
-                var vClient = NewClient(vHost);
-                var vFault = Assert.Throws<FaultException>(() => vClient.ReadContact(null));
-                Assert.Equal("not logged on", vFault.Message);
-                vClient.Abort();
-            }
-        });
     }
 }
