@@ -189,19 +189,14 @@ namespace Gartetix.GartetixX.Data.Tests
         public void UserSettingsOnStartUp_MissingSettingsAreAdded_ThenReadAndApplied()
         {
             Store.EnsureMigrated();
-            // language.xml liegt bei der Anwendung; Pfad so gebildet wie in SettingsManager (Programmordner + "Localization/language.xml")
-            string lXml = AppDomain.CurrentDomain.BaseDirectory + "Localization/language.xml";
-            string lFolder = Path.GetDirectoryName(lXml);
-            bool lCreatedFolder = !Directory.Exists(lFolder);
+            // language.xml wird mit der Bibliothek ausgeliefert und liegt beim Programm (Programmordner + "Localization/language.xml")
+            Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Localization", "language.xml")));
             var lCulture = Thread.CurrentThread.CurrentCulture;
             var lUiCulture = Thread.CurrentThread.CurrentUICulture;
             var lDefaultCulture = CultureInfo.DefaultThreadCurrentCulture;
             var lDefaultUiCulture = CultureInfo.DefaultThreadCurrentUICulture;
             try
             {
-                Directory.CreateDirectory(lFolder);
-                File.WriteAllText(lXml, "<languages><language type=\"en\">English</language><language type=\"de\">Deutsch</language></languages>");
-
                 Assert.True(SettingsManager.CheckUserSettingsOnStartUp("{}", out string lNewSettings));
                 Assert.False(SettingsManager.CheckUserSettingsOnStartUp(lNewSettings, out string lUnchanged));
 
@@ -228,7 +223,6 @@ namespace Gartetix.GartetixX.Data.Tests
                 Thread.CurrentThread.CurrentUICulture = lUiCulture;
                 CultureInfo.DefaultThreadCurrentCulture = lDefaultCulture;
                 CultureInfo.DefaultThreadCurrentUICulture = lDefaultUiCulture;
-                if (lCreatedFolder) Directory.Delete(lFolder, true); else File.Delete(lXml);
             }
         }
 

@@ -713,7 +713,7 @@ namespace Gartetix.GartetixX.Data
 		}
 		public static void LoadLocalisedLanguageDictionary(string[] aAvailableDictionaryCultures = null)
 		{
-			string startupPath = System.AppDomain.CurrentDomain.BaseDirectory;
+			string startupPath = System.AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + Path.DirectorySeparatorChar;   // in einer eigenen AppDomain fehlt unter mono der Trenner am Ende
 			XDocument doc = new XDocument();
 
 			try
@@ -772,7 +772,7 @@ namespace Gartetix.GartetixX.Data
 		{
 			List<LocalLanguage> Language = new List<LocalLanguage>();	
 			string DetLang;
-			string startupPath = System.AppDomain.CurrentDomain.BaseDirectory;
+			string startupPath = System.AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + Path.DirectorySeparatorChar;   // in einer eigenen AppDomain fehlt unter mono der Trenner am Ende
 			XmlDocument doc = new XmlDocument();
 
 			try
