@@ -37,9 +37,15 @@ namespace Gartetix.GartetixX.Coop
 
         /// <summary>
         /// Datenbanktyp des Partners; Kennzahlen wie in AdminSettings.DatabaseType: 3 = MS SQL, 6 = SQL CE
-        /// (<see cref="CoopDatabaseType"/>).
+        /// (<see cref="CoopDatabaseType"/>). Ohne Kooperation der Typ der verwendeten Datenbank laut AdminSettings.DatabaseType.
         /// </summary>
-        public int AlsaViobaseType { get; set; }
+        public int AlsaViobaseType
+        {
+            get { return Enabled ? _alsaViobaseType : Data.AdminSettings.DatabaseType == "SqlCE" ? 6 : Data.AdminSettings.DatabaseType == "MsSql" ? 3 : 0; }
+            set { _alsaViobaseType = value; }
+        }
+
+        private int _alsaViobaseType;
 
         public string AlsaViobaseHost { get; set; } = string.Empty;
 
