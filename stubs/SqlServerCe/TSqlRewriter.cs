@@ -262,8 +262,7 @@ namespace System.Data.SqlServerCe
                 int close = Match(t, a + 2), aliasIdx = At(t, close + 1).Is("AS") ? close + 2 : close + 1;
                 string alias = At(t, aliasIdx).Name;
                 var sub = t.GetRange(a + 3, close - a - 3);
-                if (!SingleRow(sub))
-                    throw new NotSupportedException("The SQLite stand-in for SQL CE cannot run " + t[a].Text.ToUpperInvariant() + " APPLY over a subquery that may return several rows (e.g. Take(n)/SelectMany inside a projection).");
+                if (!SingleRow(sub)) { ApplyAsJoin(t, a, aliasIdx, sub); continue; }
                 var depth = Depths(t);
                 int s = a;
                 while (s > 0 && !(depth[s] == depth[a] && t[s].Is("SELECT"))) s--;
@@ -290,7 +289,121 @@ namespace System.Data.SqlServerCe
             }
         }
 
+        /// <summary>
+        /// OUTER/CROSS APPLY over a subquery that may return several rows (SELECT … FROM … [WHERE …], no TOP, DISTINCT,
+        /// GROUP BY, ORDER BY or set operator). OUTER APPLY becomes LEFT JOIN on the subquery, its WHERE the ON predicate
+        /// (the subquery's own columns used there are added to its select list); CROSS APPLY moves the subquery's FROM
+        /// into the enclosing FROM (so that correlations of nested APPLYs stay in scope), its WHERE into the enclosing
+        /// WHERE, and each [alias].[col] of the enclosing SELECT becomes the subquery's expression for that column.
+        /// </summary>
+        private static void ApplyAsJoin(List<Tok> t, int a, int aliasIdx, List<Tok> sub)
+        {
+            bool cross = t[a].Is("CROSS");
+            var sd = Depths(sub);
+            int from = PlainFrom(sub, sd), where = -1;
+            for (int i = from + 1; i < sub.Count && from > 0; i++)
+            {
+                if (sd[i] == 0 && sub[i].Is("WHERE") && where < 0) where = i;
+                if (sd[i] == 0 && sub[i].Is("APPLY") && !cross) from = -1;
+            }
+            if (from < 0)
+                throw new NotSupportedException("The SQLite stand-in for SQL CE cannot run " + t[a].Text.ToUpperInvariant() + " APPLY over this subquery (TOP/DISTINCT/GROUP BY/ORDER BY/set operator, no FROM or nested APPLY).");
+            int fromEnd = where < 0 ? sub.Count : where;
+            var cond = where < 0 ? new List<Tok>() : sub.GetRange(where + 1, sub.Count - where - 1);
+            Tok alias = t[aliasIdx];
+            var rep = new List<Tok>();
+            if (!cross)
+            {
+                var inner = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                for (int i = from + 1; i + 1 < fromEnd; i++)
+                    if (sd[i] == 0 && sub[i].Is("AS")) inner.Add(sub[i + 1].Name);
+                var extra = new List<Tok>();
+                for (int i = 0; i + 2 < cond.Count; i++)
+                {
+                    if (cond[i].Kind == K.Str || !inner.Contains(cond[i].Name) || !cond[i + 1].Op(".")) continue;
+                    var name = new Tok(K.QIdent, "[__apply" + extra.Count / 6 + "]");
+                    extra.AddRange(new[] { O(","), cond[i], O("."), cond[i + 2], W("AS") });
+                    extra.Add(name);
+                    cond.RemoveRange(i, 3);
+                    cond.InsertRange(i, new[] { alias, O("."), name });
+                }
+                rep.AddRange(new[] { W("LEFT"), W("OUTER"), W("JOIN"), O("(") });
+                rep.AddRange(sub.GetRange(0, from));
+                rep.AddRange(extra);
+                rep.AddRange(sub.GetRange(from, fromEnd - from));
+                rep.AddRange(new[] { O(")"), W("AS"), alias, W("ON") });
+                if (cond.Count == 0) cond.AddRange(new[] { new Tok(K.Num, "1"), O("="), new Tok(K.Num, "1") });
+                rep.AddRange(cond);
+                t.RemoveRange(a, aliasIdx - a + 1);
+                t.InsertRange(a, rep);
+                return;
+            }
+            var columns = new Dictionary<string, List<Tok>>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 1, st = 1; i <= from; i++)
+            {
+                if (i < from && !(sd[i] == 0 && sub[i].Op(","))) continue;
+                if (i - st < 3 || !sub[i - 2].Is("AS")) throw new NotSupportedException("CROSS APPLY over a subquery with an unnamed column is not supported by the SQLite stand-in for SQL CE.");
+                columns[sub[i - 1].Name] = sub.GetRange(st, i - 2 - st);
+                st = i + 1;
+            }
+            var depth = Depths(t);
+            int s = a;
+            while (s > 0 && !(depth[s] == depth[a] && t[s].Is("SELECT"))) s--;
+            int e = ScopeEnd(t, aliasIdx + 1);
+            var r = t.GetRange(0, s);
+            int joinPos = -1;
+            for (int k = s; k < e; k++)
+            {
+                if (k == a)
+                {
+                    // a derived table first in the subquery's FROM may hide further correlations: flattened the same way
+                    var items = sub.GetRange(from + 1, fromEnd - from - 1);
+                    bool nested = items[0].Op("(") && At(items, 1).Is("SELECT") && PlainFrom(items.GetRange(1, Match(items, 0) - 1), null) > 0;
+                    joinPos = r.Count;
+                    r.AddRange(nested ? new[] { W("CROSS"), W("APPLY") } : new[] { W("JOIN") });
+                    r.AddRange(items);
+                    k = aliasIdx;
+                }
+                else if (t[k].Kind != K.Str && t[k].Name.Equals(alias.Name, StringComparison.OrdinalIgnoreCase) && At(t, k + 1).Op(".") && k + 2 < e && columns.TryGetValue(t[k + 2].Name, out var expr))
+                {
+                    r.Add(O("("));
+                    r.AddRange(expr);
+                    r.Add(O(")"));
+                    k += 2;
+                }
+                else r.Add(t[k]);
+            }
+            int newEnd = r.Count;
+            r.AddRange(t.GetRange(e, t.Count - e));
+            if (cond.Count > 0) AddWhere(r, joinPos, newEnd, cond);
+            t.Clear();
+            t.AddRange(r);
+        }
+
+        /// <summary>Index of the FROM of a plain SELECT … FROM … (no TOP, DISTINCT, GROUP BY, ORDER BY, HAVING or set operator), else -1.</summary>
+        private static int PlainFrom(List<Tok> sub, int[] sd)
+        {
+            sd = sd ?? Depths(sub);
+            int from = -1;
+            for (int i = 1; i < sub.Count; i++)
+            {
+                if (sd[i] != 0) continue;
+                if (sub[i].IsAny("TOP", "DISTINCT", "GROUP", "ORDER", "HAVING", "UNION", "EXCEPT", "INTERSECT") || (sub[i].Is("FROM") && from >= 0)) return -1;
+                if (sub[i].Is("FROM")) from = i;
+            }
+            return sub.Count > 0 && sub[0].Is("SELECT") ? from : -1;
+        }
+
         private static void AddExists(List<Tok> t, int from, int end, List<Tok> sub)
+        {
+            var exists = new List<Tok> { W("EXISTS"), O("(") };
+            exists.AddRange(sub);
+            exists.Add(O(")"));
+            AddWhere(t, from, end, exists);
+        }
+
+        /// <summary>Adds a condition to the WHERE clause of the query level at 'from' (ends at 'end').</summary>
+        private static void AddWhere(List<Tok> t, int from, int end, List<Tok> cond)
         {
             var depth = Depths(t);
             int d = from < t.Count ? depth[from] : 0, where = -1, clauseEnd = end;
@@ -300,8 +413,8 @@ namespace System.Data.SqlServerCe
                 if (t[k].Is("WHERE") && where < 0) where = k;
                 else if (t[k].IsAny("GROUP", "ORDER", "HAVING")) { clauseEnd = k; break; }
             }
-            var exists = new List<Tok> { W("EXISTS"), O("(") };
-            exists.AddRange(sub);
+            var exists = new List<Tok> { O("(") };
+            exists.AddRange(cond);
             exists.Add(O(")"));
             if (where >= 0)
             {

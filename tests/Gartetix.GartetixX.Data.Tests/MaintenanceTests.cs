@@ -167,6 +167,56 @@ namespace Gartetix.GartetixX.Data.Tests
         }
 
         [Fact]
+        public void DeleteEntity_WithCleanUp_TakesTheSqlCeBranch_AndRemovesTheFreeImageAndTheDeletedCompanysLogo()
+        {
+            var lGraph = Graph.NewProject();
+            int lFree, lLogo, lCompanyId;
+            using (var lContext = Store.Context())
+            {
+                // die leere Abteilung legt die Anwendung mit dem ersten Adressbuch-Eintrag an
+                Department.GetDefaultDepartment(lContext);
+                lFree = NewBinaryImage(lContext, lGraph.User.UserID);
+                lLogo = NewBinaryImage(lContext, lGraph.User.UserID);
+                var lCompany = new Company { CompanyShort = Graph.Unique("F"), CompanyImageID = lLogo, CreationDate = DateTime.Now, CreatedByID = lGraph.User.UserID };
+                lContext.Companies.Add(lCompany);
+                lContext.SaveChanges();
+                lCompanyId = lCompany.CompanyID;
+            }
+            // ohne Kooperation: Typ der Datenbank aus AdminSettings
+            Assert.Equal(6, Coop.Coop.Instance.AlsaViobaseType);
+            using (var lContext = Store.Context())
+            {
+                Assert.True(XControllerDelete.DeleteEntity(lGraph.Environment, lContext.Companies.Find(lCompanyId), lContext, true, true));
+                Assert.False(lContext.BinaryImages.Any(b => b.BinaryImageID == lFree));
+                Assert.False(lContext.BinaryImages.Any(b => b.BinaryImageID == lLogo));
+            }
+        }
+
+        [Fact]
+        public void MergeCompanyProjectDataDuplicates_SwitchesTheDuplicatesEmployees_AndDeletesTheDuplicate()
+        {
+            var lGraph = Graph.NewReportItem();
+            int lBaseId, lDuplicateId, lBaseEmployeeId, lDuplicateEmployeeId;
+            using (var lContext = Store.Context())
+            {
+                lBaseId = XControllerCompanyProjectData.AddCompanyProjectData(lGraph.Environment, lContext, new CompanyProjectData { ProjectID = lGraph.ProjectID, CompanyShort = "MF", CompanyLong = "Merge GmbH", Guid = Guid.NewGuid() }).Item3;
+                lDuplicateId = XControllerCompanyProjectData.AddCompanyProjectData(lGraph.Environment, lContext, new CompanyProjectData { ProjectID = lGraph.ProjectID, CompanyShort = "MF_(1)", CompanyLong = "Merge GmbH", Guid = Guid.NewGuid() }).Item3;
+                lBaseEmployeeId = XControllerEmployeeProjectData.AddEmployeeProjectData(lGraph.Environment, lContext, new EmployeeProjectData { ProjectID = lGraph.ProjectID, CompanyProjectDataID = lBaseId, EmployeeShort = "MP", EmployeeLastName = "Muster" }).Item3;
+                lDuplicateEmployeeId = XControllerEmployeeProjectData.AddEmployeeProjectData(lGraph.Environment, lContext, new EmployeeProjectData { ProjectID = lGraph.ProjectID, CompanyProjectDataID = lDuplicateId, EmployeeShort = "MP", EmployeeLastName = "Muster" }).Item3;
+                lContext.Reports.Find(lGraph.ReportID).MeetingLeaderID = lDuplicateEmployeeId;
+                lContext.SaveChanges();
+            }
+            XControllerCleanDatabase.MergeCompanyProjectDataDuplicates(lGraph.Environment, lGraph.ProjectID, false);
+            using (var lContext = Store.Context())
+            {
+                Assert.Equal(lBaseEmployeeId, lContext.Reports.AsNoTracking().Single(r => r.ReportID == lGraph.ReportID).MeetingLeaderID);
+                Assert.Equal(new[] { lBaseId }, lContext.CompanyProjectData.Where(c => c.ProjectID == lGraph.ProjectID).Select(c => c.CompanyProjectDataID).ToArray());
+                lContext.DisableAllFilters();
+                Assert.True(lContext.CompanyProjectData.AsNoTracking().Single(c => c.CompanyProjectDataID == lDuplicateId).IsDeleted);
+            }
+        }
+
+        [Fact]
         public void CleanUpUnusedBinaries_InOfflineMode_DeletesNothing()
         {
             var lGraph = Graph.NewProject();
