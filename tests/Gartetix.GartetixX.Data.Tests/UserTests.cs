@@ -579,9 +579,7 @@ namespace Gartetix.GartetixX.Data.Tests
             }
         }
 
-        // migration_32/33 löschen die Tabelle LicenceUsages des Modells und legen eine andere (LicenceTag, AcquisitionDate …) an:
-        // im migrierten Speicher fehlen die Spalten des Modells (LocalIPAddress, UserID, GartetixUserName …)
-        [Fact(Skip = "LicenceUsages nach migration_32/33 ohne die Spalten des Modells")]
+        [Fact]
         public void DeleteLicenceUsageForUserName_RemovesTheSeatAndClosesItsLicenceLog()
         {
             var lUser = Graph.NewUser();
