@@ -441,7 +441,8 @@ namespace Gartetix.GartetixX.Data
 				{
 					MessageProgress.Step();
 				}
-				int iDepNull = aContext.Database.SqlQuery<int>(
+				// ohne leere Abteilung (noch kein Adressbuch-Eintrag) NULL, wie die Unterabfrage der MS-SQL-Variante
+				int? iDepNull = aContext.Database.SqlQuery<int?>(
 					"select top(1)" +
 					"	departmentid " +
 					"from " +
@@ -452,7 +453,7 @@ namespace Gartetix.GartetixX.Data
 					"		departmentlong ='' and " +
 					"		departmentshort=''" +
 					")"
-					).Single();
+					).FirstOrDefault();
 				aContext.Database.ExecuteSqlCommand(
 						"update " +
 						"	employees" +
