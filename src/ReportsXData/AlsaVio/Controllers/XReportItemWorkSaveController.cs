@@ -73,15 +73,16 @@ namespace Gartetix.GartetixX.Data
                 throw new Exception(string.Format("BinaryImage not found. ReportItemImageId: {0} BinaryImageID: {1}", aReportItemImage.ReportItemImageID, aReportItemImage.BinaryImageID.HasValue ? aReportItemImage.BinaryImageID.Value.ToString() : "NULL"));
             }
 
-            List<ReportItemImage> lToBeRomovedReportItemImages = new List<ReportItemImage>() { aReportItemImage };
-            SaveReportItemImageSetDeleted(aEnvironment, aReportItemId, aReportItemImage.ImagePositionIsHeaderOrBeforeText, lToBeRomovedReportItemImages, aContext, out aStatus);
-
             lImageToSwitch.BinaryImage = lExistingBinaryImage;
             lImageToSwitch.BinaryImage.CreatedByID = aEnvironment.CurrentUserId;
             lImageToSwitch.BinaryImage.CreationDate = DateTime.Now;
 
             List<ReportItemImage> lToSaveList = new List<ReportItemImage>() { lImageToSwitch };
             SaveReportItemImages(aEnvironment, aReportItemId, lToSaveList, false, aContext, false, out aStatus);
+
+            // erst nach dem Speichern an der neuen Position löschen: das Löschen räumt unbenutzte Binärdaten sofort auf
+            List<ReportItemImage> lToBeRomovedReportItemImages = new List<ReportItemImage>() { aReportItemImage };
+            SaveReportItemImageSetDeleted(aEnvironment, aReportItemId, aReportItemImage.ImagePositionIsHeaderOrBeforeText, lToBeRomovedReportItemImages, aContext, out aStatus);
 
             return true;
         }
