@@ -41,7 +41,13 @@ namespace Gartetix.GartetixX.Coop
         /// </summary>
         public int AlsaViobaseType
         {
-            get { return Enabled ? _alsaViobaseType : Data.AdminSettings.DatabaseType == "SqlCE" ? 6 : Data.AdminSettings.DatabaseType == "MsSql" ? 3 : 0; }
+            get
+            {
+                if (Enabled)
+                    return _alsaViobaseType;
+                string lDatabaseType = Data.AdminSettings.DatabaseType;     // einmal aus der Registry lesen
+                return lDatabaseType == "SqlCE" ? (int)CoopDatabaseType.SQLCE : lDatabaseType == "MsSql" ? 3 : 0;
+            }
             set { _alsaViobaseType = value; }
         }
 
