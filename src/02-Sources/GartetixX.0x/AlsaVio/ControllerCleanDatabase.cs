@@ -169,7 +169,7 @@ public static partial class XControllerCleanDatabase {
 
    private static bool MustBeDeleted(Entities lContext, NormalizedReportItem r) {
       return IsNotDeleted(lContext, r) && (r.IsDeleted
-         || AnyDeleted<NormalizedReportItem>(lContext, e => e.NormalizedReportItemID == r.NormalizedReportItemID));
+         || AnyDeleted<ReportItem>(lContext, e => e.ReportItemID == r.NormalizedReportItemID));
    }
 
    private static bool MustBeDeleted(Entities lContext, ImageCollection r) {
