@@ -517,7 +517,8 @@ namespace Gartetix.GartetixX.Data
                 return false;
             }
 
-            using (var lTransaction = aDbContextTransaction == null ? aContext.Database.BeginTransaction() : aDbContextTransaction)
+            var lTransaction = aDbContextTransaction == null ? aContext.Database.BeginTransaction() : aDbContextTransaction;
+            using (aDbContextTransaction == null ? lTransaction : null)
             {
                 try
                 {
@@ -565,7 +566,10 @@ namespace Gartetix.GartetixX.Data
                 {
                     aEnvironment.Log(ErrorLogLevel.Info, $"XControllerSave.RemoveEmployeProjectDataAgendaFromReport for: {lAgendaProjectData.AgendaProjectDataID}", "Committing to GartetixX.");
 
-                    aContext.CommitAndDispose(lTransaction);
+                    if (aDbContextTransaction == null)
+                    {
+                        aContext.CommitAndDispose(lTransaction);
+                    }
 
                     aEnvironment.Log(ErrorLogLevel.Info, $"XControllerSave.RemoveEmployeProjectDataAgendaFromReport for: {lAgendaProjectData.AgendaProjectDataID}", "Committed to GartetixX");
                 }
