@@ -20,13 +20,20 @@ namespace Gartetix.GartetixX.Data
             }
             foreach (UnsavedChanges_StoredDocument UnsavedChanges in aUnsavedChangeList.Where(s => s.StoredDocumentChanged && !s.ChangeTo_IsDeleted))
             {
+                bool ItemResult;
+                Status_ReportSaving ItemStatus;
                 if (UnsavedChanges.ChangeTo_TargetFilePath)
                 {
-                    Result = StoreFileToStoredDocument(aEnvironment, UnsavedChanges, aContext, out aStatus);
+                    ItemResult = StoreFileToStoredDocument(aEnvironment, UnsavedChanges, aContext, out ItemStatus);
                 }
                 else
                 {
-                    Result = SaveStoredDocumentUnsavedChanges(aEnvironment, UnsavedChanges, aContext, out aStatus);
+                    ItemResult = SaveStoredDocumentUnsavedChanges(aEnvironment, UnsavedChanges, aContext, out ItemStatus);
+                }
+                if (Result)
+                {
+                    Result = ItemResult;
+                    aStatus = ItemStatus;
                 }
             }
             return Result;
@@ -185,7 +192,10 @@ namespace Gartetix.GartetixX.Data
                 try
                 {
                     aContext.SaveChanges();
-                    StoredDocument.StoredDocumentBinaryID = StoredDocument.StoredDocumentBinary.BinaryDocumentID;
+                    if (StoredDocument.StoredDocumentBinary != null)
+                    {
+                        StoredDocument.StoredDocumentBinaryID = StoredDocument.StoredDocumentBinary.BinaryDocumentID;
+                    }
                     aContext.Entry(StoredDocument).State = System.Data.Entity.EntityState.Modified;
                     aContext.SaveChanges();
                 }
