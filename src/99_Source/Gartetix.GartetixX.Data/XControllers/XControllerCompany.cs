@@ -236,6 +236,7 @@ public static class XControllerCompany
 
         //--- CompanyImage
         bool lImagesChanged = false;
+        int? lOldCompanyImageId = lCompany.CompanyImageID;
 
         if(aDataToUpdate.CompanyImageID == null && aDataToUpdate.CompanyImage == null)
             lImagesChanged = true;
@@ -261,11 +262,12 @@ public static class XControllerCompany
         if (lImagesChanged)
         {
             //--- Delete current CompanyImage
-            BinaryImage lCompanyBinaryImage = aDbContext.BinaryImages.Find(lCompany.CompanyImageID);
+            BinaryImage lCompanyBinaryImage = aDbContext.BinaryImages.Find(lOldCompanyImageId);
             if (lCompanyBinaryImage != null)
             {
                 aDbContext.BinaryImages.Remove(lCompanyBinaryImage);
-                lCompany.CompanyImageID = null;
+                if (lCompany.CompanyImage == lCompanyBinaryImage)
+                    lCompany.CompanyImageID = null;
             }
         }
 
@@ -312,7 +314,7 @@ public static class XControllerCompany
             XControllerDelete.DeleteEntities(aEnvironment, lFunctionsToDelete, aDbContext);
         }
 
-        foreach (CompanyFunction lCompanyFunction in lCompany.CompanyFunctions.Where(s => lFunctionsToDelete.Any(f => f.CompanyFunctionID == s.CompanyFunctionID)))
+        foreach (CompanyFunction lCompanyFunction in lCompany.CompanyFunctions.Where(s => !lFunctionsToDelete.Any(f => f.CompanyFunctionID == s.CompanyFunctionID)).ToList())
         {
             if (lCompanyFunction.Function != null)
                 aDbContext.Entry(lCompanyFunction.Function).State = System.Data.Entity.EntityState.Modified;
@@ -327,7 +329,7 @@ public static class XControllerCompany
             {
                 lCompanyFunction.CreatedByID = aEnvironment.CurrentUserId;
                 lCompanyFunction.CreationDate = DateTime.Now;
-                aDbContext.Entry(lCompanyFunction).State = System.Data.Entity.EntityState.Unchanged;
+                aDbContext.Entry(lCompanyFunction).State = System.Data.Entity.EntityState.Added;
             }
         }
 
