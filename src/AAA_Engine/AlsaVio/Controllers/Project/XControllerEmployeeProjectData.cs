@@ -322,6 +322,8 @@ namespace Gartetix.GartetixX.Data
                                                                             LastModifiedByID = aEnvironment.CurrentUserId,
                                                                             LastModifiedDate = DateTime.Now,
                                                                             Attribute = lNewEmployeeAttributeValue.Attribute,
+                                                                            AttributeID = lNewEmployeeAttributeValue.AttributeID,
+                                                                            Value = lNewEmployeeAttributeValue.Value,
                                                                             EmployeeProjectDataID = null,
                                                                             Employee = null,
                                                                             EmployeeProjectData = lEmployeeProjectData,
@@ -481,7 +483,7 @@ namespace Gartetix.GartetixX.Data
 
             //Checks if the image is standard and the imageid is not the same as the one from employee
             if ((lEmployeeProjectData.UseStandardEmployeeImage
-                   && lEmployeeProjectData.Employee.EmployeeImageID != null
+                   && lEmployeeProjectData.Employee?.EmployeeImageID != null
                      && lEmployeeProjectData.BinaryImageID != null
                      && lEmployeeProjectData.Employee.EmployeeImageID != lEmployeeProjectData.BinaryImageID)
                      //The image id has been deleted => The new one is either null or <= 0
@@ -495,7 +497,7 @@ namespace Gartetix.GartetixX.Data
 
                 if (lEmployeeProjectData.UseStandardEmployeeImage)
                 {
-                    lEmployeeProjectData.BinaryImageID = lEmployeeProjectData.Employee.EmployeeImageID;
+                    lEmployeeProjectData.BinaryImageID = lEmployeeProjectData.Employee?.EmployeeImageID;
                 }
             }
             else if (lEmployeeProjectData.BinaryImageID != aNewEmployeeProjectData.BinaryImageID)
@@ -535,7 +537,7 @@ namespace Gartetix.GartetixX.Data
 
             if (lEmployeeProjectData.UseStandardEmployeeFunctions)
             {
-                List<EmployeeFunction> lFunctionsToDelete = aDbContext.EmployeeFunctions.Where(t => t.EmployeeID == lEmployeeProjectData.EmployeeID)
+                List<EmployeeFunction> lFunctionsToDelete = aDbContext.EmployeeFunctions.Where(t => t.EmployeeProjectDataID == lEmployeeProjectData.EmployeeProjectDataID)
                                                    .Include(s => s.Function)
                                                    .ToList();
 
