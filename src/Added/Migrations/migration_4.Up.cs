@@ -342,6 +342,7 @@ namespace Gartetix.GartetixX.Data
             AddColumn("dbo.Projects", "FooterRTF", c => c.String());
             // Typ wie in migration_5.Down(); migration_5.Up() entfernt die Spalte wieder
             AddColumn("dbo.CompanyProjectDatas", "Project_ProjectID", c => c.Int(nullable: false));
+            Sql("UPDATE dbo.CompanyProjectDatas SET Project_ProjectID = ProjectID");
             AddColumn("dbo.Reports", "InviteTextFontSize", c => c.Single(nullable: false));
             AddColumn("dbo.ReportCollections", "GlobalReportTitle", c => c.String(maxLength: 4000));
             AddColumn("dbo.ReportCollections", "EndlessProtocol", c => c.Boolean(nullable: false));
