@@ -32,7 +32,7 @@ namespace Gartetix.GartetixX.Data
                 Type = aType,
                 Address = anAddress,
                 EmployeeProjectDataID = anEmployeeProjectDataID,
-                IsDefault = false
+                IsDefault = aDefaultFlag
             };
         }
 
