@@ -27,7 +27,7 @@ namespace Gartetix.GartetixX.Data
                 Type = aType,
                 Number = aNumber,
                 EmployeeProjectDataID = anEmployeeProjectDataID,
-                IsDefault = false
+                IsDefault = aDefaultFlag
             };
         }
         #region EmployeeProjectDataTelephone - Project
