@@ -596,7 +596,10 @@ namespace Gartetix.GartetixX.Data
             if (aCompany.MotherCompanyID != null && aCompany.MotherCompanyID > 0 && aCompany.MotherCompanyID != aRecursiveCallingCompanyID)
             {
                 bool containsMotherCompany = false;
-                containsMotherCompany = aContext.CompanyProjectData.Any(cpd => cpd.ProjectID == aProjectId && cpd.CompanyID == aCompany.MotherCompanyID && !cpd.IsDeleted);
+                CompanyProjectData existingMotherCDP = aContext.CompanyProjectData.FirstOrDefault(cpd => cpd.ProjectID == aProjectId && cpd.CompanyID == aCompany.MotherCompanyID && !cpd.IsDeleted);
+                containsMotherCompany = existingMotherCDP != null;
+                if (containsMotherCompany)
+                    retval.MotherCompanyID = existingMotherCDP.CompanyProjectDataID;
 
                 if (!containsMotherCompany)
                 {
@@ -613,7 +616,8 @@ namespace Gartetix.GartetixX.Data
                 {
                     CompanyProjectData motherCDP = CreateCompanyProjectDataFromCompany(motherCompany, aProjectId,
                         aRecursiveCallingCompanyID == 0 ? aCompany.CompanyID : aRecursiveCallingCompanyID);
-                    retval.MotherCompanyID = motherCDP.CompanyProjectDataID;
+                    if (motherCDP.CompanyProjectDataID > 0)
+                        retval.MotherCompanyID = motherCDP.CompanyProjectDataID;
                 }
                 aContext.DetachAll(true);
             }
