@@ -185,7 +185,7 @@ namespace Gartetix.GartetixX.Data
 
                     dt.AsEnumerable().ToList().ForEach(x =>
                     {
-                        if (x[0] == null || x[0] == DBNull.Value)
+                        if (x[1] == null || x[1] == DBNull.Value)
                         {
                             dt.Rows.Remove(x);
                         }
