@@ -70,7 +70,7 @@ namespace Gartetix.GartetixX.Data
                 $"(ProjectID in (select ProjectID from UserRightsSets as urs left join UserUsers as uu on uu.User_UserID = urs.UserId where uu.User_UserID1 = {aUserId} and ReportCollectionID is NULL and [{(aCheckIsEnabled ? "IsEnabled" : "IsVisible")}] = 1 and [IsDeleted] = 0) or " +
                 // Default-Rights on Project
                 $"((ProjectID in (select ProjectID from UserRightsSets as urs left join UserUsers as uu on uu.User_UserID = urs.UserId where uu.User_UserID1 = {aUserId} and ReportCollectionID is NULL and [{(aCheckIsEnabled ? "IsEnabled" : "IsVisible")}] is NULL and [IsDeleted] = 0) or " +
-                $"ProjectID not in (select ProjectID from UserRightsSets as urs left join UserUsers as uu on uu.User_UserID = urs.UserId where uu.User_UserID1 = {aUserId} and ReportCollectionID is NULL and [IsDeleted] = 0)) and " +
+                $"ProjectID not in (select ProjectID from UserRightsSets as urs left join UserUsers as uu on uu.User_UserID = urs.UserId where uu.User_UserID1 = {aUserId} and ProjectID is not NULL and ReportCollectionID is NULL and [IsDeleted] = 0)) and " +
                 $"exists (select ProjectId from UserRightsSets where [IsDefaultProject] = 1 and [{(aCheckIsEnabled ? "IsEnabled" : "IsVisible")}] = 1 and [IsDeleted] = 0)" +
                 $"))))" +
                 $");"
@@ -90,11 +90,11 @@ namespace Gartetix.GartetixX.Data
         public static List<Project> GetProjectsByRightsButNotSureIfNeeded(Entities aEntities, int aUserId, bool aCheckIsEnabled, int aProjectId)
         {
             string query =
-                $"Select * from Projects where ProjectID not in ({aProjectId}) and ProjectID in " +
+                $"Select * from Projects where ProjectID not in ({aProjectId}) and (ProjectID in " +
                 $"(select ProjectID from UserRightsSets where Userid = {aUserId} and ReportCollectionID is NULL and IsVisible = 1 and (IsEnabled = 1 or IsEnabled ={(aCheckIsEnabled ? "1" : "0")})) or " +
-                $"(ProjectID not in (select ProjectID from UserRightsSets where Userid = {aUserId} and ReportCollectionID is NULL) and exists " +
+                $"(ProjectID not in (select ProjectID from UserRightsSets where Userid = {aUserId} and ProjectID is not NULL and ReportCollectionID is NULL) and exists " +
                 $"(select ProjectId from UserRightsSets where IsDefaultProject = 1 and IsVisible = 1 and (IsEnabled = 1 or IsEnabled = {(aCheckIsEnabled ? "1" : "0")})) and ProjectID not in " +
-                $"(SELECT ProjectID FROM UserRightsSets WHERE Userid = {aUserId} and ProjectID is not NULL));";
+                $"(SELECT ProjectID FROM UserRightsSets WHERE Userid = {aUserId} and ProjectID is not NULL)));";
 
             return aEntities.Projects.SqlQuery(query).ToList();
         }
