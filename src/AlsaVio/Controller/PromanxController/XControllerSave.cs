@@ -552,7 +552,7 @@ namespace Gartetix.GartetixX.Data
 
                         if (lTaskItems.Any())
                         {
-                            string lStringWithMaxValue = lTaskItems.Max(s => s.TaskItemCode);
+                            string lStringWithMaxValue = lTaskItems.Select(s => s.TaskItemCode).OrderBy(s => s == null ? 0 : s.Split('.').Last().Length).ThenBy(s => s == null ? string.Empty : s.Split('.').Last()).Last();
                             if (lStringWithMaxValue.Contains("."))
                             {
                                 lStringWithMaxValue = lStringWithMaxValue.Split('.').Last();
