@@ -229,7 +229,7 @@ namespace Gartetix.GartetixX.Data
                                                                                 .Where(s => (s.ItemStatus.StatusType == ReportItemStatusType.Deferred || s.ItemStatus.StatusType == ReportItemStatusType.Resubmission) &&
                                                                                             !s.Reactivated &&
                                                                                             s.DeferredUntil <= lTargetDate &&
-                                                                                            (s.Report.ReportID == aCurrentReport.RootID || s.Report.RootID == aCurrentReport.RootID)
+                                                                                            ((s.Report.ReportID == aCurrentReport.RootID || s.Report.RootID == aCurrentReport.RootID) && s.Report.ReportCode.CompareTo(aCurrentReport.ReportCode) < 0)
                                                                                     )
                                                                                 .ToList();
                         }                        
