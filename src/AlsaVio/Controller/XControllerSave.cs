@@ -371,7 +371,7 @@ namespace Gartetix.GartetixX.Data {
                     }
                     var lCountSameReportItemCodes = aContext.Database.SqlQuery<int>(lSql, lReportItemCode ?? string.Empty).Single();
                     if (lCountSameReportItemCodes > 1) {
-                        while (lCountSameReportItemCodes > 1) {
+                        do {
                             if (aReportItem.ParentReportItemID.HasValue) {
                                 lReportItemCode = ReportItem.IncreaseReportItemCode(aEnvironment, lReportItemCode, (int)aReportItem.ParentReportItemID, aContext);
                                 lSql = $"SELECT COUNT(*) FROM ReportItems WHERE IsDeleted = 0 AND IsRoot = 1 AND ParentReportItemID = {aReportItem.ParentReportItemID} AND ReportID = {aReportItem.ReportID} AND ReportItemCode = @p0";
@@ -380,7 +380,7 @@ namespace Gartetix.GartetixX.Data {
                                 lSql = $"SELECT COUNT(*) FROM ReportItems WHERE IsDeleted = 0 AND IsRoot = 1 AND ParentReportItemID is NULL AND ReportID = {aReportItem.ReportID} AND ReportItemCode = @p0";
                             }
                             lCountSameReportItemCodes = aContext.Database.SqlQuery<int>(lSql, lReportItemCode ?? string.Empty).Single();
-                        }
+                        } while (lCountSameReportItemCodes > 0);
                         aReportItem.ReportItemCode = lReportItemCode;
                         aContext.SaveChanges();
                     }
