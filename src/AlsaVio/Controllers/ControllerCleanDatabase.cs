@@ -33,6 +33,8 @@ namespace Gartetix.GartetixX.Data
 		
 		public static bool DeleteOrphans_SQLCE(CurrentUserEnvironment aEnvironment, bool aUseMessageProgress, Entities aContext)
 		{
+			System.Data.Entity.DbContextTransaction iTransaction = null;
+			bool iCommitTransaction = false;
 			try
 			{
 				ErrorLogger.StaticLogger.Log(ErrorLogLevel.Diagnostic, "XControllerCleanDatabase.DeleteOrphans", "Start");
@@ -41,8 +43,8 @@ namespace Gartetix.GartetixX.Data
 				  // Disable all filters.
 				aContext.Configuration.AutoDetectChangesEnabled = false;
 				int iChanges = 1;
-				System.Data.Entity.DbContextTransaction iTransaction = aContext.Database.CurrentTransaction;
-				bool iCommitTransaction = (iTransaction == null);
+				iTransaction = aContext.Database.CurrentTransaction;
+				iCommitTransaction = (iTransaction == null);
 				if (iCommitTransaction == true)
 				{
 					iTransaction = aContext.Database.BeginTransaction();
@@ -3381,6 +3383,17 @@ where
 			catch (Exception iException)
 			{
 				aEnvironment.Log(ErrorLogLevel.Warning, "XControllerCleanDatabase.DeleteOrphans", "Error while deleting orphaned data", iException);
+				if (iCommitTransaction == true && iTransaction != null && aContext.Database.CurrentTransaction == iTransaction)
+				{
+					try
+					{
+						iTransaction.Rollback();
+					}
+					finally
+					{
+						iTransaction.Dispose();
+					}
+				}
 				return false;
 			}
 			finally
