@@ -164,7 +164,7 @@ namespace Gartetix.GartetixX.Data
             else
             {
                 if (RightsManager.CurrentApplicationFamily == GartetixApplicationFamily.GartetixXOnline)
-                    ErrorLogger.StaticLogger.Log(aLogLevel, $"[{this.ConnectedMandate}]({this.CurrentUserId}) § " +  aLoggingControl?.ToString(), aMessage, anExceptionInfo);
+                    ErrorLogger.StaticLogger.Log(aLogLevel, $"[{this.ConnectedMandate}]({this.CurrentUser?.UserID}) § " +  aLoggingControl?.ToString(), aMessage, anExceptionInfo);
                 else
                     ErrorLogger.StaticLogger.Log(aLogLevel, aLoggingControl, aMessage, anExceptionInfo);
             }
