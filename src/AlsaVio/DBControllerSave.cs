@@ -212,6 +212,7 @@ namespace Gartetix.GartetixX.Data
 
                         // Also Set inactive //
                         aUnsavedChanges.ChangeTo_IsActive = true;
+                        aUnsavedChanges.IsActive = false;
                         lUser.IsActive = false;
                     }
 
