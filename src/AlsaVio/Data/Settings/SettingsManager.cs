@@ -551,7 +551,8 @@ namespace Gartetix.GartetixX.Data
 		public static string GetSettingsValueAsString(string aCategory, string aGroup, string aName, string aDefault, bool aFullSettingsList)
 		{
 			string userSettingsString = RightsManager.CurrentUserSettings;
-			List<Setting>userSettingsList = (dynamic)JsonToObject(userSettingsString);
+			JObject userSettingsObject = JsonToObject(userSettingsString) as JObject;
+			List<Setting>userSettingsList = userSettingsObject == null ? new List<Setting>() : userSettingsObject.Properties().Where(p => p.Value.Type == JTokenType.Object).Select(p => p.Value.ToObject<Setting>()).ToList();
 			Setting setting = userSettingsList.Find(s => s.SettingCategory == aCategory && s.SettingGroup == aGroup && s.SettingName == aName);
 
 			if (setting != null)
