@@ -94,11 +94,20 @@ namespace Gartetix.GartetixX.Data {
         if (!string.IsNullOrEmpty(aReportItem.ReportItemShort)) {
           aReportItem.NormalizedReportItem.ReportItemShort= tools.StringTools.NormalizeText(aReportItem.ReportItemShort).Truncate(4000);
         }
+        else {
+          aReportItem.NormalizedReportItem.ReportItemShort= null;
+        }
         if (!string.IsNullOrEmpty(aReportItem.ReportItemContentText)) {
           aReportItem.NormalizedReportItem.ReportItemContent= tools.StringTools.NormalizeText(aReportItem.ReportItemContentText).Truncate(4000);
         }
+        else {
+          aReportItem.NormalizedReportItem.ReportItemContent= null;
+        }
         if (!string.IsNullOrEmpty(aReportItem.ReportItemComment)) {
           aReportItem.NormalizedReportItem.ReportItemComment= tools.StringTools.NormalizeText(aReportItem.ReportItemComment).Truncate(4000);
+        }
+        else {
+          aReportItem.NormalizedReportItem.ReportItemComment= null;
         }
         aReportItem.NormalizedReportItem.InvolvedData=NormalizeListOfInvolved(aEnvironment, aReportItem.InvolvedEntities).Truncate(4000);
         aReportItem.NormalizedReportItem.MetaData= NormalizeReportItemMetaData(aEnvironment, aReportItem).Truncate(4000);
