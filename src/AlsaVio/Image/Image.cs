@@ -101,12 +101,13 @@ namespace Gartetix.GartetixX.Data
                     {
                         _imageName = value;
                         string oldName = RepositoryImagePath;
-                        this.RepositoryImagePath = Path.Combine(Path.GetDirectoryName(RepositoryImagePath), _imageName + Path.GetExtension(RepositoryImagePath));
+                        string newName = Path.Combine(Path.GetDirectoryName(oldName), _imageName + Path.GetExtension(oldName));
 
                         //Move file
                         try
                         {
-                            File.Move(oldName, RepositoryImagePath);
+                            File.Move(oldName, newName);
+                            this.RepositoryImagePath = newName;
                         }
                         catch (Exception ex)
                         {
