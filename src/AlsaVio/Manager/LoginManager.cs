@@ -69,12 +69,14 @@ namespace Gartetix.GartetixX.Data {
 				if(foundUser != null) {
 					if(!aEnvironment.IsInOfflineMode) {
 						try {
-							foundUser.FullName = wUser.DisplayName;
+							if(wUser != null) {
+								foundUser.FullName = wUser.DisplayName;
+							}
 							if(useWindowsGroups) {
 								var prxGroups = aContext.Users.Where(s => s.IsGroup && s.IsActive).ToList();
 								prxGroups = prxGroups.Where(s => !String.IsNullOrWhiteSpace(s.WindowsUserSID)).ToList();
 								if(prxGroups.Any()) {
-									var gartetixXWindowsGroups = prxGroups.Select(s => s.UserName).ToList();
+									var gartetixXWindowsGroups = prxGroups.Select(s => s.FullName).ToList();
 									var isInGroupNames = WindowsUserTools.CheckUserIsInGroup(foundUser.UserName, gartetixXWindowsGroups);
 									var lNotEligibleGroupNames = gartetixXWindowsGroups.Except(isInGroupNames).ToList();
 									if(foundUser.GroupsForThisUser.Any(s => lNotEligibleGroupNames.Contains(s.FullName))) {
