@@ -330,15 +330,16 @@ namespace Gartetix.GartetixX.Data{
 		[NotMapped]
 		public virtual ICollection<Department> CompanyDepartments {
 			get {
+				ICollection<Department> lResult = Departments.ToList ();
 				ICollection<Department> lToRemove = Departments.Where ( s => s.DepartmentShort == "" ).ToList ();
 
 				if ( lToRemove != null ) {
 					foreach ( var lEntry in lToRemove ) {
-						Departments.Remove ( lEntry );
+						lResult.Remove ( lEntry );
 					}
 				}
 
-				return this.Departments;
+				return lResult;
 			}
 		}
 
@@ -804,7 +805,7 @@ namespace Gartetix.GartetixX.Data{
 
 		public override string FilterPropertyTwo {
 			get {
-				return this.CompanyLong.ToLower();
+				return (this.CompanyLong ?? string.Empty).ToLower();
 			}
 		}
 		public override string FilterPropertyThree {
