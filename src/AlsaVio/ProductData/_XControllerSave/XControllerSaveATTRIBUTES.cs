@@ -142,7 +142,7 @@ namespace Gartetix.GartetixX.Data
                         }
                     }
                 }
-                if (aStatus == Status_AttributeSaving.NoErrors)
+                if (result && aStatus == Status_AttributeSaving.NoErrors)
                 {
                     aStatus = Status_AttributeSaving.Successfull;
                 }
