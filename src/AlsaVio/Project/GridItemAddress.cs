@@ -450,6 +450,7 @@ namespace Gartetix.GartetixX.Data
                 switch (FilterPropertyAdditionalEntityInformation)
                 {
                     case EntityModelType.Company:
+                    case EntityModelType.CompanyProjectData:
                         switch (WatchEntityType)
                         {
                             case TaskEntityType.Company:
@@ -467,6 +468,7 @@ namespace Gartetix.GartetixX.Data
                         }
                         break;
                     case EntityModelType.Employee:
+                    case EntityModelType.EmployeeProjectData:
                         switch (WatchEntityType)
                         {
                             case TaskEntityType.Employee:
