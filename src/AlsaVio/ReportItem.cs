@@ -28,7 +28,7 @@ namespace Gartetix.GartetixX.Data
                 {
                     if (this.ReportID > 0 || Report != null)
                     {
-                        lReport = aContext.Reports.AsNoTracking().Include(a => a.ReportAttributeValues.Select(b => b.Attribute)).FirstOrDefault(x => x.ReportID == this.ReportID);
+                        lReport = aContext.Reports.AsNoTracking().Include(a => a.ReportAttributeValues.Select(b => b.Attribute)).FirstOrDefault(x => x.ReportID == this.ReportID) ?? Report;
                         lReportCollection = lReport.ReportCollection;
                         if (lReportCollection == null)
                         {
