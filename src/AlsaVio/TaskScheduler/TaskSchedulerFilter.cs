@@ -329,7 +329,7 @@ namespace Gartetix.GartetixX.Data
                     lCheckSQLString = string.Format("SELECT MAX(CreationDate) AS CreationDate, MAX(ModDate) AS ModDate, MAX(Deletiondate) AS Deletiondate " +
                             "FROM(SELECT MAX(InvolvedEntities.CreationDate) AS CreationDate, MAX(InvolvedEntities.LastModifiedDate) AS ModDate, MAX(InvolvedEntities.DeletionDate) AS Deletiondate " +
                                       "FROM InvolvedEntities JOIN ReportItems ON InvolvedEntities.ReportItemID = ReportItems.ReportItemID " +
-                                      "JOIN ReportItemStatus ON ReportItems.ItemStatusID = ReportItemStatus.ItemStatusID WHERE InvolvedEntities.InvolvedEntityID IN({0}) AND InvolvedEntities.DueDateIsToBe >= '{1}' " +
+                                      "JOIN ReportItemStatus ON ReportItems.ItemStatusID = ReportItemStatus.ItemStatusID WHERE InvolvedEntities.EmployeeProjectDataID IN({0}) AND InvolvedEntities.DueDateIsToBe >= '{1}' " +
                                         "AND ReportItemStatus.StatusType NOT IN(4,6) " +
                                  "UNION " +
                                  "SELECT MAX(TaskItems.CreationDate) AS CreationDate, MAX(TaskItems.LastModifiedDate) AS ModDate, MAX(TaskItems.DeletionDate) AS Deletiondate " +
@@ -359,7 +359,7 @@ namespace Gartetix.GartetixX.Data
                     lCheckSQLString = string.Format("SELECT MAX(CreationDate) AS CreationDate, MAX(ModDate) AS ModDate, MAX(Deletiondate) AS Deletiondate " +
                             "FROM(SELECT MAX(InvolvedEntities.CreationDate) AS CreationDate, NULL AS ModDate, NULL AS Deletiondate " +
                                       "FROM InvolvedEntities JOIN ReportItems ON InvolvedEntities.ReportItemID = ReportItems.ReportItemID " +
-                                      "JOIN ReportItemStatus ON ReportItems.ItemStatusID = ReportItemStatus.ItemStatusID WHERE InvolvedEntities.InvolvedEntityID IN({0}) AND InvolvedEntities.DueDateIsToBe >= '{1}' " +
+                                      "JOIN ReportItemStatus ON ReportItems.ItemStatusID = ReportItemStatus.ItemStatusID WHERE InvolvedEntities.EmployeeProjectDataID IN({0}) AND InvolvedEntities.DueDateIsToBe >= '{1}' " +
                                         "AND ReportItemStatus.StatusType NOT IN(4,6) " +
                                  "UNION " +
                                  "SELECT MAX(TaskWatchItems.CreationDate) AS CreationDate, MAX(TaskWatchItems.LastModifiedDate) AS ModDate, MAX(TaskWatchItems.DeletionDate) AS Deletiondate " +
@@ -635,7 +635,7 @@ namespace Gartetix.GartetixX.Data
                 _watchedProjectIdsByAddressess = new HashSet<int>((from s in aContext.EmployeeProjectData
                                                                    where (_watchedEmployeePDIds.Contains(s.EmployeeProjectDataID) || _watchedUserEmployeePDIds.Contains(s.EmployeeProjectDataID))
                                                                    select s.ProjectID));
-                _watchedProjectIdsByAddressess.UnionWith((from s in aContext.EmployeeProjectData
+                _watchedProjectIdsByAddressess.UnionWith((from s in aContext.CompanyProjectData
                                                           where (_watchedCompanyPDIds.Contains(s.CompanyProjectDataID) || _watchedUserCompanyPDIds.Contains(s.CompanyProjectDataID))
                                                           select s.ProjectID));
                 string lGetIdsFromTableSQL = string.Format("SELECT TaskItem_TaskItemID FROM TaskItemUsers WHERE User_UserID IN ({0})", string.Join(",", _watchedUserIds));
