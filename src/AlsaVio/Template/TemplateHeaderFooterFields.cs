@@ -93,7 +93,7 @@ namespace Gartetix.GartetixX.Data
         {
             get
             {
-                if (_project.ProjectAuthor == null)
+                if (_project == null || _project.ProjectAuthor == null)
                 {
                     return string.Empty;
                 }
@@ -108,7 +108,7 @@ namespace Gartetix.GartetixX.Data
         {
             get
             {
-                if (_project.ProjectAuthor == null)
+                if (_project == null || _project.ProjectAuthor == null)
                 {
                     return string.Empty;
                 }
@@ -123,7 +123,7 @@ namespace Gartetix.GartetixX.Data
         {
             get
             {
-                if (_project.ProjectAuthor == null)
+                if (_project == null || _project.ProjectAuthor == null)
                 {
                     return string.Empty;
                 }
@@ -138,7 +138,7 @@ namespace Gartetix.GartetixX.Data
         {
             get
             {
-                if (_project.ProjectAuthor == null)
+                if (_project == null || _project.ProjectAuthor == null)
                 {
                     return string.Empty;
                 }
@@ -153,7 +153,7 @@ namespace Gartetix.GartetixX.Data
         {
             get
             {
-                if (_project.ProjectAuthor == null)
+                if (_project == null || _project.ProjectAuthor == null)
                 {
                     return string.Empty;
                 }
@@ -168,7 +168,7 @@ namespace Gartetix.GartetixX.Data
         {
             get
             {
-                if (_project.ProjectAuthor == null)
+                if (_project == null || _project.ProjectAuthor == null)
                 {
                     return string.Empty;
                 }
@@ -190,7 +190,7 @@ namespace Gartetix.GartetixX.Data
         {
             get
             {
-                if (_project.ProjectAuthor == null)
+                if (_project == null || _project.ProjectAuthor == null)
                 {
                     return string.Empty;
                 }
@@ -213,7 +213,7 @@ namespace Gartetix.GartetixX.Data
         {
             get
             {
-                if (_project.ProjectAuthor == null)
+                if (_project == null || _project.ProjectAuthor == null)
                 {
                     return string.Empty;
                 }
@@ -236,7 +236,7 @@ namespace Gartetix.GartetixX.Data
         {
             get
             {
-                if (_project.ProjectAuthor == null)
+                if (_project == null || _project.ProjectAuthor == null)
                 {
                     return string.Empty;
                 }
@@ -544,7 +544,7 @@ namespace Gartetix.GartetixX.Data
                     }
                     else
                     {
-                        return _report.GetReportStatusLocalizedString(_setting.CultureInfoForPrinting, true);
+                        return _report.GetReportStatusLocalizedString(_targetCulture, true);
                     }
                 }
             }
