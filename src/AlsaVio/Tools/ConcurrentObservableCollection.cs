@@ -92,8 +92,9 @@ namespace Gartetix.GartetixX.Data
             _lockSlim.EnterWriteLock();
             try
             {
+                T oldItem = Items[index];
                 Items[index] = newItem;
-                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, newItem, newItem, index));
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, newItem, oldItem, index));
             }
             finally
             {
