@@ -116,7 +116,6 @@ namespace Gartetix.GartetixX.Data.UnsavedChanges {
             set {
                 if (value == false)
                 {// Reset changes.
-                    _storedDocumentID = 0;
                     ChangeTo_TargetFilePath = false;
                     ChangeTo_ReportID = false;
                     ChangeTo_ReportCollectionID = false;
@@ -131,9 +130,6 @@ namespace Gartetix.GartetixX.Data.UnsavedChanges {
                     ChangeTo_StoredDocumentOriginalFileName = false;
                     ChangeTo_StoredDocumentOriginalFileExtension = false;
                     ChangeTo_IsDeleted = false;
-                    _reportID = null;
-                    _reportCollectionID = null;
-                    _projectID = null;
                     _originalDocument = null;
                     _modifiedDocument = null;
                 }
