@@ -80,6 +80,7 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0001);
+									return false;
 								}
 							}
 							if (aContext.ReportCollectionDefaultMailTextblocks.Where(s => s.ReportCollection.Folder.ProjectID == lProjectId).Any(s => s.TextBlockTemplate.ProjectID != lProjectId))
@@ -110,6 +111,7 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0002);
+									return false;
 								}
 							}
 
@@ -141,6 +143,7 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0008);
+									return false;
 								}
 							}
 							if (aContext.ReportTextBlocks.Where(s => s.Report.ReportCollection.Folder.ProjectID == lProjectId).Any(s => s.TextBlockTemplate.ProjectID != lProjectId))
@@ -171,6 +174,7 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0006);
+									return false;
 								}
 							}
 							if (aContext.AgendaTextBlocks.Where(s => s.Agenda.ReportCollection.Folder.ProjectID == lProjectId).Any(s => s.TextBlockTemplate.ProjectID != lProjectId))
@@ -201,6 +205,7 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0010);
+									return false;
 								}
 							}
 							if (aContext.ReportCollections.Where(s => s.Folder.ProjectID == lProjectId).Any(s => (s.ReportItemTextblockForItemsThatAreNotRoot != null && s.ReportItemTextblockForItemsThatAreNotRoot.ProjectID != lProjectId) || (s.ReportItemTextblockForRoot != null && s.ReportItemTextblockForRoot.ProjectID != lProjectId)))
@@ -208,7 +213,7 @@ namespace Gartetix.GartetixX.Data
 								ErrorLogger.StaticLogger.Log(ErrorLogLevel.Debug, "DbFixes.CheckAndTryFix_IncorrectTextblockUsages", "ReportItemDefaultTextBlocks Identified.", null);
 								try
 								{
-									List<ReportCollection> lReportCollections = aContext.ReportCollections.Include(s => s.ReportItemTextblockForItemsThatAreNotRoot).Include(s => s.ReportItemTextblockForRoot).Where(s => s.Folder.ProjectID == lProjectId && (s.ReportItemTextblockForItemsThatAreNotRoot.ProjectID != lProjectId)).ToList();
+									List<ReportCollection> lReportCollections = aContext.ReportCollections.Include(s => s.ReportItemTextblockForItemsThatAreNotRoot).Include(s => s.ReportItemTextblockForRoot).Where(s => s.Folder.ProjectID == lProjectId && (s.ReportItemTextblockForItemsThatAreNotRoot.ProjectID != lProjectId || s.ReportItemTextblockForRoot.ProjectID != lProjectId)).ToList();
 									while (lReportCollections.Any(s => (s.ReportItemTextblockForItemsThatAreNotRoot != null && s.ReportItemTextblockForItemsThatAreNotRoot.ProjectID != lProjectId) || (s.ReportItemTextblockForRoot != null && s.ReportItemTextblockForRoot.ProjectID != lProjectId)))
 									{
 										TextBlockTemplate lFaultyTemplate = null;
@@ -258,6 +263,7 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0003);
+									return false;
 								}
 							}
 							aContext.DisableAllFilters();
@@ -281,6 +287,8 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0004);
+									aContext.EnableAllFilters();
+									return false;
 								}
 							}
 							if (aContext.ReportCollectionDefaultMailTextblocks.Where(s => s.ReportCollection.Folder.ProjectID == lProjectId).Any(s => !s.IsDeleted && s.TextBlockTemplate.IsDeleted))
@@ -302,6 +310,8 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0005);
+									aContext.EnableAllFilters();
+									return false;
 								}
 							}
 							if (aContext.ReportCollectionDefaultAgendaTextblocks.Where(s => s.ReportCollection.Folder.ProjectID == lProjectId).Any(s => !s.IsDeleted && s.TextBlockTemplate.IsDeleted))
@@ -323,6 +333,8 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0009);
+									aContext.EnableAllFilters();
+									return false;
 								}
 							}
 							if (aContext.ReportTextBlocks.Where(s => s.Report.ReportCollection.Folder.ProjectID == lProjectId).Any(s => !s.IsDeleted && s.TextBlockTemplate.IsDeleted))
@@ -344,6 +356,8 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0007);
+									aContext.EnableAllFilters();
+									return false;
 								}
 							}
 							if (aContext.AgendaTextBlocks.Where(s => s.Agenda.ReportCollection.Folder.ProjectID == lProjectId).Any(s => !s.IsDeleted && s.TextBlockTemplate.IsDeleted))
@@ -365,12 +379,14 @@ namespace Gartetix.GartetixX.Data
 									lTransaction.Rollback();
 									lTransaction.Dispose();
 									aStatus.Add(ErrorCodes.TexBl0011);
+									aContext.EnableAllFilters();
+									return false;
 								}
 							}
 							aContext.EnableAllFilters();
 						}
 						//Done with iteration over all projects.
-						if (SetFixedFlag)
+						if (SetFixedFlag && !aStatus.Any())
 						{
 							foreach (Project lProject in lProjects)
 							{
@@ -389,6 +405,7 @@ namespace Gartetix.GartetixX.Data
 						ErrorLogger.StaticLogger.Log(ErrorLogLevel.Error, "DbFixes.CheckAndTryFix_IncorrectTextblockUsages", "Error during transaction commit. Rollback Transaction.", e);
 						lTransaction.Rollback();
 						lTransaction.Dispose();
+						return false;
 					}
 				}
 			}
