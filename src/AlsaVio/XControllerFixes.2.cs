@@ -109,6 +109,7 @@ namespace Gartetix.GartetixX.Data
                                     lUsedAgendaID = lAgenda.AgendaID;
                                 }
                                 r.DocumentNumber = StringTools.ParseDocumentNumberForMacroText(r.CreateDocumentNumberMacroList(lProject.ProjectID, r.PredecessorID, r.ReportCollectionID, lUsedAgendaID, aContext), r.DocumentNumber);
+                                aContext.Entry(r).State = EntityState.Modified;
                             }
                             //Fill collection defaults with lLastReport or Blank
                             if (lReports != null && lReports.Any())
