@@ -684,7 +684,7 @@ namespace Gartetix.GartetixX.Data
             {
                 try
                 {
-                    string lSqlCommand = string.Format("UPDATE ReportCollectionSettings SET DateFormatForColumns = '{0}' WHERE DateFormatForColumns is NULL OR DateFormatForColumns='' OR DateFormatForColumns LIKE '%[%';",
+                    string lSqlCommand = string.Format("UPDATE ReportCollectionSettings SET DateFormatForColumns = '{0}' WHERE DateFormatForColumns is NULL OR DateFormatForColumns='' OR DateFormatForColumns LIKE '%[[]%';",
                         EnumHelper.GetDescription(ItemDateFormatForColumns.DateFormatOne));
 
                     aContext.Database.ExecuteSqlCommand(lSqlCommand);
