@@ -146,7 +146,7 @@ namespace Gartetix.GartetixX.Data {
                 {
                     aValue = true;
                 }
-                else if (aReportItem.Predecessor != null && aReportItem.Predecessor.UseDayFormat != aReportItem.UseDayFormat && aReportItem.Predecessor.HistoricInvolvedIdsToBeCrossedThroughDateTimeAsString != aReportItem.HistoricInvolvedIdsToBeCrossedThroughDateTimeAsString)
+                else if (aReportItem.Predecessor != null && (aReportItem.Predecessor.UseDayFormat != aReportItem.UseDayFormat || aReportItem.Predecessor.HistoricInvolvedIdsToBeCrossedThroughDateTimeAsString != aReportItem.HistoricInvolvedIdsToBeCrossedThroughDateTimeAsString))
                 {
                     aValue = true;
                 }
@@ -417,7 +417,8 @@ namespace Gartetix.GartetixX.Data {
 			catch (Exception e)
             {
 				aStatus = Status_ReportItemSaving.Error_Unspecified_ToPhenix;
-				aEnvironment.Log(ErrorLogLevel.Notice, "XControllerSave.SaveNewReportItem", string.Format("Error while saving new item.", e));
+				aEnvironment.Log(ErrorLogLevel.Notice, "XControllerSave.SaveNewReportItem", string.Format("Error while saving new item. {0}", e));
+				return null;
 			}
 
             return lNewReportItem;
