@@ -233,7 +233,7 @@ namespace Gartetix.GartetixX.Data
 							lSQL = string.Format("SELECT TOP 1 ReportTextBlockID FROM ReportTextBlocks WHERE ReportID = {0} AND TextBlockTemplateID = {1} AND ReportTextBlockPosition = {2}", lResult.ReportID, lResult.TextBlockTemplateID, lResult.PositionType);
 							lIdToStay = aContext.Database.SqlQuery<int>(lSQL).First();
 
-							lSQL = string.Format("DELETE FROM ReportTextBlocks WHERE ReportID = {0} AND TextBlockTemplateID = {1} AND ReportTextBlockPosition = {2} AND ReportTextBlockID NOT IN ({3})", lResult.ReportID, lResult.TextBlockTemplateID, lResult.PositionType, lIdToStay);
+							lSQL = string.Format("DELETE FROM ReportTextBlocks WHERE ReportID = {0} AND TextBlockTemplateID = {1} AND ReportTextBlockPosition = {2} AND ReportTextBlockID NOT IN (SELECT MIN(ReportTextBlockID) FROM ReportTextBlocks WHERE ReportID = {0} AND TextBlockTemplateID = {1} AND ReportTextBlockPosition = {2} GROUP BY SortingNumber)", lResult.ReportID, lResult.TextBlockTemplateID, lResult.PositionType);
 							aContext.Database.ExecuteSqlCommand(lSQL);
 						}
 
@@ -364,7 +364,7 @@ namespace Gartetix.GartetixX.Data
 						{
 							ReportItemStatusType lStatusType = (ReportItemStatusType)lStatusTypeId;
 
-							List<ReportItemStatus> lDoubleStati = aContext.ReportItemStatus.Where(s => s.StatusType == lStatusType && s.ReportCollectionID == lReportCollectionId).ToList();
+							List<ReportItemStatus> lDoubleStati = aContext.ReportItemStatus.Where(s => s.StatusType == lStatusType && s.ReportCollectionID == lReportCollectionId && !s.IsDeleted).ToList();
 
 							if (lDoubleStati != null && lDoubleStati.Any())
 							{
