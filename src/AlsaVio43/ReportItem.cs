@@ -250,7 +250,7 @@ namespace Gartetix.GartetixX.Data
             get
             {
                 string lResult = String.Empty;
-                switch (this.SettingForPrint.ItemCodeDesignForReport)
+                switch (this.SettingForPrint != null ? this.SettingForPrint.ItemCodeDesignForReport : ItemCodeDesign.ReportandReportItemCode)
                 {
                     case (ItemCodeDesign.ReportCollectionShort):
                         lResult = String.Format("{0} {1}", this.Report.ReportCollection.CollectionShort, this.ReportItemCode);
@@ -374,34 +374,35 @@ namespace Gartetix.GartetixX.Data
 
                     if (string.IsNullOrWhiteSpace(this.ItemStatus.ItemStatusDisplayName))
                     {
+                        CultureInfo lPrintCulture = this.SettingForPrint != null ? this.SettingForPrint.CultureInfoForPrinting : null;
                         switch (lStatusType)
                         {
                             case ReportItemStatusType.Open:
-                                lResult = ProLocalization.resMan.GetString("StatusOpen", this.SettingForPrint.CultureInfoForPrinting);                        
+                                lResult = ProLocalization.resMan.GetString("StatusOpen", lPrintCulture);                        
                                 break;
                             case ReportItemStatusType.Completed:
-                                lResult = ProLocalization.resMan.GetString("StatusCompleted", this.SettingForPrint.CultureInfoForPrinting);
+                                lResult = ProLocalization.resMan.GetString("StatusCompleted", lPrintCulture);
                                 break;
                             case ReportItemStatusType.Deferred:
-                                lResult = ProLocalization.resMan.GetString("StatusDeferred", this.SettingForPrint.CultureInfoForPrinting);
+                                lResult = ProLocalization.resMan.GetString("StatusDeferred", lPrintCulture);
                                 break;
                             case ReportItemStatusType.Canceled:
-                                lResult = ProLocalization.resMan.GetString("StatusCanceled", this.SettingForPrint.CultureInfoForPrinting);
+                                lResult = ProLocalization.resMan.GetString("StatusCanceled", lPrintCulture);
                                 break;
                             case ReportItemStatusType.InProgress:
-                                lResult = ProLocalization.resMan.GetString("StatusInProgress", this.SettingForPrint.CultureInfoForPrinting);
+                                lResult = ProLocalization.resMan.GetString("StatusInProgress", lPrintCulture);
                                 break;
                             case ReportItemStatusType.OneTimeInfo:
-                                lResult = ProLocalization.resMan.GetString("StatusOneTimeInfo", this.SettingForPrint.CultureInfoForPrinting);
+                                lResult = ProLocalization.resMan.GetString("StatusOneTimeInfo", lPrintCulture);
                                 break;
                             case ReportItemStatusType.PermanentInfo:
-                                lResult = ProLocalization.resMan.GetString("StatusPermanentInfo", this.SettingForPrint.CultureInfoForPrinting);
+                                lResult = ProLocalization.resMan.GetString("StatusPermanentInfo", lPrintCulture);
                                 break;
                             case ReportItemStatusType.Resubmission:
-                                lResult = ProLocalization.resMan.GetString("StatusResubmission", this.SettingForPrint.CultureInfoForPrinting);
+                                lResult = ProLocalization.resMan.GetString("StatusResubmission", lPrintCulture);
                                 break;
                             case ReportItemStatusType.PermanentTemplate:
-                                lResult = ProLocalization.resMan.GetString("StatusPermanent", this.SettingForPrint.CultureInfoForPrinting);
+                                lResult = ProLocalization.resMan.GetString("StatusPermanent", lPrintCulture);
                                 break;
                             default:
                                 break;
