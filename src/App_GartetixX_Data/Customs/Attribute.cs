@@ -314,6 +314,14 @@ namespace Gartetix.GartetixX.Data
                         IsProject = aAttribute.IsProject,
                         IsQRCode = aAttribute.IsQRCode,
                         IsReportCollection = aAttribute.IsReportCollection,
+                        IsReport = aAttribute.IsReport,
+                        IsReportItem = aAttribute.IsReportItem,
+                        IsTaskItem = aAttribute.IsTaskItem,
+                        PrintAttributeShort = aAttribute.PrintAttributeShort,
+                        PrintAttributeLong = aAttribute.PrintAttributeLong,
+                        PrintOptionShort = aAttribute.PrintOptionShort,
+                        PrintOptionLong = aAttribute.PrintOptionLong,
+                        SortingNumber = aAttribute.SortingNumber,
                         IsMandatory = aAttribute.IsMandatory,
                         ProjectID = aProjectId,
                     };
@@ -336,14 +344,19 @@ namespace Gartetix.GartetixX.Data
                             });
                         }
 
-                        int lDefaultValueOptionID = 0;
-                        int.TryParse(lNewAttribute.DefaultValue, out lDefaultValueOptionID);
-                        if (lDefaultValueOptionID != 0 && string.IsNullOrWhiteSpace(lNewAttribute.DefaultValue))
-                        {
-                            lNewAttribute.DefaultValue = lNewAttributeOptionS.FirstOrDefault(s => s.AttributeOptionShort == lAttributeOptionS.FirstOrDefault(a => a.AttributeOptionID == lDefaultValueOptionID).AttributeOptionShort).AttributeOptionID.ToString();
-                        }
                         bh.AttributeOptions.AddRange(lNewAttributeOptionS);
                         bh.SaveChanges();
+
+                        int lDefaultValueOptionID = 0;
+                        int.TryParse(lNewAttribute.DefaultValue, out lDefaultValueOptionID);
+                        if (lDefaultValueOptionID != 0 && !string.IsNullOrWhiteSpace(lNewAttribute.DefaultValue))
+                        {
+                            var lOldDefaultOption = lAttributeOptionS.FirstOrDefault(a => a.AttributeOptionID == lDefaultValueOptionID);
+                            var lNewDefaultOption = lOldDefaultOption == null ? null : lNewAttributeOptionS.FirstOrDefault(s => s.AttributeOptionShort == lOldDefaultOption.AttributeOptionShort);
+                            if (lNewDefaultOption != null)
+                                lNewAttribute.DefaultValue = lNewDefaultOption.AttributeOptionID.ToString();
+                            bh.SaveChanges();
+                        }
                     }
 
                     List<AttributeValue> lAttributeValueList = new List<AttributeValue>();
@@ -408,7 +421,9 @@ namespace Gartetix.GartetixX.Data
             if (disconnectedAO.Any())
             {
                 int.TryParse(value, out avOptionValue);
-                ret = disconnectedAO.FirstOrDefault(s => s.AttributeOptionShort == attributeOptionList.FirstOrDefault(a => a.AttributeOptionID == avOptionValue).AttributeOptionShort).AttributeOptionID.ToString();
+                var lOldOption = attributeOptionList.FirstOrDefault(a => a.AttributeOptionID == avOptionValue);
+                var lNewOption = lOldOption == null ? null : disconnectedAO.FirstOrDefault(s => s.AttributeOptionShort == lOldOption.AttributeOptionShort);
+                ret = lNewOption == null ? value : lNewOption.AttributeOptionID.ToString();
             }
             else
             {
@@ -625,7 +640,7 @@ namespace Gartetix.GartetixX.Data
         [NotMapped /* property not to be mapped by entity framework */]
         public override string FilterDisplayName => DisplayName.ToLower();
         [NotMapped /* property not to be mapped by entity framework */]
-        public override string FilterPropertyOne => AttributeLong.ToLower();
+        public override string FilterPropertyOne => (AttributeLong ?? string.Empty).ToLower();
         [NotMapped /* property not to be mapped by entity framework */]
         public override string FilterPropertyTwo => AttributeShort.ToLower();
 
