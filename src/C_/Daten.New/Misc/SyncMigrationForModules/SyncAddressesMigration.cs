@@ -114,7 +114,7 @@ namespace Gartetix.GartetixX.Data
 
                         foreach (var lCompanyProjectData in lNonProjectCompanyProjectDatas)
                         {
-                            lCompanyProjectData.Company = syncProjectABToCentralAB_CreateMatchingCompany(lCompanyProjectData, aProjectID, aContext, lFunctionsForGartetix7);
+                            lCompanyProjectData.Company = lCompanyProjectData.Company ?? syncProjectABToCentralAB_CreateMatchingCompany(lCompanyProjectData, aProjectID, aContext, lFunctionsForGartetix7);
 
                             foreach (var lEmployeeProjectData in lCompanyProjectData.EmployeeProjectData)
                             {
@@ -232,6 +232,7 @@ namespace Gartetix.GartetixX.Data
                 if (lFoundCompany == null)
                 {
                     lFoundCompany = syncProjectABToCentralAB_CreateMatchingCompany(lSourceMotherCompany, aProjectID, aContext, aFunctionsForGartetix7);
+                    lSourceMotherCompany.Company = lFoundCompany;
                 }
 
                 lCompany.MotherCompanyID = lFoundCompany.CompanyID;
