@@ -36,6 +36,7 @@ namespace Gartetix.GartetixX.Data
                         lDate.ToString();
                     }
 
+                    int lCountBefore = AttributeValues.Count;
                     switch (_currentCollection.IsType)
                     {
                         case AttributeValueCollectionType.Folder:
@@ -311,6 +312,7 @@ namespace Gartetix.GartetixX.Data
                                                     if (lCompanyAttributeInDb != null)
                                                     {
                                                         lCompanyAttributeInDb.IsDeleted = true;
+                                                        lContext.Entry(lCompanyAttributeInDb).Property(p => p.IsDeleted).IsModified = true;
                                                     }
 
                                                     lCompanyAttribute.IsDeleted = true;
@@ -415,6 +417,7 @@ namespace Gartetix.GartetixX.Data
                                                 if (lEmployeeAttributeInDb != null)
                                                 {
                                                     lEmployeeAttributeInDb.IsDeleted = true;
+                                                    lContext.Entry(lEmployeeAttributeInDb).Property(p => p.IsDeleted).IsModified = true;
                                                 }
 
                                                 lEmployeeAttribute.IsDeleted = true;
@@ -603,13 +606,17 @@ namespace Gartetix.GartetixX.Data
                     {
                         if ((lAttribute.AttributeDataType == AttributeDataType.EditableList) || (lAttribute.AttributeDataType == AttributeDataType.List) || (lAttribute.AttributeDataType == AttributeDataType.Pair))
                         {
-                            if (int.TryParse(lAttributeValue.Value, out int lOptionId) && lAttribute.AttributeOptions.Any(s => s.AttributeOptionID == lOptionId))
+                            for (int lAddedIndex = lCountBefore; lAddedIndex < AttributeValues.Count; lAddedIndex++)
                             {
-                                lAttributeValue.AttributeOptionID = lOptionId;
-                            }
-                            else
-                            {
-                                lAttributeValue.AttributeOptionID = null;
+                                AttributeValue lAddedValue = (AttributeValue)AttributeValues[lAddedIndex];
+                                if (int.TryParse(lAddedValue.Value, out int lOptionId) && lAttribute.AttributeOptions.Any(s => s.AttributeOptionID == lOptionId))
+                                {
+                                    lAddedValue.AttributeOptionID = lOptionId;
+                                }
+                                else
+                                {
+                                    lAddedValue.AttributeOptionID = null;
+                                }
                             }
                         }
 
