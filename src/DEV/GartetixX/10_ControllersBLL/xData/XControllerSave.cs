@@ -249,7 +249,7 @@ namespace Gartetix.GartetixX.Data
 		{
 			aStatus = Status_ParticipantSaving.NoErrors;
 
-			var lInsertedWorkLogList = new List<Tuple<int, int>>();
+			var lInsertedWorkLogList = new List<Tuple<int, ParticipantMailingItem>>();
 			var lModifiedWorkLogList = new List<int>();
 			var lParticipantMailingItemList = new List<ParticipantMailingItem>();
 
@@ -335,11 +335,11 @@ namespace Gartetix.GartetixX.Data
 
 						if (lPmiRef.ParticipantMailingItemID > 0)
 						{
-							lModifiedWorkLogList.Add(lPmiRef.EmployeeProjectDataID);
+							lModifiedWorkLogList.Add(lPmiRef.ParticipantMailingItemID);
 						}
 						else
 						{
-							lInsertedWorkLogList.Add(new Tuple<int, int>(lPmiRef.EmployeeProjectDataID, lPmiRef.ParticipantMailingItemID));
+							lInsertedWorkLogList.Add(new Tuple<int, ParticipantMailingItem>(lPmiRef.EmployeeProjectDataID, lPmiRef));
 
 							aContext.ParticipantMailingItems.Add(lPmiRef);
 						}
@@ -385,12 +385,12 @@ namespace Gartetix.GartetixX.Data
 				{
 					try
 					{
-						WorkLogger.Instance.LogBulkAppend(WorkLogModule.Participant, WorkLogMethod.New, string.Format("New Participant for ReportID: {0} and EmployeeProjectDataID: {1}", aReportId, lPmi.Item1), lPmi.Item2);
+						WorkLogger.Instance.LogBulkAppend(WorkLogModule.Participant, WorkLogMethod.New, string.Format("New Participant for ReportID: {0} and EmployeeProjectDataID: {1}", aReportId, lPmi.Item1), lPmi.Item2.ParticipantMailingItemID);
 					}
 					catch (System.Exception except)
 					{
 						aStatus = Status_ParticipantSaving.Error_SavingWorkLog_ToPhenix;
-						aEnvironment.Log(ErrorLogLevel.Error, "XControllerSave.SaveParticipantMailingItem for: " + lPmi.Item2, "Error while commit New Participant-WorkLog.", except);
+						aEnvironment.Log(ErrorLogLevel.Error, "XControllerSave.SaveParticipantMailingItem for: " + lPmi.Item2.ParticipantMailingItemID, "Error while commit New Participant-WorkLog.", except);
 					}
 				}
 
