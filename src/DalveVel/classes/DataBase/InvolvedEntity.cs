@@ -408,7 +408,7 @@ namespace Gartetix.GartetixX.Data
                     }
                     else
                     {
-                        text += string.Format("KW {0}/{1}{2}", CalenderWeekDueDateIsToBe, DueDateIsToBe.Value.Year, Environment.NewLine);
+                        text += string.Format("KW {0}/{1}{2}", CalenderWeekDueDateIsToBe, GetIso8601WeekYear(DueDateIsToBe.Value), Environment.NewLine);
                     }
                 }
                 return text;
@@ -440,7 +440,7 @@ namespace Gartetix.GartetixX.Data
                     }
                     else
                     {
-                        text += string.Format("KW {0}/{1}{2}", CalenderWeekDueDateActual, DueDateActual.Value.Year, Environment.NewLine);
+                        text += string.Format("KW {0}/{1}{2}", CalenderWeekDueDateActual, GetIso8601WeekYear(DueDateActual.Value), Environment.NewLine);
                     }
                 }
                 return text;
@@ -472,7 +472,7 @@ namespace Gartetix.GartetixX.Data
                     }
                     else
                     {
-                        text += string.Format("KW {0}/{1}{2}", CalenderWeekStartDateIsToBe, StartDateIsToBe.Value.Year, Environment.NewLine);
+                        text += string.Format("KW {0}/{1}{2}", CalenderWeekStartDateIsToBe, GetIso8601WeekYear(StartDateIsToBe.Value), Environment.NewLine);
                     }
                 }
                 return text;
@@ -504,7 +504,7 @@ namespace Gartetix.GartetixX.Data
                     }
                     else
                     {
-                        text += string.Format("KW {0}/{1}{2}", CalenderWeekStartDateActual, StartDateActual.Value.Year, Environment.NewLine);
+                        text += string.Format("KW {0}/{1}{2}", CalenderWeekStartDateActual, GetIso8601WeekYear(StartDateActual.Value), Environment.NewLine);
                     }
                 }
                 return text;
@@ -777,12 +777,20 @@ namespace Gartetix.GartetixX.Data
                     }
                     else
                     {
-                        CompDate = string.Format("KW {0}/{1}", CalenderWeekDueDateIsToBe, DueDateIsToBe.Value.Year);
+                        CompDate = string.Format("KW {0}/{1}", CalenderWeekDueDateIsToBe, GetIso8601WeekYear(DueDateIsToBe.Value));
                     }
                     return string.Format("{0} {1} {2}", CompDate, ProLocalization.resMan.GetString("DueFrom"), InvolvedDisplayName_ForReport);
                 }
             }
         }
         #endregion
+
+        /// <summary>
+        /// Year that the ISO 8601 week of the given date belongs to (the year of that week's Thursday).
+        /// </summary>
+        private static int GetIso8601WeekYear(DateTime date)
+        {
+            return date.AddDays(3 - (((int)date.DayOfWeek + 6) % 7)).Year;
+        }
     }
 }
