@@ -204,7 +204,11 @@ namespace Gartetix.GartetixX.Data {
                 aAlreadyIteratedParentIds.Add(this.ParentChapterID);
                 if (this.ParentChapterID != null) {
                     if (this.ParentChapter == null) {
-                        this.LoadParentChapters(aContext);
+                        if (localContext) {
+                            this.ParentChapter = aContext.Chapters.Find(this.ParentChapterID.Value);
+                        } else {
+                            this.LoadParentChapters(aContext);
+                        }
                     }
                     if (this.ParentChapter != null && localChapterLevel <= 9) {
                         localChapterLevel = this.ParentChapter.GetChapterLevel(aContext, aAlreadyIteratedParentIds) + 1;
