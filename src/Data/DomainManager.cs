@@ -51,12 +51,16 @@ namespace Gartetix.GartetixX.Data
             else { 
                 domainContext = new PrincipalContext(ContextType.Domain);
             }
-            GroupPrincipal yourGrp = new GroupPrincipal(domainContext);
-            PrincipalSearcher srch = new PrincipalSearcher(yourGrp);
-            foreach (var found in srch.FindAll())
+            using (domainContext)
+            using (GroupPrincipal yourGrp = new GroupPrincipal(domainContext))
+            using (PrincipalSearcher srch = new PrincipalSearcher(yourGrp))
+            using (PrincipalSearchResult<Principal> results = srch.FindAll())
             {
-                ErrorLogger.StaticLogger.Log(ErrorLogLevel.Debug, "DomainManager", "Group found: "+ found.Name + " -> "+found.Sid?.ToString());
-                domainGroups.Add(new DomainGroup(found.Name, found.Sid.ToString()));
+                foreach (var found in results)
+                {
+                    ErrorLogger.StaticLogger.Log(ErrorLogLevel.Debug, "DomainManager", "Group found: "+ found.Name + " -> "+found.Sid?.ToString());
+                    domainGroups.Add(new DomainGroup(found.Name, found.Sid.ToString()));
+                }
             }
 
             return domainGroups;
