@@ -116,7 +116,7 @@ namespace Gartetix.GartetixX.Data
                                     if (attrItem.AttributeDataType == AttributeDataType.Incremental)
                                     {
                                         var lastMax = entities.ProjectAttributeValues
-                                                      .Where(s => s.AttributeID == attrItem.AttributeID && s.ProjectID == catt.ProjectID)
+                                                      .Where(s => s.AttributeID == attrItem.AttributeID)
                                                       .ToList();
                                         if (lastMax.Count() == 0)
                                         {
