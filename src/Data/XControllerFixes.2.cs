@@ -150,6 +150,7 @@ namespace Gartetix.GartetixX.Data
                         lModelDepartment.DepartmentShort = lSourceDepartment.DepartmentShort;
                         lModelDepartment.DepartmentLong = lSourceDepartment.DepartmentLong;
                         lModelDepartment.Companies.Add(aCompany);
+                        aContext.Departments.Add(lModelDepartment);
                         aContext.SaveChanges();
 
                     }
