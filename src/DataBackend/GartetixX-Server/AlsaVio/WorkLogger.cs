@@ -77,7 +77,10 @@ namespace Gartetix.GartetixX.Data
                                             Id = aId
                                         };
 
-            _workLogEntries.Insert(0, newentry);
+            lock (_workLogEntries)
+            {
+                _workLogEntries.Insert(0, newentry);
+            }
         }
 
         public void LogBulkAppend(WorkLogModule aModule, WorkLogMethod aMethod, string aWorkText, int? aId = null)
@@ -90,13 +93,19 @@ namespace Gartetix.GartetixX.Data
                 Id = aId
             };
 
-            _workLogEntries.Add(newentry);
+            lock (_workLogEntries)
+            {
+                _workLogEntries.Add(newentry);
+            }
         }
 
         public void LogBulkCommit(CurrentUserEnvironment aEnvironment, Entities aContext)
         {
-            LogBulkIntern(aEnvironment, aContext);
-            _workLogEntries.Clear();
+            lock (_workLogEntries)
+            {
+                LogBulkIntern(aEnvironment, aContext);
+                _workLogEntries.Clear();
+            }
         }
 
         public bool CleanUpOldEntries(Entities aContext)
@@ -189,15 +198,21 @@ namespace Gartetix.GartetixX.Data
 
         public void UpdateIdForModule(WorkLogModule aModule, int aNewId)
         {
-            foreach (WorkLogEntry entry in _workLogEntries.Where(e => e.ModuleName == aModule && e.Id == 0))
+            lock (_workLogEntries)
             {
-                entry.Id = aNewId;
+                foreach (WorkLogEntry entry in _workLogEntries.Where(e => e.ModuleName == aModule && e.Id == 0))
+                {
+                    entry.Id = aNewId;
+                }
             }
         }
 
         public void ClearWorkLogEntries()
         {
-            _workLogEntries.Clear();
+            lock (_workLogEntries)
+            {
+                _workLogEntries.Clear();
+            }
         }
 
     }
