@@ -104,7 +104,9 @@ namespace Gartetix.GartetixX.Data
                                 try
                                 {
                                     var lOldCode = lSubReportItem.ReportItemCode;
-                                    lSubReportItem.ReportItemCode = lSubReportItem.ReportItemCode.Replace(oldReportItemCode, itemPair.Item2);
+                                    lSubReportItem.ReportItemCode = lSubReportItem.ReportItemCode.StartsWith(oldReportItemCode, StringComparison.Ordinal)
+                                        ? itemPair.Item2 + lSubReportItem.ReportItemCode.Substring(oldReportItemCode.Length)
+                                        : lSubReportItem.ReportItemCode.Replace(oldReportItemCode, itemPair.Item2);
                                     lSubReportItem.LastModifiedDate = DateTime.Now;
                                     lSubReportItem.LastModifiedByID = aEnvironment.CurrentUserId;
                                     if (!lAlreadyHandledRootsIds.Contains((lSubReportItem.IsRoot ? lSubReportItem.ReportItemID : (int)lSubReportItem.RootID)))
