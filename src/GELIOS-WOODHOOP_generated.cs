@@ -68,6 +68,10 @@ namespace Gartetix.GartetixX.Data
             catch (Exception e)
             {
                 aEnvironment.Log(ErrorLogLevel.NotificationError, "XControllerCleanDatabase.CleanUpUnusedBinaries", "Error while deleting unused binaries data", e);
+                if (lWeDidOpenTransaction && aContext.Database.CurrentTransaction != null)
+                {
+                    aContext.Database.CurrentTransaction.Dispose();
+                }
                 return false;
             }
             finally
