@@ -243,7 +243,7 @@ namespace Gartetix.GartetixX.Data
 
             foreach (int lReportItemId in aReportItemIds)
             {
-                List<CommentBase> lComments = XControllerDataLoad.LoadReportItemComments(aEnvironment, lReportItemId, aContext);
+                List<CommentBase> lComments = XControllerDataLoad.LoadReportItemComments(aEnvironment, lReportItemId, aContext, aLoadBinaries);
                 if (lComments.Any())
                 {
                     ReportItem lReportItem;
