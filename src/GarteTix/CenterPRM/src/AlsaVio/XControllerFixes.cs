@@ -142,8 +142,8 @@ namespace Gartetix.GartetixX.Data {
                     }
 
                     //step2: check if the employee is still referenced more than once in observations of its own company
-                    string strWrongStill = "SELECT EmployeeProjectDataID FROM EmployeeProjectDatas JOIN Employees ON EmployeeProjectDatas.EmployeeID = Employees.EmployeeID JOIN CompanyProjectDatas ON EmployeeProjectDatas.CompanyProjectDataID = CompanyProjectDatas.CompanyProjectDataID WHERE EmployeeProjectDatas.EmployeeID = @p0 AND Employees.CompanyID = CompanyProjectDatas.CompanyID";
-                    if (aContext.Database.SqlQuery<int>(strWrongStill, employeeID).ToList().Count > 1) shouldNotBeFixed = true; //we have a fatal error where we cannot tell which one is correct
+                    string strWrongStill = "SELECT EmployeeProjectDataID FROM EmployeeProjectDatas JOIN Employees ON EmployeeProjectDatas.EmployeeID = Employees.EmployeeID JOIN CompanyProjectDatas ON EmployeeProjectDatas.CompanyProjectDataID = CompanyProjectDatas.CompanyProjectDataID WHERE EmployeeProjectDatas.EmployeeID = @p0 AND EmployeeProjectDatas.ProjectID = @p1 AND EmployeeProjectDatas.IsDeleted = 0 AND Employees.CompanyID = CompanyProjectDatas.CompanyID";
+                    if (aContext.Database.SqlQuery<int>(strWrongStill, employeeID, aProjectId).ToList().Count > 1) shouldNotBeFixed = true; //we have a fatal error where we cannot tell which one is correct
                 }
 
                 aContext.SaveChanges();
