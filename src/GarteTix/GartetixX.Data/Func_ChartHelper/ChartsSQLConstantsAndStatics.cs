@@ -1033,7 +1033,7 @@ namespace Gartetix.GartetixX.Data
             update ReportItemAttributeValues set AttributeOptionID = [Value] where Attributeid in (select AttributeID from attributes where attributedatatype in (0, 1, 9)) and IsNumeric([Value]+ '.e0')=1 and [Value] in (select AttributeOptionID from AttributeOptions);
             DECLARE @Out TABLE (Gruppe nvarchar(50), KW int, Anzahl int );
             DECLARE @cnt INT = 1;
-            WHILE @cnt <= DATEPART(ISOWK, '{1}-12-31') and @cnt <= DATEPART(ISOWK, GetDate())
+            WHILE @cnt <= DATEPART(ISOWK, '{1}-12-28') and ({1} < DATEPART(yyyy, GetDate()) or @cnt <= DATEPART(ISOWK, GetDate()))
             BEGIN
             	--Interesse Suchkreis
             	INSERT INTO @Out
@@ -1049,7 +1049,7 @@ namespace Gartetix.GartetixX.Data
             		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') 
             		and AttributeOptionShort like 'Rückläufe_Suchkreis_von_MNB_erhalten')
             	and IsDeleted =0
-            	and DATEPART(ISOWK, CreationDate) <= @cnt
+            	and (DATEPART(yyyy, CreationDate) < {1} or DATEPART(ISOWK, CreationDate) <= @cnt)
             	and DATEPART(yyyy, CreationDate) <= {1})
             	and ReportItemID not in (select ReportItemID from ReportItems where reportid in 
             		(select reportid from reports where reportcollectionid in 
@@ -1088,7 +1088,7 @@ namespace Gartetix.GartetixX.Data
             		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') 
             		and AttributeOptionShort like 'Rückläufe_Suchkreis_von_MNB_erhalten')
             	and IsDeleted =0
-            	and DATEPART(ISOWK, CreationDate) <= @cnt
+            	and (DATEPART(yyyy, CreationDate) < {1} or DATEPART(ISOWK, CreationDate) <= @cnt)
             	and DATEPART(yyyy, CreationDate) <= {1})
             	and ReportItemID not in (select ReportItemID from ReportItems where reportid in 
             		(select reportid from reports where reportcollectionid in 
@@ -1127,7 +1127,7 @@ namespace Gartetix.GartetixX.Data
             		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') 
             		and AttributeOptionShort like 'Rückläufe_Suchkreis_von_MNB_erhalten')
             	and IsDeleted =0
-            	and DATEPART(ISOWK, CreationDate) <= @cnt
+            	and (DATEPART(yyyy, CreationDate) < {1} or DATEPART(ISOWK, CreationDate) <= @cnt)
             	and DATEPART(yyyy, CreationDate) <= {1})
             	and ReportItemID not in (select ReportItemID from ReportItems where reportid in 
             		(select reportid from reports where reportcollectionid in 
@@ -1154,7 +1154,7 @@ namespace Gartetix.GartetixX.Data
             	));
             	--Vorbereitung der Suchkreise
             	INSERT INTO @Out
-            	select '', '', ReportID from
+            	select 'Vorbereitung der Suchkreise', @cnt, count(ReportID) from
             (select distinct ReportItems.ReportID from ReportItemAttributeValues 
             	left join ReportItems on ReportItemAttributeValues.ReportItemID = ReportItems.ReportItemID
             	left join (
@@ -1168,7 +1168,7 @@ namespace Gartetix.GartetixX.Data
             		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') 
             		and AttributeOptionShort like 'MNB_Status')
             	and IsDeleted =0
-            	and DATEPART(ISOWK, CreationDate) <= @cnt
+            	and (DATEPART(yyyy, CreationDate) < {1} or DATEPART(ISOWK, CreationDate) <= @cnt)
             	and DATEPART(yyyy, CreationDate) <= {1})
             	and ReportItemAttributeValues.ReportItemID not in (select ReportItemID from ReportItems where reportid in 
             		(select reportid from reports where reportcollectionid in 
@@ -1203,7 +1203,7 @@ namespace Gartetix.GartetixX.Data
             		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') and AttributeOptionShort like 'Suchkreis_an_MNB_Versendet')
             		and ReportItems.IsDeleted =0
             		and ReportItemAttributeValues.IsDeleted =0
-            		and DATEPART(ISOWK, ReportItems.CreationDate) <= @cnt
+            		and (DATEPART(yyyy, ReportItems.CreationDate) < {1} or DATEPART(ISOWK, ReportItems.CreationDate) <= @cnt)
             		and DATEPART(yyyy, ReportItems.CreationDate) <= {1}
             		and ReportItemAttributeValues.ReportItemID not in (select ReportItemID from ReportItems where reportid in 
             			(select reportid from reports where reportcollectionid in 
