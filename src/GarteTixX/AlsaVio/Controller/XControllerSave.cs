@@ -81,6 +81,15 @@ namespace Gartetix.GartetixX.Data
                     XControllerRefreshEntity.RefreshReviewRequest(aEnvironment, aRequest.ID, aUnsavedChanges.AttachedEntityType, aContext, out aRequest);
                     aRequest.LastModifiedDate = System.DateTime.Now;
                     aRequest.LastModifiedByID = aEnvironment.CurrentUserId;
+                    if (aRequest is TaskItemReviewRequest lTaskRequest)
+                    {
+                        TaskItem parentItem = aContext.TaskItems.FirstOrDefault(s => s.TaskItemID == lTaskRequest.TaskItemID);
+                        if (parentItem != default)
+                        {
+                            itemFormatted = parentItem.TaskItemCodeFormatted;
+                            itemNo = parentItem.TaskItemID;
+                        }
+                    }
                 }
             }
             catch (Exception exc)
@@ -292,7 +301,11 @@ namespace Gartetix.GartetixX.Data
                             aRequest.ConfirmationDate = date;
                             WorkLogger.Instance.LogBulkAppend(workLogModuleType, WorkLogMethod.Flow, $"ReviewRequest {itemFormatted} for {(workLogModuleType == WorkLogModule.TaskItem ? "TaskItem" : "NONE")}:{aRequest.ReviewCode} - Confirmed: {aRequest.IsConfirmed}", itemNo);
                         }
-                        else
+                        else if (aUnsavedChanges.ChangeTo_ConfirmationDate)
+                        {
+                            aRequest.ConfirmationDate = aUnsavedChanges.ConfirmationDateChanged;
+                        }
+                        else if (aUnsavedChanges.RequestIsNew)
                         {
                             aRequest.ConfirmationDate = System.DateTime.Now;
                         }
