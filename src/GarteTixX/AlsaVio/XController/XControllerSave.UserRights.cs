@@ -58,6 +58,9 @@ namespace Gartetix.GartetixX.Data
                                                          + ", ReportCollectionID: " + (lUserRightsSet.ReportCollectionID == null ? "NULL" : lUserRightsSet.ReportCollectionID.Value.ToString())
                                                          + ", UserID: " + lUserRightsSet.UserID
                                             , null);
+                            RollbackTransactions(lTransaction);
+                            aStatus = Status_UserRightsSetSaving.Error_PreparingValues;
+                            return false;
                         }
                     }
 
