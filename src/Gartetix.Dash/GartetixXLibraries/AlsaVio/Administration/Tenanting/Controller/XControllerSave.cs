@@ -41,11 +41,12 @@ namespace Gartetix.GartetixX.Data
 
                     List<ReportItem> lDeferredAndResubmissionItems = XControllerDataLoad.GetDeferredOrResubmissionItemsInReportChain(aEnvironment, aContext, lTargetReport, true);
 
-                    foreach (ReportItem lReportItem in lDeferredAndResubmissionItems)
+                    foreach (ReportItem lReportItem in lDeferredAndResubmissionItems.ToList())
                     {
                         if (aContext.ReportItems.Any(s => s.PredecessorID == lReportItem.ReportItemID))
                         {
                             lReportItem.Reactivated = true;
+                            lDeferredAndResubmissionItems.Remove(lReportItem);
                             WorkLogger.Instance.LogBulkAppend(WorkLogModule.ReportItem, WorkLogMethod.Flow, "Deferred/Resubmission Item not loaded due to already existing Successor - Reactivated set true.", lReportItem.ReportItemID);
                         }
                     }
@@ -143,7 +144,7 @@ namespace Gartetix.GartetixX.Data
                                             }
                                         }
                                     }
-                                    lChildItems.AddRange(lDeferredAndResubmissionItems.Where(s => s.ParentReportItemID == null).OrderBy(s => s.ReportItemCode).ToList());
+                                    lChildItems.AddRange(lDeferredAndResubmissionItems.Where(s => s.ParentReportItemID == null && !lChildItems.Contains(s)).OrderBy(s => s.ReportItemCode).ToList());
                                     #endregion
                                 }
                                 catch (Exception)
