@@ -214,14 +214,11 @@ namespace Gartetix.GartetixX.Data
                             //formatting & font
                             lRichEdit.RtfText = lCopyReportItem.ReportItemContentRTF;
                             //add point in time and report code, date and add back to the targeted rich text 
-                            DocumentPosition lDocumentPosition = lRichEdit.Document.CreatePosition(0);
-                            lRichEdit.Document.InsertRtfText(lDocumentPosition, lTargetReportItem.ReportItemContentRTF);
-                            lDocumentPosition = lRichEdit.Document.CreatePosition(0);
-                            lRichEdit.Document.InsertText(lDocumentPosition, lTextHistoryInfo);
+                            DocumentRange lAppendedRange = lRichEdit.Document.InsertRtfText(lRichEdit.Document.Range.End, lTargetReportItem.ReportItemContentRTF);
+                            DocumentRange lInfoRange = lRichEdit.Document.InsertText(lAppendedRange.Start, lTextHistoryInfo);
 
                             //formatting & font
-                            lDocumentPosition = lRichEdit.Document.CreatePosition(0);
-                            DocumentRange lRangeInfoText = lRichEdit.Document.CreateRange(lDocumentPosition, lTextHistoryInfo.Trim().Length + 1);
+                            DocumentRange lRangeInfoText = lRichEdit.Document.CreateRange(lInfoRange.Start, lTextHistoryInfo.Trim().Length + 1);
                             CharacterProperties lCharacterPropertiesInfoText = lRichEdit.Document.BeginUpdateCharacters(lRangeInfoText);
                             lCharacterPropertiesInfoText.FontName = lFontName;
                             lCharacterPropertiesInfoText.FontSize = 8;
@@ -554,7 +551,8 @@ namespace Gartetix.GartetixX.Data
                         {
                             case ReportItemImportStatus.LikeSource:
                                 ReportItemStatus lSourceStatus = aContext.ReportItemStatus.Find(lSourceReportItem.ItemStatusID);
-                                ReportItemStatus lTargetStaus = aContext.ReportItemStatus.FirstOrDefault(s => s.StatusType == lSourceStatus.StatusType && s.ItemStatusName == lSourceStatus.ItemStatusName && s.ReportCollectionID == lTargetReport.ReportCollectionID);
+                                ReportItemStatus lTargetStaus = aContext.ReportItemStatus.FirstOrDefault(s => s.StatusType == lSourceStatus.StatusType && s.ItemStatusName == lSourceStatus.ItemStatusName && s.ReportCollectionID == lTargetReport.ReportCollectionID)
+                                    ?? ReportItemStatus.GetOrCreateDefaultOpenStatus(lTargetReport.ReportCollectionID, aContext);
                                 lCopyReportItem.ItemStatusID = lTargetStaus.ItemStatusID;
                                 break;
                             case ReportItemImportStatus.OneTimeInfo:
