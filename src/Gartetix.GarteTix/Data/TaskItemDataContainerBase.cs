@@ -881,7 +881,7 @@ namespace Gartetix.GartetixX.Data
                         {
                             List<InvolvedEntity> lInvolveds = lContext.InvolvedEntities.Include(s => s.ReportItem.Report)
                                 .Include(s => s.ReportItem.Chapter)
-                                .Where(s => (s.DueDateIsToBe.HasValue && s.DueDateIsToBe >= lEarliestDate || (!s.DueDateIsToBe.HasValue && (s.ReportItem.Report.MeetingDate.HasValue && s.ReportItem.Report.MeetingDate >= lEarliestDate) || !s.ReportItem.Report.MeetingDate.HasValue && s.ReportItem.Report.CreationDate >= lEarliestDate))
+                                .Where(s => ((s.DueDateIsToBe.HasValue && s.DueDateIsToBe >= lEarliestDate) || (!s.DueDateIsToBe.HasValue && ((s.ReportItem.Report.MeetingDate.HasValue && s.ReportItem.Report.MeetingDate >= lEarliestDate) || (!s.ReportItem.Report.MeetingDate.HasValue && s.ReportItem.Report.CreationDate >= lEarliestDate))))
                                 && aInvolvedIdChunks.Contains(s.InvolvedEntityID) && (s.ReportItem.ItemStatus.StatusType != ReportItemStatusType.Canceled && s.ReportItem.ItemStatus.StatusType != ReportItemStatusType.Completed)
                                 ).ToList();
                             foreach (InvolvedEntity lInv in lInvolveds)
@@ -1048,7 +1048,7 @@ namespace Gartetix.GartetixX.Data
                     {
                         if (aTaskItem.TaskItemInvolvedEntities.Any(t => t.EmployeeProjectDataID.HasValue))
                         {
-                            TaskItemInvolved lInvolved = aTaskItem.TaskItemInvolvedEntities.FirstOrDefault();
+                            TaskItemInvolved lInvolved = aTaskItem.TaskItemInvolvedEntities.FirstOrDefault(t => t.EmployeeProjectDataID.HasValue);
                             lInvolved.EmployeeProjectData = lContext.EmployeeProjectData.Include(s => s.EmployeeProjectDataFunctions)
                                 .Include(s => s.Employee.EmployeeFunctions).Include(s => s.CompanyProjectData.Company).Where(s => s.EmployeeProjectDataID == lInvolved.EmployeeProjectDataID).FirstOrDefault();
                             EmployeeFunction lEmployeeFunction = lInvolved.EmployeeProjectData.EmployeeProjectDataFunctions.FirstOrDefault(s => s.IsDefault);
@@ -1067,7 +1067,7 @@ namespace Gartetix.GartetixX.Data
                         }
                         else if (aTaskItem.TaskItemInvolvedEntities.Any(t => t.CompanyProjectDataID.HasValue))
                         {
-                            TaskItemInvolved lInvolved = aTaskItem.TaskItemInvolvedEntities.FirstOrDefault();
+                            TaskItemInvolved lInvolved = aTaskItem.TaskItemInvolvedEntities.FirstOrDefault(t => t.CompanyProjectDataID.HasValue);
 
 
                             lInvolved.CompanyProjectData = lContext.CompanyProjectData.Include(s => s.CompanyProjectDataFunctions).Include(s => s.Company.CompanyFunctions)
@@ -1095,7 +1095,7 @@ namespace Gartetix.GartetixX.Data
                         }
                         else if (aTaskItem.TaskItemInvolvedEntities.Any(t => t.EmployeeProjectDataGroupID.HasValue))
                         {
-                            TaskItemInvolved lInvolved = aTaskItem.TaskItemInvolvedEntities.FirstOrDefault();
+                            TaskItemInvolved lInvolved = aTaskItem.TaskItemInvolvedEntities.FirstOrDefault(t => t.EmployeeProjectDataGroupID.HasValue);
 
                             lInvolved.EmployeeProjectDataGroup = lContext.EmployeeProjectDataGroups.Where(s => s.EmployeeProjectDataGroupID == lInvolved.EmployeeProjectDataGroupID).FirstOrDefault();
                         }
