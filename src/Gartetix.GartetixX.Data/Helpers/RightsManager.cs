@@ -943,7 +943,14 @@ namespace Gartetix.GartetixX.Data
 						case UserProjectRight.AllowContentCreation:
 							if (entityType == EntityForRights.Project)
 							{
-								retVal = currentUser.UserRightsSets.Any(s => s.ProjectID == entityId && s.ReportCollectionID == null && s.AllowContentCreation);
+								if (Lock.MyProjectLocks.Contains(entityId))
+								{
+									retVal = currentUser.UserRightsSets.Any(s => s.ProjectID == entityId && s.ReportCollectionID == null && s.AllowContentCreation);
+								}
+								else
+								{
+									retVal = false;
+								}
 							}
 							else if (entityType == EntityForRights.ReportCollection)
 							{
