@@ -89,7 +89,7 @@ namespace Gartetix.GartetixX.Data
 
                 foreach (var lSubItem in aContext.ReportItems.Where(s => s.ParentReportItemID.HasValue && lItemIDList.Contains(s.ParentReportItemID.Value)).ToList())
                 {
-                    lSubItem.ReportItemCode = lSubItem.ReportItemCode.Replace(".", ".a");
+                    lSubItem.ReportItemCode = lSubItem.ReportItemCode.Insert(lSubItem.ReportItemCode.LastIndexOf('.') + 1, "a");
                     lSubItem.LastModifiedDate = DateTime.Now;
                     lSubItem.LastModifiedByID = aEnvironment.CurrentUser.UserID;
                 }
