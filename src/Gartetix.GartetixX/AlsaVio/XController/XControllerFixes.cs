@@ -71,7 +71,7 @@ namespace Gartetix.GartetixX.Data
 
                             UpCmd.Parameters["@ProjectId"].Value = reader.GetInt32(0);
 
-                            UpCmd.ExecuteNonQueryAsync();
+                            UpCmd.ExecuteNonQuery();
                         }
 
                         UpCmd.Parameters.Clear();
@@ -131,7 +131,7 @@ namespace Gartetix.GartetixX.Data
 
                             UpCmd.Parameters["@ReportId"].Value = reader.GetInt32(0);
 
-                            UpCmd.ExecuteNonQueryAsync();
+                            UpCmd.ExecuteNonQuery();
                         }
 
                         UpCmd.Parameters.Clear();
@@ -180,7 +180,7 @@ namespace Gartetix.GartetixX.Data
 
                             UpCmd.Parameters["@ReportCollectionId"].Value = reader.GetInt32(0);
 
-                            UpCmd.ExecuteNonQueryAsync();
+                            UpCmd.ExecuteNonQuery();
                         }
 
                         UpCmd.Parameters.Clear();
@@ -218,7 +218,7 @@ namespace Gartetix.GartetixX.Data
 
                             UpCmd.Parameters["@TextBlockTemplateId"].Value = reader.GetInt32(0);
 
-                            UpCmd.ExecuteNonQueryAsync();
+                            UpCmd.ExecuteNonQuery();
                         }
 
                         UpCmd.Parameters.Clear();
@@ -278,7 +278,7 @@ namespace Gartetix.GartetixX.Data
 
                             UpCmd.Parameters["@ReportItemId"].Value = reader.GetInt32(0);
 
-                            UpCmd.ExecuteNonQueryAsync();
+                            UpCmd.ExecuteNonQuery();
                         }
 
                         UpCmd.Parameters.Clear();
