@@ -106,6 +106,7 @@ namespace Gartetix.GartetixX.Data
             lCompanyProjectData.UseStandardCompanyFunctions = aDataToAdd.UseStandardCompanyFunctions;
             lCompanyProjectData.UseStandardCompanyMailAddresses = aDataToAdd.UseStandardCompanyMailAddresses;
             lCompanyProjectData.UseStandardCompanyTelephones = aDataToAdd.UseStandardCompanyTelephones;
+            lCompanyProjectData.UseStandardCompanyDepartments = aDataToAdd.UseStandardCompanyDepartments;
 
             if (aDataToAdd.BinaryImage != null) //when an image comes with the project-data, add this image first to the database and use the id for the later save
             {
@@ -248,6 +249,8 @@ namespace Gartetix.GartetixX.Data
                         LastModifiedDate = DateTime.Now,
 
                         Attribute = lNewAttributeValue.Attribute,
+                        AttributeID = lNewAttributeValue.AttributeID,
+                        Value = lNewAttributeValue.Value,
                         CompanyProjectDataID = null,
                         CompanyProjectData = lCompanyProjectData,
                         CompanyID = null,
@@ -337,17 +340,18 @@ namespace Gartetix.GartetixX.Data
             lCompanyProjectData.UseStandardCompanyFunctions = aDataToUpdate.UseStandardCompanyFunctions;
             lCompanyProjectData.UseStandardCompanyMailAddresses = aDataToUpdate.UseStandardCompanyMailAddresses;
             lCompanyProjectData.UseStandardCompanyTelephones = aDataToUpdate.UseStandardCompanyTelephones;
+            lCompanyProjectData.UseStandardCompanyDepartments = aDataToUpdate.UseStandardCompanyDepartments;
 
-            if (lCompanyProjectData.UseStandardCompanyImage && lCompanyProjectData.Company.CompanyImageID != null && lCompanyProjectData.BinaryImageID != null && lCompanyProjectData.Company.CompanyImageID != lCompanyProjectData.BinaryImageID || (aDataToUpdate.BinaryImageID != null && aDataToUpdate.BinaryImageID < 1))
+            if (lCompanyProjectData.UseStandardCompanyImage && lCompanyProjectData.Company != null && lCompanyProjectData.Company.CompanyImageID != null && lCompanyProjectData.BinaryImageID != null && lCompanyProjectData.Company.CompanyImageID != lCompanyProjectData.BinaryImageID || (aDataToUpdate.BinaryImageID != null && aDataToUpdate.BinaryImageID < 1))
             {
                 BinaryImage binaryImageToDelete = aDbContext.BinaryImages.Find(lCompanyProjectData.BinaryImageID);
                 if (binaryImageToDelete != null)
                 {
                     aDbContext.BinaryImages.Remove(binaryImageToDelete);
                 }
-                if (lCompanyProjectData.UseStandardCompanyImage) lCompanyProjectData.BinaryImageID = lCompanyProjectData.Company.CompanyImageID;
+                if (lCompanyProjectData.UseStandardCompanyImage) lCompanyProjectData.BinaryImageID = lCompanyProjectData.Company?.CompanyImageID;
             }
-            else if (lCompanyProjectData.BinaryImageID != aDataToUpdate.BinaryImageID)
+            else if (aDataToUpdate.BinaryImage != null && lCompanyProjectData.BinaryImageID != aDataToUpdate.BinaryImageID)
             {
                 BinaryImage binaryImageToDelete = aDbContext.BinaryImages.Find(lCompanyProjectData.BinaryImageID);
                 if (binaryImageToDelete != null)
@@ -449,7 +453,7 @@ namespace Gartetix.GartetixX.Data
 
             if (lCompanyProjectData.UseStandardCompanyFunctions)
             {
-                List<CompanyFunction> functions = aDbContext.CompanyFunctions.Where(t => t.CompanyID == lCompanyProjectData.CompanyID).Include(f => f.Function).ToList();
+                List<CompanyFunction> functions = aDbContext.CompanyFunctions.Where(t => t.CompanyProjectDataID == lCompanyProjectData.CompanyProjectDataID).Include(f => f.Function).ToList();
                 XControllerDelete.DeleteEntities(aEnvironment, functions, aDbContext, true, false);
             }
             else
@@ -471,7 +475,7 @@ namespace Gartetix.GartetixX.Data
 
                     if (modifiedFunction.Function != null)
                     {
-                        aDbContext.Entry(modifiedFunction.Function).State = EntityState.Deleted;
+                        aDbContext.Entry(modifiedFunction.Function).State = EntityState.Unchanged;
                     }
 
                     if (modifiedFunction.CompanyFunctionID > 0)
