@@ -61,8 +61,8 @@ namespace Gartetix.GartetixX.Data
 			{
 				var sCode = Code;
                 int maxLength = 1;
-                var li = ReportItem.ActualReportItemDocuments;
-                if (li.Any())
+                var li = ReportItem?.ActualReportItemDocuments;
+                if (li != null && li.Any())
                 {
                     maxLength = li.Max(rid => rid.Code.Count());       
                 }
