@@ -207,7 +207,9 @@ namespace Gartetix.GartetixX.Data
 		{
 			using (var ctxt = CurrentState.GetDefaultEntities(false))
 			{
-				return CreateOrGetDefaultStatusSet(aReportCollectionID, ctxt);
+				var liReportItemStatus = CreateOrGetDefaultStatusSet(aReportCollectionID, ctxt);
+				ctxt.SaveChanges();
+				return liReportItemStatus;
 			}
 		}
 
