@@ -304,10 +304,12 @@ namespace Gartetix.GartetixX.Data
 
                 ErrorLogger.StaticLogger.Log(ErrorLogLevel.Info, nameof(XControllerFixes) + "." + nameof(UpdateReportCollectionAttributeInheritanceSettings), "Applying fix for Old-ProjectIDs: " + string.Join(",", lOldproJectIDsToExecuteFixFor));
                 string lSql = string.Format("UPDATE Reportcollections SET AttributeInheritance = 2 where Folderid in (SELECT folderid from folders where projectid in ({0}));", string.Join(",", lNewProjectIDs));
-                aContext.Database.ExecuteSqlCommand(lSql);
+                if (lNewProjectIDs.Count > 0)
+                    aContext.Database.ExecuteSqlCommand(lSql);
 
                 lSql = string.Format("UPDATE projects SET AttributeProjectInheritance = 1 where projectid in ({0});", string.Join(",", lNewProjectIDs));
-                aContext.Database.ExecuteSqlCommand(lSql);
+                if (lNewProjectIDs.Count > 0)
+                    aContext.Database.ExecuteSqlCommand(lSql);
 
                 foreach (int lOldProjectID in lOldproJectIDsToExecuteFixFor)
                 {
@@ -348,10 +350,12 @@ namespace Gartetix.GartetixX.Data
 
                 ErrorLogger.StaticLogger.Log(ErrorLogLevel.Info, nameof(XControllerFixes) + "." + nameof(UpdateReportCollectionProtocolType), "Applying fix for Old-ProjectIDs: " + string.Join(",", lOldproJectIDsToExecuteFixFor));
                 string lSql = string.Format("UPDATE ReportCollections SET ProtocolType = 1 where EndlessProtocol = 0 AND FolderID IN ({0})", string.Join(",", lFolderIds));
-                aContext.Database.ExecuteSqlCommand(lSql);
+                if (lFolderIds.Count > 0)
+                    aContext.Database.ExecuteSqlCommand(lSql);
 
                 lSql = string.Format("UPDATE ReportCollections SET ProtocolType = 0 where EndlessProtocol = 1 AND FolderID in ({0});", string.Join(",", lFolderIds));
-                aContext.Database.ExecuteSqlCommand(lSql);
+                if (lFolderIds.Count > 0)
+                    aContext.Database.ExecuteSqlCommand(lSql);
 
                 foreach (int lOldProjectID in lOldproJectIDsToExecuteFixFor)
                     TableUpgrade.AddKey("UpdateReportCollectionProtocolType", lOldProjectID, true, aContext);
