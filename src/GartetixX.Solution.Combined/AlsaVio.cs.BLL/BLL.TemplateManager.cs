@@ -89,7 +89,7 @@ public static partial class TemplateManager
 
             lReturnTemplate = GetAllParticipantTemplates().Where(s => s.Key == aTemplateId).SelectMany(s => s.Value);
             
-            if (lReturnTemplate != null && lReturnTemplate.First().Item1.LEvw_i02 == -1)
+            if (lReturnTemplate == null || !lReturnTemplate.Any() || lReturnTemplate.First().Item1.LEvw_i02 == -1)
             {
                 lReturnDefaultTemplate = true;
             }
