@@ -11,6 +11,8 @@ namespace Gartetix.GartetixX.Data
     {
         public static Boolean DeleteOrphans(CurrentUserEnvironment aEnvironment, Boolean aUseMessageProgress, Entities aContext)
         {
+            DbContextTransaction liTransaction = null;
+            Boolean lbIsNewTransaction = false;
             try
             {
                 aEnvironment.Log(ErrorLogLevel.Info, "XControllerCleanDatabase.DeleteOrphans", "Start", null);
@@ -18,8 +20,8 @@ namespace Gartetix.GartetixX.Data
                 aContext.Configuration.AutoDetectChangesEnabled = false;
                 var lRecords = 1;
 
-                DbContextTransaction liTransaction = aContext.Database.CurrentTransaction;
-                Boolean lbIsNewTransaction = (liTransaction == null);
+                liTransaction = aContext.Database.CurrentTransaction;
+                lbIsNewTransaction = (liTransaction == null);
                 if (lbIsNewTransaction) liTransaction = aContext.Database.BeginTransaction();
 
                 var cLaptop = (RightsManager.IsInOfflineMode) ? 1 : 0;
@@ -199,6 +201,7 @@ namespace Gartetix.GartetixX.Data
             catch (Exception ex)
             {
                 aEnvironment.Log(ErrorLogLevel.Exception, "XControllerCleanDatabase.DeleteOrphans", "Error while deleting orphaned data", ex);
+                if (lbIsNewTransaction && liTransaction != null) liTransaction.Dispose();
                 return false;
             }
             finally
