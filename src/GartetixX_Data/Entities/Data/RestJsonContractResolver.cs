@@ -39,7 +39,7 @@ namespace Gartetix.GartetixX.Data
 			if (aType.IsClass && aType.Namespace == "Gartetix.GartetixX.Data" && !string.IsNullOrEmpty(this.FilterForCustomer))
 			{
 				result = result.Where(
-					p => CheckPropertyAttribute(aType, p.PropertyName, typeof(JsonPropertyFilterAttribute), "ForCustomer", this.FilterForCustomer) || CheckPropertyAttribute(aType, p.PropertyName, typeof(JsonPropertyFilterAttribute), "ForAll", true)
+					p => CheckPropertyAttribute(aType, p.UnderlyingName, typeof(JsonPropertyFilterAttribute), "ForCustomer", this.FilterForCustomer) || CheckPropertyAttribute(aType, p.UnderlyingName, typeof(JsonPropertyFilterAttribute), "ForAll", true)
 					).ToList();
 			}
 
