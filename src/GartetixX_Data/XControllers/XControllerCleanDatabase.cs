@@ -87,13 +87,15 @@ namespace Gartetix.GartetixX.Data
 
     public static bool RemoveObsoleteNormalizedReportItems(CurrentUserEnvironment aEnvironment, bool aUseMessageProgress, Entities aContext)
     {
+      DbContextTransaction lDbContextTransaction = null;
+      bool lIsNewTransaction = false;
       try
       {
         aEnvironment.Log(ErrorLogLevel.Info, "XControllerCleanDatabase.RemoveObsoleteNormalizedReportItems", "Start");
         aContext.DisableAllFilters();
         aContext.Configuration.AutoDetectChangesEnabled = false;
-        DbContextTransaction lDbContextTransaction = aContext.Database.CurrentTransaction;
-        bool lIsNewTransaction = lDbContextTransaction == null;
+        lDbContextTransaction = aContext.Database.CurrentTransaction;
+        lIsNewTransaction = lDbContextTransaction == null;
         if (lDbContextTransaction == null)
         {
           lDbContextTransaction = aContext.Database.BeginTransaction();
@@ -117,6 +119,10 @@ namespace Gartetix.GartetixX.Data
       catch (Exception ex)
       {
         aEnvironment.Log(ErrorLogLevel.Error, "XControllerCleanDatabase.RemoveObsoleteNormalizedReportItems", "Error while deleting unused NormalizedReportItems", ex);
+        if (lIsNewTransaction && lDbContextTransaction != null)
+        {
+          lDbContextTransaction.Dispose();
+        }
         return false;
       }
       finally
