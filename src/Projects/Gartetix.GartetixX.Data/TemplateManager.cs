@@ -110,7 +110,8 @@ namespace Gartetix.GartetixX.Data
         public static Font gTemplate_Font(BBLEih_Inhalt_Model aTemplate, float aFixedFontSize = 0)
         {
             Font lRESULT = null;
-            ReportPaintingTools.gTemplateFonts.TryGetValue(aTemplate.LEih_ID.ToString(), out lRESULT);
+            string lFontKey = aFixedFontSize == 0 ? aTemplate.LEih_ID.ToString() : $"{aTemplate.LEih_ID}_{aFixedFontSize}";
+            ReportPaintingTools.gTemplateFonts.TryGetValue(lFontKey, out lRESULT);
             if (lRESULT == null)
             {
                 lRESULT = new Font(aTemplate.LEih_Schriftart, aFixedFontSize == 0 ? (float)aTemplate.LEih_d01 : aFixedFontSize, GraphicsUnit.Point);
@@ -135,7 +136,7 @@ namespace Gartetix.GartetixX.Data
                         lRESULT = new Font(lRESULT, lRESULT.Style ^ FontStyle.Underline);
                     }
                 }
-                ReportPaintingTools.gTemplateFonts.Add(aTemplate.LEih_ID.ToString(), lRESULT);
+                ReportPaintingTools.gTemplateFonts.Add(lFontKey, lRESULT);
             }
 
             return lRESULT;
