@@ -356,7 +356,7 @@ namespace Gartetix.GartetixX.Data
                         {
                             if (localReport.ReportCode.Length < lReportCollection.ReportCollectionSetting.NumberOfDigitsForReportCode)
                             {
-                                var localized = localReport.ReportCode.Replace("0", "");
+                                var localized = localReport.ReportCode.TrimStart('0');
                                 localReport.ReportCode = localized.PadLeft(lReportCollection.ReportCollectionSetting.NumberOfDigitsForReportCode, '0');
                             }
                         }
@@ -407,7 +407,7 @@ namespace Gartetix.GartetixX.Data
                     DateTime lDateToUse = DateTime.Now;
                     if (lSourceReport.FollowUpMeetingDate != null)
                     {
-                        lDateToUse = lNewReport.FollowUpMeetingDate.Value;
+                        lDateToUse = lSourceReport.FollowUpMeetingDate.Value;
                     }
 
                     lNewReport.MeetingDateTimeFrom = new DateTime(lDateToUse.Year, lDateToUse.Month, lDateToUse.Day,
@@ -1052,7 +1052,7 @@ namespace Gartetix.GartetixX.Data
             Report lPredecessor = aAlternatePredecessor ?? this.Predecessor;
             ReportCollection lCollection = aAlternateCollection ?? this.ReportCollection;
             ReportCollectionSetting lSetting = aAlternateSetting ?? lCollection.ReportCollectionSetting;
-            Agenda lAgenda = aAlternateAgenda ?? (this.Agendas != null && this.Agendas.Any() ? this.Agendas.First(s => s.InvitationType == AgendaType.Default) : null);
+            Agenda lAgenda = aAlternateAgenda ?? (this.Agendas != null && this.Agendas.Any() ? this.Agendas.FirstOrDefault(s => s.InvitationType == AgendaType.Default) : null);
             Project lProject = aAlternateProject ?? lCollection.Folder.Project;
             string lDcHelper = string.IsNullOrWhiteSpace(aAlternateDocumentNumber) ? this.DocumentNumber : aAlternateDocumentNumber;
 
