@@ -364,7 +364,7 @@ namespace Gartetix.GartetixX.Data
 
                     if (lAgendaProjectDatas != null)
                     {
-                        var lAgendaProjectDataForRefresh = aAgendaProjectDataIdsForRefresh == null ? lAgendaProjectDatas : lAgendaProjectDatas.Where(s => aAgendaProjectDataIdsForRefresh.Contains(s.EmployeeProjectDataID));
+                        var lAgendaProjectDataForRefresh = aAgendaProjectDataIdsForRefresh == null ? lAgendaProjectDatas : lAgendaProjectDatas.Where(s => aAgendaProjectDataIdsForRefresh.Contains(s.AgendaProjectDataID));
 
                         foreach (var agendaProjectData in lAgendaProjectDataForRefresh)
                         {
