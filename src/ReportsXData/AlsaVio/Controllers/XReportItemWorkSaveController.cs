@@ -78,11 +78,17 @@ namespace Gartetix.GartetixX.Data
             lImageToSwitch.BinaryImage.CreationDate = DateTime.Now;
 
             List<ReportItemImage> lToSaveList = new List<ReportItemImage>() { lImageToSwitch };
-            SaveReportItemImages(aEnvironment, aReportItemId, lToSaveList, false, aContext, false, out aStatus);
+            if (!SaveReportItemImages(aEnvironment, aReportItemId, lToSaveList, false, aContext, false, out aStatus))
+            {
+                return false;
+            }
 
             // erst nach dem Speichern an der neuen Position löschen: das Löschen räumt unbenutzte Binärdaten sofort auf
             List<ReportItemImage> lToBeRomovedReportItemImages = new List<ReportItemImage>() { aReportItemImage };
-            SaveReportItemImageSetDeleted(aEnvironment, aReportItemId, aReportItemImage.ImagePositionIsHeaderOrBeforeText, lToBeRomovedReportItemImages, aContext, out aStatus);
+            if (!SaveReportItemImageSetDeleted(aEnvironment, aReportItemId, aReportItemImage.ImagePositionIsHeaderOrBeforeText, lToBeRomovedReportItemImages, aContext, out aStatus))
+            {
+                return false;
+            }
 
             return true;
         }
