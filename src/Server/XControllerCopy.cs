@@ -93,7 +93,8 @@ namespace Gartetix.GartetixX.Data
                     anEmployeeProjectDataToCopy.Department = aContext.Departments.FirstOrDefault(d => d.DepartmentID == anEmployeeProjectDataToCopy.DepartmentID);
                     if (anEmployeeProjectDataToCopy.Department != null && anEmployeeProjectDataToCopy.Department.DepartmentShort != "")
                     {
-                        Department lExistingDepartment = aContext.Departments.FirstOrDefault(d => d.DepartmentShort == anEmployeeProjectDataToCopy.Department.DepartmentShort);
+                        Department lExistingDepartment = aContext.Departments.FirstOrDefault(d => d.DepartmentShort == anEmployeeProjectDataToCopy.Department.DepartmentShort
+                            && d.CompanyProjectData.Any(c => c.ProjectID == aTargetProjectID));
                         if (lExistingDepartment != null)
                         {
                             anEmployeeProjectDataToCopy.Department = null;
