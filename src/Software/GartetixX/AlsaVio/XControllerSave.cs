@@ -284,7 +284,7 @@ namespace Gartetix.GartetixX.Data
                     lReport.CompanyID = aCompanyProjectDataId;
                     if (lSynchronizeMeetingPlace)
                     {
-                        lReport.MeetingPlace = lReport.Company.CompanyAddress;
+                        lReport.MeetingPlace = lReport.Company != null ? lReport.Company.CompanyAddress : null;
                     }
                     if (!String.IsNullOrWhiteSpace(lReport.MeetingPlace))
                     {
