@@ -105,7 +105,7 @@ namespace Gartetix.GartetixX.Data
       set
       {
         _isDeleted = value;
-        if (value)
+        if (value && !DeletionDate.HasValue)
         {
           DeletionDate = DateTime.Now;
         }
