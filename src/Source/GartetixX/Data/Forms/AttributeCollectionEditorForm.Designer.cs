@@ -93,7 +93,8 @@ namespace Gartetix.GartetixX.Data
             this.textAttributDataType.Text = EnumHelper.GetDescription((Enum) aValue.Attribute.AttributeDataType);
             this.layoutControlItemExpandEditList.Visibility = LayoutVisibility.Never;
             this.layoutControlItemButtonAdd.Visibility = LayoutVisibility.Never;
-            if (!string.IsNullOrWhiteSpace(aValue.Value))
+            int result6 = 0;
+            if (!string.IsNullOrWhiteSpace(aValue.Value) && int.TryParse(aValue.Value, out result6))
               this.lookUpEditAttributeValue.EditValue = (object) aValue.Attribute.AttributeOptions.FirstOrDefault<AttributeOption>((Func<AttributeOption, bool>) (x => x.AttributeOptionID == int.Parse(aValue.Value)));
             else
               this.lookUpEditAttributeValue.EditValue = (object) null;
@@ -152,7 +153,8 @@ namespace Gartetix.GartetixX.Data
             this.textAttributDataType.Text = EnumHelper.GetDescription((Enum) aValue.Attribute.AttributeDataType);
             this.layoutControlItemExpandEditList.Visibility = LayoutVisibility.Never;
             this.layoutControlItemButtonAdd.Visibility = LayoutVisibility.Never;
-            if (!string.IsNullOrWhiteSpace(aValue.Value))
+            int result10 = 0;
+            if (!string.IsNullOrWhiteSpace(aValue.Value) && int.TryParse(aValue.Value, out result10))
               this.lookUpEditAttributeValue.EditValue = (object) aValue.Attribute.AttributeOptions.FirstOrDefault<AttributeOption>((Func<AttributeOption, bool>) (x => x.AttributeOptionID == int.Parse(aValue.Value)));
             else
               this.lookUpEditAttributeValue.EditValue = (object) null;
