@@ -130,7 +130,7 @@ namespace Gartetix.GartetixX.Data
                       attrib.AttributeDataType == AttributeDataType.Pair)                         // Value = AttributeOptionID
                     {
                         int lOptionId;
-                        if (int.TryParse(av.Value, out lOptionId) && attrib.AttributeOptions.Any(s => s.AttributeOptionID == lOptionId))
+                        if (int.TryParse(lValue, out lOptionId) && attrib.AttributeOptions.Any(s => s.AttributeOptionID == lOptionId))
                         {
                             av.AttributeOptionID = lOptionId;
                         }
@@ -334,6 +334,7 @@ namespace Gartetix.GartetixX.Data
                     catch (Exception ex)
                     {
                         ErrorLogger.StaticLogger.Log(ErrorLogLevel.Error, "AttributeCollectionEditorForm.EditValue(String avalue, bool extendList = false)", ex.Message);
+                        Gartetix.GartetixX.Message.MessageDialog.Show(ex.Message, this.Text, MessageBoxButtons.OK, Gartetix.GartetixX.Message.MessageDialogIcon.Warning);
                     }
                 }
                 gridViewAttributes.RefreshData();
