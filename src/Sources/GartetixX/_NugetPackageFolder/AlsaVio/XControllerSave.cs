@@ -42,7 +42,16 @@ namespace Gartetix.GartetixX.Data
                         }
 
                         if (aUnsavedChanges.ChangeTo_PrintReportStatusLabel_Draft ||
+                            aUnsavedChanges.ChangeTo_PrintReportStatusLabel_DraftGerman ||
+                            aUnsavedChanges.ChangeTo_PrintReportStatusLabel_Concept ||
+                            aUnsavedChanges.ChangeTo_PrintReportStatusLabel_Clearance ||
+                            aUnsavedChanges.ChangeTo_PrintReportStatusLabel_WorkingBasis ||
+                            aUnsavedChanges.ChangeTo_PrintReportStatusLabel_Rework ||
+                            aUnsavedChanges.ChangeTo_PrintReportStatusLabel_Sent ||
+                            aUnsavedChanges.ChangeTo_PrintReportStatusLabel_ComplementAndAdjustment ||
                             aUnsavedChanges.ChangeTo_PrintReportStatusLabel_Revision ||
+                            aUnsavedChanges.ChangeTo_PrintReportStatusLabel_Revision1 ||
+                            aUnsavedChanges.ChangeTo_PrintReportStatusLabel_Revision2 ||
                             aUnsavedChanges.ChangeTo_PrintReportStatusLabel_Final)
                         {
                             List<string> lChangedInfo = new List<string>();
