@@ -72,7 +72,7 @@ namespace Gartetix.GartetixX.Data.XControllers
             {
                 needToUpdateImage = true;
             }
-            else if (lNewEmployee.EmployeeImageID != aNewEmployee.EmployeeImageID)
+            else if (lNewEmployee.EmployeeImageID != aNewEmployee.EmployeeImageID || aNewEmployee.EmployeeImage != null)
             {
                 needToUpdateImage = true;
 
