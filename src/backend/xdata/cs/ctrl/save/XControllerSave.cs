@@ -289,7 +289,7 @@ namespace Gartetix.GartetixX.Data
 
                                 if (AttributeValue.CheckIfValueIsValid(aEnvironment, lNewValue.AttributeTypeEnum, lUnsavedAttributeValue.Value, lUnsavedAttributeValue.AttributeOptionID, out lStringValue, out lIntegerValue))
                                 {
-                                    lNewValue.Value = lStringValue;
+                                    lNewValue.Value = lNewValue.Attribute.AttributeDataType == AttributeDataType.DateTime ? lNewValue.Value : lStringValue;
                                     lNewValue.AttributeOptionID = null;
                                 }
                                 else
