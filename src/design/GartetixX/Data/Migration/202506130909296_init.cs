@@ -320,11 +320,12 @@ namespace Gartetix.GartetixX.Data
                     })
                 .PrimaryKey(t => t.TransactionEventQueueId);
             
-            CreateIndex(TableNames.ApplicationLog, "LogIndex", unique: true);
+            CreateIndex(TableNames.ApplicationLog, "ApplicationLogId", unique: true, name: "LogIndex");
             CreateIndex(
                 TableNames.ApplicationSession,
-                "ApplicationSessionIndex",
-                unique: true);
+                "ApplicationSessionId",
+                unique: true,
+                name: "ApplicationSessionIndex");
             CreateIndex(
                 TableNames.APIToken,
                 new[] { "AccessToken", "RefreshToken" },
@@ -340,8 +341,9 @@ namespace Gartetix.GartetixX.Data
                 unique: true);
             CreateIndex(
                 TableNames.Timeslot,
-                "TimeslotIndex",
-                unique: true);
+                "TimeslotId",
+                unique: true,
+                name: "TimeslotIndex");
             CreateIndex(
                 TableNames.TransactionEvent,
                 new[] { "EventGuid", "EventType" },
@@ -370,8 +372,8 @@ namespace Gartetix.GartetixX.Data
             DropIndex(TableNames.TransactionEvent, "TransactionIndex");
             DropIndex(TableNames.TransactionEvent, "EventGuidIndex");
             DropIndex(TableNames.Timeslot, "TimeslotIndex");
-            DropIndex(TableNames.GartetixAPI, "GartetixAPIId");
-            DropIndex(TableNames.PermissionRoleFunction, "PermissionRoleFunctionId");
+            DropIndex(TableNames.GartetixAPI, "IX_GartetixAPIId");
+            DropIndex(TableNames.PermissionRoleFunction, "IX_PermissionRoleFunctionId");
             DropIndex(TableNames.APIToken, "APIAuthenticationToken");
             DropIndex(TableNames.ApplicationSession, "ApplicationSessionIndex");
             DropIndex(TableNames.ApplicationLog, "LogIndex");
