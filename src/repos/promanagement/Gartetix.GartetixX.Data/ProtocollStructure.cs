@@ -40,6 +40,8 @@ namespace Gartetix.GartetixX.Data
                 lInterceptor = new RtfColumnRemovingInterceptor();
                 DbInterception.Add(lInterceptor);
             }
+            try
+            {
             //folder has to be included as well
             Report lReport = aContext.Reports.Include(s => s.ReportTextBlocks).Include(s => s.ParticipantMailingItems).Include(s => s.ReportCollection.Folder).FirstOrDefault(s => s.ReportID == aReportId);
             LockedDueToSuccessorReports = aContext.Reports.AsNoTracking().Any(s => s.PredecessorID == lReport.ReportID);
@@ -177,9 +179,13 @@ namespace Gartetix.GartetixX.Data
 
             Structure.Add(new ProtocolStructureElement(StructureElementType.Footer, aReportId, aReportId, aReportId, ReportCollectionId, ProjectId, LockedDueToSuccessorReports));
 
-            if (aContext.Database.Connection is System.Data.SqlClient.SqlConnection)
+            }
+            finally
             {
-                DbInterception.Remove(lInterceptor);
+                if (aContext.Database.Connection is System.Data.SqlClient.SqlConnection)
+                {
+                    DbInterception.Remove(lInterceptor);
+                }
             }
         }
 
@@ -679,7 +685,7 @@ namespace Gartetix.GartetixX.Data
             aAddedElements = new List<ProtocolStructureElement>();
             try
             {
-                if (aUpdatedItemList.Any(s => s.ChapterID > 0))
+                if (aUpdatedItemList.Any())
                 {
                     foreach (ReportItem lReportItem in aUpdatedItemList)
                     {
@@ -716,6 +722,7 @@ namespace Gartetix.GartetixX.Data
             catch (Exception ex)
             {
                 aEnvironment.Log(ErrorLogLevel.Critical, this, "Error while updating ProtocollStructure on Item Sorting", ex);
+                lResult = false;
             }
             return lResult;
         }
@@ -961,7 +968,7 @@ namespace Gartetix.GartetixX.Data
                                     //check first if the code is equal (11.1 to 11.1.$NEXT_SUB_CODE)
                                     else if (string.Compare(lItteratingItem.ReportCode, lLastProtocolCode[0]) == 0)
                                     {
-                                        if (string.Compare(lItteratingItem.ReportItemCode, lLastProtocolCode[0]) > 0)
+                                        if (string.Compare(lLastProtocolCode[1], lItteratingItem.ReportItemCode) > 0)
                                         {
                                             lIsBreakCondition = true;
                                         }
