@@ -61,7 +61,8 @@ namespace Gartetix.GartetixX.Data
                         IsActive = c.Boolean(nullable: false),
                         IsDefault = c.Boolean(nullable: false),
                         IsDirty = c.Boolean(nullable: false),
-                    });
+                    })
+                .PrimaryKey(t => t.BankAccountAssignmentId);
             
             CreateTable(
                 "dbo.BankAccountNote",
@@ -85,7 +86,8 @@ namespace Gartetix.GartetixX.Data
                         IsActive = c.Boolean(nullable: false),
                         IsDefault = c.Boolean(nullable: false),
                         IsDirty = c.Boolean(nullable: false),
-                    });
+                    })
+                .PrimaryKey(t => t.BankAccountNoteId);
             
             CreateTable(
                 "dbo.BankAccountSetting",
@@ -107,12 +109,16 @@ namespace Gartetix.GartetixX.Data
                         IsActive = c.Boolean(nullable: false),
                         IsDefault = c.Boolean(nullable: false),
                         IsDirty = c.Boolean(nullable: false),
-                    });
+                    })
+                .PrimaryKey(t => t.BankAccountSettingId);
             
         }
         
         public override void Down()
         {
+            DropTable("dbo.BankAccountSetting");
+            DropTable("dbo.BankAccountNote");
+            DropTable("dbo.BankAccountAssignment");
             DropTable("dbo.BankAccountHistory");
         }
     }
