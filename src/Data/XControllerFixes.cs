@@ -101,10 +101,12 @@ public partial class XControllerFixes
                 StaticLogger.Log(ErrorLogLevel.DEV, "XControllerFixes.UpdateReportItemImageLayoutSettings", $"Applying fix for Old-ProjectIDs: " + string.Join(",", projectNumbersUpdateable), null);
 
                 string sqlCommand = string.Format("UPDATE ReportItemImages SET ImageStandardWidth = 3 WHERE ReportItemID in (SELECT ReportItemImages.ReportItemID FROM ReportItemImages JOIN ReportItems ON ReportItemImages.ReportItemID = ReportItems.ReportItemID JOIN Reports ON ReportItems.ReportID = Reports.ReportID JOIN ReportCollections ON Reports.ReportCollectionID = ReportCollections.ReportCollectionID JOIN Folders ON ReportCollections.FolderID = Folders.FolderID WHERE ImageStandardWidth = 2 AND (ImagePositionIsHeaderOrBeforeText = 1 OR ImagePositionIsHeaderOrBeforeText = 0) AND Folders.ProjectID in ({0}) GROUP BY ReportItemImages.ReportItemID HAVING Count(ReportItemImages.ReportItemID) > 1)", string.Join(",", projectIDsUpdateable));
-                aContext.Database.ExecuteSqlCommand(sqlCommand);
+                if (projectIDsUpdateable.Count > 0)
+                    aContext.Database.ExecuteSqlCommand(sqlCommand);
 
                 sqlCommand = string.Format("UPDATE ReportCollectionSettings SET DefaultReportItemImagesPerRow = 3 WHERE ReportCollectionSettingID in(SELECT ReportCollectionID FROM ReportCollections JOIN Folders ON ReportCollections.FolderID = Folders.FolderID WHERE Folders.ProjectID in ({0}))", string.Join(",", projectIDsUpdateable));
-                aContext.Database.ExecuteSqlCommand(sqlCommand);
+                if (projectIDsUpdateable.Count > 0)
+                    aContext.Database.ExecuteSqlCommand(sqlCommand);
 
                 foreach (var projectNumberUpdatable in projectNumbersUpdateable)
                 {
