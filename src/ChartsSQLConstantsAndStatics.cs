@@ -1018,7 +1018,7 @@ group by [Status], KW"},
                     new ChartItem { ChartItemID = 18, ChartItemShort = ProLocalization.resMan.GetString("Chart_Name_Case_14_MIG"), ChartItemDescription = "", NeedsYear = true, ChartViewType = ChartViewType.FullStackedLine, ChartItemSQL = @"update ReportItemAttributeValues set AttributeOptionID = [Value] where Attributeid in (select AttributeID from attributes where attributedatatype in (0, 1, 9)) and IsNumeric([Value]+ '.e0')=1 and [Value] in (select AttributeOptionID from AttributeOptions);
 DECLARE @Out TABLE (Gruppe nvarchar(50), KW int, Anzahl int );
 DECLARE @cnt INT = 1;
-WHILE @cnt <= DATEPART(ISOWK, '{1}-12-31') and @cnt <= DATEPART(ISOWK, GetDate())
+WHILE @cnt <= DATEPART(ISOWK, '{1}-12-28') and ({1} < DATEPART(yyyy, GetDate()) or @cnt <= DATEPART(ISOWK, GetDate()))
 BEGIN
 	--Interesse Suchkreis
 	INSERT INTO @Out
@@ -1034,7 +1034,7 @@ BEGIN
 		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') 
 		and AttributeOptionShort like 'Rückläufe_Suchkreis_von_MNB_erhalten')
 	and IsDeleted =0
-	and DATEPART(ISOWK, CreationDate) <= @cnt
+	and (DATEPART(yyyy, CreationDate) < {1} or DATEPART(ISOWK, CreationDate) <= @cnt)
 	and DATEPART(yyyy, CreationDate) <= {1})
 	and ReportItemID not in (select ReportItemID from ReportItems where reportid in 
 		(select reportid from reports where reportcollectionid in 
@@ -1073,7 +1073,7 @@ BEGIN
 		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') 
 		and AttributeOptionShort like 'Rückläufe_Suchkreis_von_MNB_erhalten')
 	and IsDeleted =0
-	and DATEPART(ISOWK, CreationDate) <= @cnt
+	and (DATEPART(yyyy, CreationDate) < {1} or DATEPART(ISOWK, CreationDate) <= @cnt)
 	and DATEPART(yyyy, CreationDate) <= {1})
 	and ReportItemID not in (select ReportItemID from ReportItems where reportid in 
 		(select reportid from reports where reportcollectionid in 
@@ -1112,7 +1112,7 @@ BEGIN
 		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') 
 		and AttributeOptionShort like 'Rückläufe_Suchkreis_von_MNB_erhalten')
 	and IsDeleted =0
-	and DATEPART(ISOWK, CreationDate) <= @cnt
+	and (DATEPART(yyyy, CreationDate) < {1} or DATEPART(ISOWK, CreationDate) <= @cnt)
 	and DATEPART(yyyy, CreationDate) <= {1})
 	and ReportItemID not in (select ReportItemID from ReportItems where reportid in 
 		(select reportid from reports where reportcollectionid in 
@@ -1139,7 +1139,7 @@ BEGIN
 	));
 	--Vorbereitung der Suchkreise
 	INSERT INTO @Out
-	select '', '', ReportID from
+	select 'Vorbereitung der Suchkreise', @cnt, count(ReportID) from
 (select distinct ReportItems.ReportID from ReportItemAttributeValues 
 	left join ReportItems on ReportItemAttributeValues.ReportItemID = ReportItems.ReportItemID
 	left join (
@@ -1153,7 +1153,7 @@ BEGIN
 		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') 
 		and AttributeOptionShort like 'MNB_Status')
 	and IsDeleted =0
-	and DATEPART(ISOWK, CreationDate) <= @cnt
+	and (DATEPART(yyyy, CreationDate) < {1} or DATEPART(ISOWK, CreationDate) <= @cnt)
 	and DATEPART(yyyy, CreationDate) <= {1})
 	and ReportItemAttributeValues.ReportItemID not in (select ReportItemID from ReportItems where reportid in 
 		(select reportid from reports where reportcollectionid in 
@@ -1188,7 +1188,7 @@ BEGIN
 		and AttributeOptionID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'Meilenstein') and AttributeOptionShort like 'Suchkreis_an_MNB_Versendet')
 		and ReportItems.IsDeleted =0
 		and ReportItemAttributeValues.IsDeleted =0
-		and DATEPART(ISOWK, ReportItems.CreationDate) <= @cnt
+		and (DATEPART(yyyy, ReportItems.CreationDate) < {1} or DATEPART(ISOWK, ReportItems.CreationDate) <= @cnt)
 		and DATEPART(yyyy, ReportItems.CreationDate) <= {1}
 		and ReportItemAttributeValues.ReportItemID not in (select ReportItemID from ReportItems where reportid in 
 			(select reportid from reports where reportcollectionid in 
