@@ -33,6 +33,13 @@ namespace Gartetix.GartetixX.Data.Tests
             }
             using (var lContext = Store.Context())
             {
+                var lReplaced = XControllerCompany.UpdateCompany(lGraph.Environment, lContext, lCompanyId, new Company { Guid = Guid.NewGuid(), CompanyShort = "ACME", CompanyImage = new BinaryImage { OriginalImage = new byte[] { 4, 5 } } });
+                Assert.True(lReplaced.Item1, lReplaced.Item2);
+            }
+            using (var lContext = Store.Context())
+                Assert.Equal(new byte[] { 4, 5 }, XControllerCompany.LoadCompany(lContext, lCompanyId).CompanyImage.OriginalImage);   // neues Bild ersetzt das alte
+            using (var lContext = Store.Context())
+            {
                 var lUpdated = XControllerCompany.UpdateCompany(lGraph.Environment, lContext, lCompanyId, new Company { Guid = Guid.NewGuid(), CompanyShort = "ACME", CompanyLong = "Acme AG", CompanyCity = "Wien" });
                 Assert.True(lUpdated.Item1, lUpdated.Item2);
             }
@@ -256,6 +263,10 @@ namespace Gartetix.GartetixX.Data.Tests
                 var lUpdate = new CompanyProjectData { ProjectID = lGraph.ProjectID, CompanyShort = "PF", CompanyLong = "Projektfirma neu", Guid = Guid.NewGuid() };
                 var lUpdated = XControllerCompanyProjectData.UpdateCompanyProjectData(lGraph.Environment, lContext, lCompany.Item3, lUpdate);
                 Assert.True(lUpdated.Item1, lUpdated.Item2);
+                // ohne zentrale Person gibt es kein Standardbild, das übernommen werden kann
+                var lEmployeeUpdated = XControllerEmployeeProjectData.UpdateEmployeeProjectData(lGraph.Environment, lContext, lContext.Projects.Find(lGraph.ProjectID), lEmployee.Item3,
+                    new EmployeeProjectData { ProjectID = lGraph.ProjectID, CompanyProjectDataID = lCompany.Item3, EmployeeShort = "PP", EmployeeLastName = "Projekt", UseStandardEmployeeImage = true });
+                Assert.True(lEmployeeUpdated.Item1, lEmployeeUpdated.Item2);
 
                 Assert.True(XControllerSave.SaveCompanyProjectDataSortingNumbers(lGraph.Environment, new List<Tuple<int, int>> { Tuple.Create(lCompany.Item3, 7) }, lContext));
 

@@ -98,6 +98,21 @@ namespace Gartetix.GartetixX.Data.Tests
         }
 
         [Fact]
+        public void SaveReportItem_NewItemWithACodeInUse_TakesTheNextFreeCode()
+        {
+            var lGraph = NewGraph();
+            AddItem(lGraph, "2");
+            using (var lContext = Store.Context())
+            {
+                var lOpen = ReportItemStatus.GetOrCreateDefaultOpenStatus(lGraph.ReportCollectionID, lContext);
+                var lItem = new ReportItem { ReportID = lGraph.ReportID, ItemStatusID = lOpen.ItemStatusID, ItemStatus = lOpen, ReportItemCode = "1", IsRoot = true, CreatedByID = lGraph.User.UserID, CreationDate = DateTime.Now };
+
+                Assert.True(XControllerSave.SaveReportItem(lGraph.Environment, lItem, null, true, null, false, null, lContext.ReportCollectionSettings.Find(lGraph.ReportCollectionID), lContext, out var lStatus), lStatus.ToString());
+                Assert.Equal("3", Load(lItem.ReportItemID).ReportItemCode);   // "1" und "2" sind vergeben
+            }
+        }
+
+        [Fact]
         public void SaveReportItem_ChangedStatus_LogsTheChangeAndWritesStatusHistory()
         {
             var lGraph = NewGraph();
@@ -327,6 +342,7 @@ namespace Gartetix.GartetixX.Data.Tests
         {
             var lGraph = NewGraph();
             int lSub = AddItem(lGraph, "1.a", lGraph.ReportItemID);
+            int lNumberedSub = AddItem(lGraph, "1.1", lGraph.ReportItemID);
             using (var lContext = Store.Context())
             {
                 Assert.True(XControllerSave.SaveReportItemCodes(lGraph.Environment, new List<Tuple<int, string>> { Tuple.Create(lGraph.ReportItemID, "7") }, lContext, out var lStatus), lStatus.ToString());
@@ -334,6 +350,7 @@ namespace Gartetix.GartetixX.Data.Tests
             }
             Assert.Equal("7", Load(lGraph.ReportItemID).ReportItemCode);
             Assert.Equal("7.a", Load(lSub).ReportItemCode);
+            Assert.Equal("7.1", Load(lNumberedSub).ReportItemCode);   // nur der Code des Hauptpunkts wird ersetzt
         }
 
         [Fact]

@@ -210,7 +210,11 @@ namespace Gartetix.GartetixX.Data.Tests
             using (var lContext = Store.Context())
             {
                 Assert.Equal("Hauptstraße 1", lContext.Reports.Find(lIds.ReportID).MeetingPlace);
+                // Firma wieder entfernt: der Ort folgte der Firmenadresse und wird geleert
+                Assert.True(XControllerSave.SetMeetingCompany(lIds.Environment, lIds.ReportID, lContext, null, out Status_ReportSaving lStatus), lStatus.ToString());
             }
+            using (var lContext = Store.Context())
+                Assert.Null(lContext.Reports.Find(lIds.ReportID).MeetingPlace);
         }
 
         [Fact]

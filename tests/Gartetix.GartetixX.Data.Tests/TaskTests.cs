@@ -137,6 +137,22 @@ namespace Gartetix.GartetixX.Data.Tests
         }
 
         [Fact]
+        public void SaveTaskItem_NewTasksPastCode999_CountOnNumerically()
+        {
+            var lGraph = NewTaskGraph();
+            var lFirst = NewTask(lGraph, "Erste");
+            using (var lContext = Store.Context())
+            {
+                lContext.TaskItems.Find(lFirst.TaskItemID).TaskItemCode = "999";
+                lContext.SaveChanges();
+            }
+            NewTask(lGraph, "Tausendste");
+            var lNext = NewTask(lGraph, "Danach");
+            using (var lContext = Store.Context())
+                Assert.Equal("1001", lContext.TaskItems.Find(lNext.TaskItemID).TaskItemCode);
+        }
+
+        [Fact]
         public void SaveTaskItem_WithLinkedItemImageDocumentCommentAndRead_StoresEverything()
         {
             var lGraph = NewTaskGraph();

@@ -83,6 +83,8 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.Contains(lContext.WorkLogs.Where(w => w.ModuleName == "Templates").ToList(), w => w.ItemId == lSaved.TemplateID);
                 // die Felder der Vorlage tragen im Designer lokalisierte Namen
                 Assert.False(string.IsNullOrEmpty(new TemplateHeaderFooterFields(lContext.Projects.Find(lGraph.ProjectID), null, null, null, null).GetLocalizedName("ProjectShort")));
+                // ohne Projekt bleiben die Verfasserfelder leer, wie die Projektfelder
+                Assert.Equal(string.Empty, new TemplateHeaderFooterFields(null, null, null, null, null).AuthorCompanyShort);
             }
         }
 

@@ -367,6 +367,7 @@ namespace Gartetix.GartetixX.Data.Tests
         {
             var lGraph = Graph.NewProject();
             var lUser = NewUserWithSid("S-1-5-21-" + Guid.NewGuid().ToString("N"));
+            var lStillActive = NewUserWithSid("S-1-5-21-" + Guid.NewGuid().ToString("N"));
             User lGroup;
             using (var lContext = Store.Context())
             {
@@ -381,6 +382,7 @@ namespace Gartetix.GartetixX.Data.Tests
                 var lUsers = new Dictionary<int, UnsavedChanges_User>
                 {
                     { lUser.UserID, new UnsavedChanges_User { IsDeleted = true } },
+                    { lStillActive.UserID, new UnsavedChanges_User { IsActive = true, IsDeleted = true } },   // Änderung hält noch "aktiv"
                     { lGroup.UserID, new UnsavedChanges_User { IsDeleted = true } },
                 };
                 XControllerSave.SaveUsers(Admin(), lUsers, lContext, out Dictionary<int, Status_UserSaving> lFailed);
@@ -392,6 +394,7 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.Equal(new string('*', lUser.UserName.Length), lMasked.UserName);
                 Assert.Equal(string.Empty, lMasked.WindowsUserSID);
                 Assert.False(lMasked.IsActive);
+                Assert.False(lContext.Users.Find(lStillActive.UserID).IsActive);
                 Assert.Null(lContext.Users.FirstOrDefault(u => u.UserID == lGroup.UserID));
                 Assert.False(lContext.UserRightsSets.Any(s => s.UserID == lGroup.UserID));
             }
