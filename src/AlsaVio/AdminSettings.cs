@@ -24,7 +24,7 @@ namespace Gartetix.GartetixX.Data
                 if (c.Enabled)
                 {
                     string s = "";
-                    switch (c.AlsaViobaseType)
+                    switch (c.DatabaseType)
                     {
                         // mssql
                         case 3:
@@ -58,7 +58,7 @@ namespace Gartetix.GartetixX.Data
                 Coop.Coop c = Coop.Coop.Instance;
                 if (c.Enabled)
                 {
-                    return c.AlsaViobaseHost;
+                    return c.DatabaseHost;
                 }
                 else
                 {
@@ -81,7 +81,7 @@ namespace Gartetix.GartetixX.Data
                 Coop.Coop c = Coop.Coop.Instance;
                 if (c.Enabled)
                 {
-                    return c.AlsaViobaseName;
+                    return c.DatabaseName;
                 }
                 else
                 {
@@ -104,8 +104,8 @@ namespace Gartetix.GartetixX.Data
                 Coop.Coop c = Coop.Coop.Instance;
                 if (c.Enabled)
                 {
-                    return (!string.IsNullOrEmpty(c.AlsaViobaseUser)) &&
-                        (!string.IsNullOrEmpty(c.AlsaViobasePassword));
+                    return (!string.IsNullOrEmpty(c.DatabaseUser)) &&
+                        (!string.IsNullOrEmpty(c.DatabasePassword));
                 }
                 else
                 {
@@ -128,7 +128,7 @@ namespace Gartetix.GartetixX.Data
                 Coop.Coop c = Coop.Coop.Instance;
                 if (c.Enabled)
                 {
-                    return c.AlsaViobaseUser;
+                    return c.DatabaseUser;
                 }
                 else
                 {
@@ -151,7 +151,7 @@ namespace Gartetix.GartetixX.Data
                 Coop.Coop c = Coop.Coop.Instance;
                 if (c.Enabled)
                 {
-                    return c.AlsaViobasePassword;
+                    return c.DatabasePassword;
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace Gartetix.GartetixX.Data
 {
     public class DataStore
     {
-        public static string AlsaViobasePasswordForSdf
+        public static string DatabasePasswordForSdf
         {
             get { return "PLACEHOLDER_SDF_PASSWORD".Reverse().ChangeCase(); }
         }
@@ -174,7 +174,7 @@ namespace Gartetix.GartetixX.Data
                 try
                 {
                     var engine = new SqlCeEngine(new SqlCeConnectionStringBuilder(Data.Database.Connection.ConnectionString) { Password = "" }.ConnectionString);
-                    engine.Compact($"Data Source=; Password={DataStore.AlsaViobasePasswordForSdf};");
+                    engine.Compact($"Data Source=; Password={DataStore.DatabasePasswordForSdf};");
 
                     Data.Database.Initialize(forceInitialize);
                 }

@@ -185,7 +185,7 @@ namespace Gartetix.GartetixX.Data.Tests
                 lCompanyId = lCompany.CompanyID;
             }
             // ohne Kooperation: Typ der Datenbank aus AdminSettings
-            Assert.Equal(6, Coop.Coop.Instance.AlsaViobaseType);
+            Assert.Equal(6, Coop.Coop.Instance.DatabaseType);
             using (var lContext = Store.Context())
             {
                 Assert.True(XControllerDelete.DeleteEntity(lGraph.Environment, lContext.Companies.Find(lCompanyId), lContext, true, true));

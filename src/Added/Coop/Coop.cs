@@ -39,27 +39,27 @@ namespace Gartetix.GartetixX.Coop
         /// Datenbanktyp des Partners; Kennzahlen wie in AdminSettings.DatabaseType: 3 = MS SQL, 6 = SQL CE
         /// (<see cref="CoopDatabaseType"/>). Ohne Kooperation der Typ der verwendeten Datenbank laut AdminSettings.DatabaseType.
         /// </summary>
-        public int AlsaViobaseType
+        public int DatabaseType
         {
             get
             {
                 if (Enabled)
-                    return _alsaViobaseType;
+                    return _databaseType;
                 string lDatabaseType = Data.AdminSettings.DatabaseType;     // einmal aus der Registry lesen
                 return lDatabaseType == "SqlCE" ? (int)CoopDatabaseType.SQLCE : lDatabaseType == "MsSql" ? 3 : 0;
             }
-            set { _alsaViobaseType = value; }
+            set { _databaseType = value; }
         }
 
-        private int _alsaViobaseType;
+        private int _databaseType;
 
-        public string AlsaViobaseHost { get; set; } = string.Empty;
+        public string DatabaseHost { get; set; } = string.Empty;
 
-        public string AlsaViobaseName { get; set; } = string.Empty;
+        public string DatabaseName { get; set; } = string.Empty;
 
-        public string AlsaViobaseUser { get; set; } = string.Empty;
+        public string DatabaseUser { get; set; } = string.Empty;
 
-        public string AlsaViobasePassword { get; set; } = string.Empty;
+        public string DatabasePassword { get; set; } = string.Empty;
 
         /// <summary>
         /// Verbindungszeichenfolge der Alt-Vorlagendatenbank (für das LPTool in TemplateManager.ReloadTemplates).

@@ -2,7 +2,7 @@
 namespace Gartetix.GartetixX.Coop
 {
     /// <summary>
-    /// Datenbanktyp eines Kooperationspartners; Zahlenwerte wie Coop.AlsaViobaseType (siehe AdminSettings.DatabaseType).
+    /// Datenbanktyp eines Kooperationspartners; Zahlenwerte wie Coop.DatabaseType (siehe AdminSettings.DatabaseType).
     /// </summary>
     public enum CoopDatabaseType
     {

@@ -2,7 +2,7 @@
 namespace Gartetix.GartetixX.Data
 {
     /// <summary>
-    /// Art der Datenbankverbindung als Zahlenwert, wie ihn die Kooperation liefert (Coop.AlsaViobaseType ist int;
+    /// Art der Datenbankverbindung als Zahlenwert, wie ihn die Kooperation liefert (Coop.DatabaseType ist int;
     /// AdminSettings.DatabaseType: 3 = MsSql, 6 = SqlCE). Daher Konstanten statt Enum, damit der Vergleich mit int möglich ist.
     /// </summary>
     public static class TypeDatabaseConnection

@@ -162,7 +162,7 @@ namespace Gartetix.GartetixX.Data
             }
           }
           WorkLogger.Instance.Log(aEnvironment, lContext, WorkLogModule.Addressbook, WorkLogMethod.Edit, string.Format("MergeCompanyProjectDataDuplicates for Project"), aProjectID, true);
-          if (Coop.Coop.Instance.AlsaViobaseType == (int)CoopDatabaseType.SQLCE)
+          if (Coop.Coop.Instance.DatabaseType == (int)CoopDatabaseType.SQLCE)
           {
             DeleteOrphans_SQLCE(aEnvironment, false, lContext);
           }

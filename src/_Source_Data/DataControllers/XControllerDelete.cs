@@ -68,7 +68,7 @@ namespace Gartetix.GartetixX.Data
                 success = true;
                 if (success && aCleanUpImmediately)
                 {
-                    if (Coop.Coop.Instance.AlsaViobaseType == TypeDatabaseConnection.SqlCE)
+                    if (Coop.Coop.Instance.DatabaseType == TypeDatabaseConnection.SqlCE)
                     {
                         success = XControllerCleanDatabase.DeleteOrphans_SQLCE(aEnvironment, aUseMessageProgress,
                             aContext);
@@ -81,7 +81,7 @@ namespace Gartetix.GartetixX.Data
                 }
                 if (success && aCleanUpImmediately)
                 {
-                    if (Coop.Coop.Instance.AlsaViobaseType == TypeDatabaseConnection.SqlCE)
+                    if (Coop.Coop.Instance.DatabaseType == TypeDatabaseConnection.SqlCE)
                     {
                         success = XControllerCleanDatabase.CleanUpUnusedBinaries_SQLCE(aEnvironment,
                             aUseMessageProgress, aContext);
@@ -164,7 +164,7 @@ namespace Gartetix.GartetixX.Data
                 success = true;
                 if (success && aSaveChangesImmediately)
                 {
-                    if (Coop.Coop.Instance.AlsaViobaseType == TypeDatabaseConnection.SqlCE)
+                    if (Coop.Coop.Instance.DatabaseType == TypeDatabaseConnection.SqlCE)
                     {
                         success = XControllerCleanDatabase.DeleteOrphans_SQLCE(aEnvironment, aUseMessageProgress,
                             aContext);
@@ -177,7 +177,7 @@ namespace Gartetix.GartetixX.Data
                 }
                 if (success && aSaveChangesImmediately)
                 {
-                    if (Coop.Coop.Instance.AlsaViobaseType == TypeDatabaseConnection.SqlCE)
+                    if (Coop.Coop.Instance.DatabaseType == TypeDatabaseConnection.SqlCE)
                     {
                         success = XControllerCleanDatabase.CleanUpUnusedBinaries_SQLCE(aEnvironment,
                             aUseMessageProgress, aContext);
