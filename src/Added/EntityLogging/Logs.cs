@@ -3,7 +3,7 @@ namespace Gartetix.GartetixX.EntityLogging.Logs
 {
     /// <summary>
     /// Verweis auf <see cref="Gartetix.GartetixX.Log.WorkLogMethod"/> fuer die Schreibweise
-    /// "Gartetix.GartetixX.EntityLogging.Logs.WorkLogMethod.New" (AlsaVio/Controller/PromanxController/XControllerSave.cs).
+    /// "Gartetix.GartetixX.EntityLogging.Logs.WorkLogMethod.New" (XControllerSave.TaskItems.cs).
     /// Der Wert ist derselbe Enum-Wert wie Gartetix.GartetixX.Log.WorkLogMethod.New.
     /// </summary>
     public static class WorkLogMethod

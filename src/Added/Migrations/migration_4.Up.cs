@@ -2,7 +2,7 @@
 namespace Gartetix.GartetixX.Data
 {
     /// <summary>
-    /// Up() von migration_4 als genaue Umkehrung von Down() (Entities/Serialized/migration_4.cs):
+    /// Up() von migration_4 als genaue Umkehrung von Down() (migration_4.cs):
     /// entfernt die Tabelle FontStyles samt der Schrift-Verweise und legt die Sperr-, Kopf-/Fußzeilenbild-,
     /// Einstellungs- und Status-Tabellen sowie die Kopf-/Fußzeilen- und Adressspalten an.
     /// Spalten, die eine spätere Migration per AddColumn ergänzt (CreatedInLaptopMode, ChangedInLaptopMode, Guid,

@@ -1,7 +1,7 @@
 // Eigener Projektcode: ergänzt, weil der erste Commit ihn nicht enthielt.
 // Globale Usings und Aliasse: Namen, unter denen der Code vorhandene Typen anspricht.
 
-// Data/Helpers/RightsManager.cs (und weitere) verwenden Path/File/Directory ohne "using System.IO;".
+// RightsManager.cs (und weitere) verwenden Path/File/Directory ohne "using System.IO;".
 global using System.IO;
 
 // LinqManagers.Attribute (u. a. Entities.Attributes) ist die Entität Gartetix.GartetixX.Data.Attribute.

@@ -2,7 +2,7 @@
 namespace GartetixLanguageConstants
 {
     /// <summary>
-    /// Namen der Sprachressourcen, die per nameof() an LocalDisplayName/LocalDescription übergeben werden (Data/Chapter.cs).
+    /// Namen der Sprachressourcen, die per nameof() an LocalDisplayName/LocalDescription übergeben werden (Chapter.cs).
     /// </summary>
     public static class Res
     {
