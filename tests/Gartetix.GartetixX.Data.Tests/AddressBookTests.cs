@@ -12,7 +12,7 @@ namespace Gartetix.GartetixX.Data.Tests
     // Adressbuch: zentrale Firmen und Personen, Projekt-Adressbuch, Funktionen, Nachschlagen und Bereinigen
     public class AddressBookTests
     {
-        #region H1 zentrale Firmen
+        #region zentrale Firmen
 
         [Fact]
         public void AddCompany_WithImage_AddsCompanyAndBinaryImage_AndUpdateAndLoadWork()
@@ -128,7 +128,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region H2 zentrale Personen
+        #region zentrale Personen
 
         [Fact]
         public void AddEmployee_UpdateEmployee_LoadEmployee()
@@ -218,7 +218,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region H3 Projekt-Adressbuch
+        #region Projekt-Adressbuch
 
         [Fact]
         public void ProjectEntriesCreatedFromCentralEntries_AreLinkedToThem_AndRefreshLoadsTheCentralEmployee()
@@ -331,7 +331,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region H4 Funktionen
+        #region Funktionen
 
         [Fact]
         public void AddFunction_ASecondCallIsRefused_AnArchivedOneIsRestored_AndDeleteMarksItDeleted()
@@ -386,7 +386,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region H5 Nachschlagen
+        #region Nachschlagen
 
         [Fact]
         public void GetEntitiesProjectDatasSorted_ListsEachCompanyFollowedByItsEmployees()
@@ -453,7 +453,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region H6 Adressbuch bereinigen
+        #region Adressbuch bereinigen
 
         [Fact]
         public void CheckAndCorrectStandards_LeavesExactlyOneStandardMailAddressAndPhoneNumber()

@@ -52,7 +52,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region F5 Beteiligte
+        #region Beteiligte
 
         [Fact]
         public void AddInvolvedToReportItem_TwoEmployeesAndAGroup_ThreeEntriesAndNobodyTwice()
@@ -146,7 +146,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region F6 Bilder und Dokumente
+        #region Bilder und Dokumente
 
         [Fact]
         public void SaveReportItemImages_TwoNewImages_StoresImagesBinariesCodesAndLogs()
@@ -248,7 +248,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region F7 Kommentare und Gelesen-Status
+        #region Kommentare und Gelesen-Status
 
         [Fact]
         public void SaveComment_NewComment_ResetsReadStateOfOthersAndMarksTheAuthor()

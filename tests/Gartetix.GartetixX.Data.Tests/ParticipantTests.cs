@@ -11,7 +11,7 @@ namespace Gartetix.GartetixX.Data.Tests
     // Teilnehmer (Verteiler), Einladungen (Agenda) und im Archiv gespeicherte Dokumente eines Protokolls
     public class ParticipantTests
     {
-        #region G1 Teilnehmer
+        #region Teilnehmer
         [Fact]
         public void AddAllInvolvedFromReport_AddsEachPersonOnceAndSortingRenumbers()
         {
@@ -133,7 +133,7 @@ namespace Gartetix.GartetixX.Data.Tests
         }
         #endregion
 
-        #region G2 Einladungen
+        #region Einladungen
         [Fact]
         public void Agenda_AddAndRemoveEmployee()
         {
@@ -175,7 +175,7 @@ namespace Gartetix.GartetixX.Data.Tests
         }
         #endregion
 
-        #region L1 Dokumentarchiv
+        #region Dokumentarchiv
         [Fact]
         public void SaveStoredDocuments_StoresTheFileWithSizeExtensionAndName()
         {

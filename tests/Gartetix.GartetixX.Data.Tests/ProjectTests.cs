@@ -11,7 +11,7 @@ namespace Gartetix.GartetixX.Data.Tests
     // Projekte, Berichtssammlungen, Soft-Delete und Sperren über die Einstiegspunkte der Bibliothek
     public class ProjectTests
     {
-        #region D1 Projekt anlegen und speichern
+        #region Projekt anlegen und speichern
 
         [Fact]
         public void AddProject_SavesProjectFoldersAndOwnerRight_StoreProjectInfoChangesIt()
@@ -83,7 +83,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region D3 sichtbare Projekte und ihre Ebenen
+        #region sichtbare Projekte und ihre Ebenen
 
         [Fact]
         public void ProjectsByRights_ListOwnProjectNotInvisibleOne_AndLoadTheLayers()
@@ -133,7 +133,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region D4 Berichtssammlungen
+        #region Berichtssammlungen
 
         [Fact]
         public void AddReportCollection_CreatesSettingAndStatusesOnce_SettingAndStatusChangesAreSaved()
@@ -202,7 +202,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region F8 Soft-Delete
+        #region Soft-Delete
 
         [Fact]
         public void DeleteEntity_Report_MarksReportAndItemsDeleted_AttributeValueIsRemoved()

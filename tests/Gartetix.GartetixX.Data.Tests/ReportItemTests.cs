@@ -52,7 +52,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region F1 Speichern
+        #region Speichern
 
         [Fact]
         public void SaveReportItem_NewItemWithInvolvedAndAttributeValue_WritesItemLogsIndexAndWorkLog()
@@ -140,7 +140,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region F2 Neue Punkte und Codes
+        #region Neue Punkte und Codes
 
         [Fact]
         public void SaveNewReportItem_MainAndSubItem_GetTheNextCodes()
@@ -208,7 +208,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region F3 Schnellspeichern
+        #region Schnellspeichern
 
         [Fact]
         public void QuickSaves_WriteFieldsAndItemLogs()
@@ -335,7 +335,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region F4 Umnummerieren, Sortieren, Umhängen
+        #region Umnummerieren, Sortieren, Umhängen
 
         [Fact]
         public void SaveReportItemCodes_RenumbersItemAndSubItems()
@@ -400,7 +400,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region M2 Suchindex
+        #region Suchindex
 
         [Fact]
         public void NormalizeItemsOfProjects_WritesOneIndexRowPerItem()

@@ -59,7 +59,7 @@ namespace Gartetix.GartetixX.Data.Tests
         }
         #endregion
 
-        #region E1 Folgeprotokoll
+        #region Folgeprotokoll
         [Fact]
         public void CreateSuccessor_CarriesOpenItemsAndDefaultParticipants()
         {
@@ -157,7 +157,7 @@ namespace Gartetix.GartetixX.Data.Tests
         }
         #endregion
 
-        #region E2 Kopfdaten
+        #region Kopfdaten
         [Fact]
         public void ReportHeaderFields_AreSaved()
         {
@@ -238,7 +238,7 @@ namespace Gartetix.GartetixX.Data.Tests
         }
         #endregion
 
-        #region E3 Zurückgestellte Punkte
+        #region Zurückgestellte Punkte
         [Fact]
         public void DeferredItem_IsCarriedIntoTheNewestReport()
         {
@@ -301,7 +301,7 @@ namespace Gartetix.GartetixX.Data.Tests
         }
         #endregion
 
-        #region E4 Protokollstruktur
+        #region Protokollstruktur
         [Fact]
         public void ProtocolStructure_ListsChaptersAndItemsInSortOrder()
         {
@@ -379,7 +379,7 @@ namespace Gartetix.GartetixX.Data.Tests
         }
         #endregion
 
-        #region E5 Dokumentnummer
+        #region Dokumentnummer
         [Fact]
         public void DocumentNumber_MacrosAreReplaced()
         {

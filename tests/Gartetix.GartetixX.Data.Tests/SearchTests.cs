@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Gartetix.GartetixX.Data.Tests
 {
-    // Temporäre Wertelisten (M1), Diagramme und Auswertungseinstellungen (M3), Arbeitsprotokoll auf dem SqlCE-Speicher
+    // Temporäre Wertelisten, Diagramme und Auswertungseinstellungen, Arbeitsprotokoll auf dem SqlCE-Speicher
     public class SearchTests
     {
         private static List<SearchValue> Values(Entities aContext, Guid aGuid) => aContext.SearchValues.Where(s => s.Guid == aGuid).ToList();

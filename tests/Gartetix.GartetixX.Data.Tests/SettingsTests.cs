@@ -16,7 +16,7 @@ namespace Gartetix.GartetixX.Data.Tests
     {
         private static Setting Find(Entities aContext, string aName) => aContext.Settings.SingleOrDefault(s => s.SettingName == aName);
 
-        #region C1 allgemeine Einstellungen
+        #region allgemeine Einstellungen
 
         [Fact]
         public void AddOrUpdateSetting_TwiceGivesOneRow_TheCacheAnswers_AndDeleteRemovesIt()
@@ -73,7 +73,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region C2 Admin-Einstellungen
+        #region Admin-Einstellungen
 
         [Fact]
         public void SaveSettingCalls_EachWriteTheirSettingsRow()
@@ -183,7 +183,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region C3 Benutzereinstellungen beim Start
+        #region Benutzereinstellungen beim Start
 
         [Fact]
         public void UserSettingsOnStartUp_MissingSettingsAreAdded_ThenReadAndApplied()

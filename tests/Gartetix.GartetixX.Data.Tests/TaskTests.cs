@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Gartetix.GartetixX.Data.Tests
 {
-    // Aufgaben (K1), Prüfanfragen (K2), Beobachtungslisten und Aufgaben-Cockpit (K3) auf dem SqlCE-Speicher
+    // Aufgaben, Prüfanfragen, Beobachtungslisten und Aufgaben-Cockpit auf dem SqlCE-Speicher
     public class TaskTests : IDisposable
     {
         // Abmelden wie LoginManager: angemeldeter Benutzer zurückgesetzt

@@ -52,7 +52,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region B1 Windows-Anmeldung
+        #region Windows-Anmeldung
 
         [Fact]
         public void WindowsSingleSignOn_FindsTheUserByTheSidOfTheCurrentIdentity()
@@ -155,7 +155,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region B2 Anmeldung mit Benutzername und Passwort
+        #region Anmeldung mit Benutzername und Passwort
 
         [Fact]
         public void LoginWithPassword_RightPassword_LogsInWritesWorkLogAndRemembersTheLoginName()
@@ -233,7 +233,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region B3 Rechte laden und auswerten
+        #region Rechte laden und auswerten
 
         [Fact]
         public void LoadCurrentUserRights_ThenUserRightOnProject_AndCollectionWithoutOwnSetFallsBackToProject()
@@ -334,7 +334,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region B4 Benutzer, Gruppen und Rechtesätze verwalten
+        #region Benutzer, Gruppen und Rechtesätze verwalten
 
         [Fact]
         public void SaveUser_NewUser_StoresAHashedPasswordAndWorkLogs_AndCanLogIn()
@@ -464,7 +464,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region B5 Offline-Modus
+        #region Offline-Modus
 
         [Fact]
         public void CheckForOfflineMode_CreatesTheMissingSettingsAsTrue_AndGivesTheLocalPath()
@@ -538,7 +538,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region B6 Lizenzdaten und Lizenznutzung
+        #region Lizenzdaten und Lizenznutzung
 
         private static LicenceCoreData TestLicence() => new LicenceCoreData { LicenceNumber = "TEST-0001", LicenceCustomerName = "Testkunde", LicenceType = LicenceTypes.Arbeitsplatz, LicenceDays = 365, MaxAvailableLicences = 5 };
 
@@ -619,7 +619,7 @@ namespace Gartetix.GartetixX.Data.Tests
 
         #endregion
 
-        #region B7 Lizenz-Funktionsmatrix und Demozeitraum
+        #region Lizenz-Funktionsmatrix und Demozeitraum
 
         [Fact]
         public void LicenceFunctionMatrix_IsReadFromTheEmbeddedResource_AndUnlocksNothing()
