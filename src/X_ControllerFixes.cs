@@ -230,9 +230,6 @@ namespace Gartetix.GartetixX.Data
 						List<QueryResult_TextBlocks> lTextBlockResult = aContext.Database.SqlQuery<QueryResult_TextBlocks>(lSQL).ToList();
 						foreach (QueryResult_TextBlocks lResult in lTextBlockResult)
 						{
-							lSQL = string.Format("SELECT TOP 1 ReportTextBlockID FROM ReportTextBlocks WHERE ReportID = {0} AND TextBlockTemplateID = {1} AND ReportTextBlockPosition = {2}", lResult.ReportID, lResult.TextBlockTemplateID, lResult.PositionType);
-							lIdToStay = aContext.Database.SqlQuery<int>(lSQL).First();
-
 							lSQL = string.Format("DELETE FROM ReportTextBlocks WHERE ReportID = {0} AND TextBlockTemplateID = {1} AND ReportTextBlockPosition = {2} AND ReportTextBlockID NOT IN (SELECT MIN(ReportTextBlockID) FROM ReportTextBlocks WHERE ReportID = {0} AND TextBlockTemplateID = {1} AND ReportTextBlockPosition = {2} GROUP BY SortingNumber)", lResult.ReportID, lResult.TextBlockTemplateID, lResult.PositionType);
 							aContext.Database.ExecuteSqlCommand(lSQL);
 						}
