@@ -203,16 +203,6 @@ namespace Gartetix.GartetixX.Data
                                 lSortingNumber++;
                                 lCodeNumber++;
                             }
-                            #region add logs comment
-                            if (lIsNew)
-                            {
-                                aTaskLogs.AddRange(lLogs);
-                            }
-                            else if (lIsNew == false && lLogs.Count() > 1)
-                            {
-                                aTaskLogs.AddRange(lLogs);
-                            }
-                            #endregion
                         }
                         catch (Exception ex)
                         {
@@ -222,6 +212,16 @@ namespace Gartetix.GartetixX.Data
                         }
                         #endregion
                     }
+                    #region add logs comment
+                    if (lIsNew)
+                    {
+                        aTaskLogs.AddRange(lLogs);
+                    }
+                    else if (lIsNew == false && lLogs.Count() > 1)
+                    {
+                        aTaskLogs.AddRange(lLogs);
+                    }
+                    #endregion
 
                     lComment.LastModifiedDate = DateTime.Now;
                     lComment.LastModifiedByID = aEnvironment.CurrentUserId;

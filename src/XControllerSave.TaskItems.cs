@@ -703,11 +703,8 @@ namespace Gartetix.GartetixX.Data
                     MessageProgress.Step();
                 }
 
-                // Wait for open operations to finish
-                while (aContext.Database.CurrentTransaction != null)
-                { }
-
-                using (var dbContextTransaction = aContext.Database.BeginTransaction())
+                // Eine schon offene Transaktion endet auf diesem Thread nicht: dann wird in ihr gespeichert, der Aufrufer schließt sie ab
+                using (var dbContextTransaction = aContext.Database.CurrentTransaction == null ? aContext.Database.BeginTransaction() : null)
                 {
                     try
                     {

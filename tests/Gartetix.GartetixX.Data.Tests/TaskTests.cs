@@ -128,10 +128,19 @@ namespace Gartetix.GartetixX.Data.Tests
                 int lDone = lContext.TaskItemStatus.Single(s => s.Name == "StatusCompleted").TaskItemStatusID;
                 XControllerSave.SaveTaskItem(lGraph.Ids.Environment, lSaved, new UnsavedChanges_TaskItem { TaskStatusIdChanged = lDone }, lContext, false, out Status_TaskItemSaving lStatus);
                 Assert.Equal(Status_TaskItemSaving.NoErrors, lStatus);
+
+                // Speichern, während der Aufrufer schon eine Transaktion offen hat: läuft in ihr mit und hängt nicht
+                using (var lOpen = lContext.Database.BeginTransaction())
+                {
+                    Assert.True(Task.Run(() => XControllerSave.SaveTaskItem(lGraph.Ids.Environment, lSaved, new UnsavedChanges_TaskItem { SubjectChanged = "Fenster geprüft" }, lContext, false, out lStatus)).Wait(TimeSpan.FromMinutes(1)));
+                    lOpen.Commit();
+                }
+                Assert.Equal(Status_TaskItemSaving.NoErrors, lStatus);
             }
             using (var lContext = Store.Context())
             {
                 Assert.Equal("StatusCompleted", lContext.TaskItems.Include("TaskItemStatus").Single(t => t.TaskItemID == lTask.TaskItemID).TaskItemStatus.Name);
+                Assert.Equal("Fenster geprüft", lContext.TaskItems.Find(lTask.TaskItemID).Subject);
                 Assert.Contains(lContext.TaskLogs.ToList(), l => l.TaskItemID == lTask.TaskItemID && l.TypeChange == LogType.PrimaryTaskItemStatus && l.ChangeToEntity != "");
             }
         }
@@ -418,6 +427,16 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.Contains(lLogs, l => l.TypeChange == LogType.TaskItemCommentText && l.ChangeFromEntity == "alt" && l.ChangeToEntity == "neu");
                 Assert.Contains(lLogs, l => l.MethodName == LogMethod.Create && l.TypeChange == LogType.TaskItemDocument);
             }
+
+            // nur der Text ändert sich, keine Dokumente: die Änderung wird trotzdem protokolliert
+            using (var lContext = Store.Context())
+            {
+                var lChanges = new UnsavedChanges_TaskItem { ExistingCommentIdChanged = lContext.TaskComments.Single(c => c.TaskItemID == lTask.TaskItemID).TaskItemCommentID, CommentTextChanged = "neuer" };
+                XControllerSave.SaveTaskItem(lGraph.Ids.Environment, lContext.TaskItems.Find(lTask.TaskItemID), lChanges, lContext, false, out Status_TaskItemSaving lStatus);
+                Assert.Equal(Status_TaskItemSaving.NoErrors, lStatus);
+            }
+            using (var lContext = Store.Context())
+                Assert.Contains(lContext.TaskLogs.Where(l => l.TaskItemID == lTask.TaskItemID).ToList(), l => l.TypeChange == LogType.TaskItemCommentText && l.ChangeFromEntity == "neu" && l.ChangeToEntity == "neuer");
         }
     
         [Fact]
