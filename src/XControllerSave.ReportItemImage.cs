@@ -167,17 +167,14 @@ namespace Gartetix.GartetixX.Data
 
                     if (aIncludeBinary && lBinaryImageId.HasValue)
                     {
-                        if (aContext.ChangeTracker.Entries<BinaryImage>().Any(s => s.Entity.BinaryImageID == lBinaryImageId))
+                        aReportItemImage.BinaryImage = aContext.ChangeTracker.Entries<BinaryImage>().FirstOrDefault(s => s.Entity.BinaryImageID == lBinaryImageId)?.Entity;
+                        if (aReportItemImage.BinaryImage == null)
                         {
-                            aReportItemImage.BinaryImage = aContext.ChangeTracker.Entries<BinaryImage>().FirstOrDefault(s => s.Entity.BinaryImageID == lBinaryImageId).Entity;
-                            if (aReportItemImage.BinaryImage == null)
-                            {
-                                aReportItemImage.BinaryImage = aContext.BinaryImages.FirstOrDefault(s => s.BinaryImageID == lBinaryImageId);
-                            }
-                            else
-                            {
-                                aContext.Entry<BinaryImage>(aReportItemImage.BinaryImage).Reload();
-                            }
+                            aReportItemImage.BinaryImage = aContext.BinaryImages.FirstOrDefault(s => s.BinaryImageID == lBinaryImageId);
+                        }
+                        else
+                        {
+                            aContext.Entry<BinaryImage>(aReportItemImage.BinaryImage).Reload();
                         }
                     }
                 }

@@ -163,6 +163,14 @@ namespace Gartetix.GartetixX.Data.Tests
             Assert.Equal(2, lImages.Count);
             Assert.Equal(2, lImages.Select(s => s.Code).Distinct().Count());
             Assert.All(lImages, i => Assert.EndsWith("/" + (lImages.IndexOf(i) + 1), i.Code));
+
+            // Auffrischen eines geladenen Bildes, dessen Binärbild noch nicht im Kontext ist: es wird aus der Datenbank geholt
+            using (var lContext = Store.Context())
+            {
+                lContext.ReportItemImages.Find(lImages[0].ReportItemImageID);
+                Assert.True(XControllerSave.RefreshReportItemImageFromContext(lGraph.Environment, lImages[0].ReportItemImageID, lContext, out var lImage, out var lStatus), lStatus.ToString());
+                Assert.Equal(new byte[] { 1, 2, 3 }, lImage.BinaryImage.OriginalImage);
+            }
         }
 
         [Fact]
