@@ -249,7 +249,7 @@ namespace Gartetix.GartetixX.Data
                         LastModifiedDate = DateTime.Now,
 
                         Attribute = lNewAttributeValue.Attribute,
-                        AttributeID = lNewAttributeValue.AttributeID,
+                        AttributeID = lNewAttributeValue.AttributeID > 0 ? lNewAttributeValue.AttributeID : lNewAttributeValue.Attribute.AttributeID,
                         Value = lNewAttributeValue.Value,
                         CompanyProjectDataID = null,
                         CompanyProjectData = lCompanyProjectData,

@@ -89,10 +89,6 @@ namespace Gartetix.GartetixX.Data
                 {
                     lEmployeeProjectData.EmployeeDisplayFormat = lRegularProjectEmployeeDisplayString;
                 }
-                else
-                {
-                    lEmployeeProjectData.EmployeeDisplayFormat = lRegularProjectEmployeeDisplayString;
-                }
             }
 
             if (lEmployeeProjectData == null)
@@ -322,7 +318,7 @@ namespace Gartetix.GartetixX.Data
                                                                             LastModifiedByID = aEnvironment.CurrentUserId,
                                                                             LastModifiedDate = DateTime.Now,
                                                                             Attribute = lNewEmployeeAttributeValue.Attribute,
-                                                                            AttributeID = lNewEmployeeAttributeValue.AttributeID,
+                                                                            AttributeID = lNewEmployeeAttributeValue.AttributeID > 0 ? lNewEmployeeAttributeValue.AttributeID : lNewEmployeeAttributeValue.Attribute.AttributeID,
                                                                             Value = lNewEmployeeAttributeValue.Value,
                                                                             EmployeeProjectDataID = null,
                                                                             Employee = null,

@@ -253,8 +253,12 @@ namespace Gartetix.GartetixX.Data.Tests
             {
                 var lNewCompany = new CompanyProjectData { ProjectID = lGraph.ProjectID, CompanyShort = "PF", CompanyLong = "Projektfirma", Guid = Guid.NewGuid() };
                 lNewCompany.CompanyProjectDataMailAddresses.Add(new CompanyProjectDataMailAddress { Address = "a@pf.at", Type = EmailAddressType.Main });
+                // Merkmalswert, der sein Merkmal nur als Objekt mitbringt (ohne AttributeID)
+                var lAttribute = lContext.Attributes.Find(NewAttribute(lContext));
+                lNewCompany.CompanyProjectDataAttributeValues.Add(new CompanyAttributeValue { Attribute = lAttribute, Value = "grün" });
                 var lCompany = XControllerCompanyProjectData.AddCompanyProjectData(lGraph.Environment, lContext, lNewCompany);
                 Assert.True(lCompany.Item1, lCompany.Item2);
+                Assert.Equal(lAttribute.AttributeID, lContext.CompanyAttributeValues.Single(a => a.CompanyProjectDataID == lCompany.Item3).AttributeID);
 
                 var lNewEmployee = new EmployeeProjectData { ProjectID = lGraph.ProjectID, CompanyProjectDataID = lCompany.Item3, EmployeeShort = "PP", EmployeeLastName = "Projekt" };
                 var lEmployee = XControllerEmployeeProjectData.AddEmployeeProjectData(lGraph.Environment, lContext, lNewEmployee);
@@ -269,6 +273,9 @@ namespace Gartetix.GartetixX.Data.Tests
                 Assert.True(lEmployeeUpdated.Item1, lEmployeeUpdated.Item2);
 
                 Assert.True(XControllerSave.SaveCompanyProjectDataSortingNumbers(lGraph.Environment, new List<Tuple<int, int>> { Tuple.Create(lCompany.Item3, 7) }, lContext));
+                // eigenes Anzeigeformat der Person
+                lContext.EmployeeProjectData.Find(lEmployee.Item3).EmployeeDisplayFormat = "{2}, {1}";
+                lContext.SaveChanges();
 
                 using (var lOther = Store.Context())
                 {
@@ -276,7 +283,9 @@ namespace Gartetix.GartetixX.Data.Tests
                     Assert.Equal("Projektfirma neu", lLoaded.CompanyLong);
                     Assert.Equal(7, lLoaded.SortingNumber);
                     Assert.Equal(new[] { "PP" }, lLoaded.EmployeeProjectData.Select(e => e.EmployeeShort));
-                    Assert.Equal("Projekt", XControllerEmployeeProjectData.LoadEmployeeProjectData(lOther, lOther.Projects.Find(lGraph.ProjectID), lEmployee.Item3).EmployeeLastName);
+                    var lLoadedEmployee = XControllerEmployeeProjectData.LoadEmployeeProjectData(lOther, lOther.Projects.Find(lGraph.ProjectID), lEmployee.Item3);
+                    Assert.Equal("Projekt", lLoadedEmployee.EmployeeLastName);
+                    Assert.Equal("{2}, {1}", lLoadedEmployee.EmployeeDisplayFormat);
                 }
                 Assert.False(XControllerCompanyProjectData.UpdateCompanyProjectData(lGraph.Environment, lContext, -4711, lUpdate).Item1);
             }
