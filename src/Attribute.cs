@@ -245,6 +245,8 @@ namespace Gartetix.GartetixX.Data
                     lProjectIdHashSet.UnionWith(bh.ImageCollectionAttributeValues.Where(s => s.AttributeID == aAttribute.AttributeID).Select(s => s.ImageCollection.Folder.ProjectID));
                     lProjectIdHashSet.UnionWith(bh.PlanAttributeValues.Where(s => s.AttributeID == aAttribute.AttributeID).Select(s => s.Plan.PlanCollection.Folder.ProjectID));
                     lProjectIdHashSet.UnionWith(bh.PlanCollectionAttributeValues.Where(s => s.AttributeID == aAttribute.AttributeID).Select(s => s.PlanCollection.Folder.ProjectID));
+                    lProjectIdHashSet.UnionWith(bh.ReportCollectionAttributeValues.Where(s => s.AttributeID == aAttribute.AttributeID).Select(s => s.ReportCollection.Folder.ProjectID));
+                    lProjectIdHashSet.UnionWith(bh.QRCodeAttributeValues.Where(s => s.AttributeID == aAttribute.AttributeID).Select(s => s.QRCode.ProjectID));
                 }
                 catch (Exception ex)
                 {
@@ -393,6 +395,14 @@ namespace Gartetix.GartetixX.Data
                     if (lEmployeeAttributeValueS.Any())
                         lAttributeValueList.AddRange(lEmployeeAttributeValueS);
 
+                    var lReportCollectionAttributeValueS = bh.ReportCollectionAttributeValues.Where(v => v.AttributeID == aAttribute.AttributeID && v.ReportCollection.Folder.ProjectID == aProjectId).ToList();
+                    if (lReportCollectionAttributeValueS.Any())
+                        lAttributeValueList.AddRange(lReportCollectionAttributeValueS);
+
+                    var lQRCodeAttributeValueS = bh.QRCodeAttributeValues.Where(v => v.AttributeID == aAttribute.AttributeID && v.QRCode.ProjectID == aProjectId).ToList();
+                    if (lQRCodeAttributeValueS.Any())
+                        lAttributeValueList.AddRange(lQRCodeAttributeValueS);
+
                     if (lAttributeValueList.Any())
                         createProjectDisconnectedValueFromValue(lNewAttribute, lAttributeValueList, lNewAttributeOptionS, lAttributeOptionS, aProjectId, aUserId, out lLogErrorMessageSubPart);
                 }
@@ -533,7 +543,7 @@ namespace Gartetix.GartetixX.Data
                             lAv.LastModifiedByID = aUserId;
                             lAv.Value = ConvertOptionValueForAttributeValue(aDisconnectedAO, aAttributeOptionList, av.Value);
                             lAv.AttributeID = aDisconnectedAttribute.AttributeID;
-                            lAv.QRCodeID = ((QRCodeAttributeValue)av).QRCodeAttributeValueID;
+                            lAv.QRCodeID = ((QRCodeAttributeValue)av).QRCodeID;
                         }
                     }
                     bh.SaveChanges();

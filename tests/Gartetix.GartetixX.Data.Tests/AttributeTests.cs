@@ -130,10 +130,14 @@ namespace Gartetix.GartetixX.Data.Tests
         {
             var lGraph = Graph.NewProject();
             Attribute lCentral;
+            QRCode lQRCode;
             using (var lContext = Store.Context())
             {
                 lCentral = NewAttribute(lContext, AttributeDataType.String, null, a => { a.IsProject = true; a.DefaultValue = "d"; });
                 lContext.ProjectAttributeValues.Add(new ProjectAttributeValue { ProjectID = lGraph.ProjectID, AttributeID = lCentral.AttributeID, Value = "wert", CreationDate = DateTime.Now });
+                lQRCode = new QRCode { ProjectID = lGraph.ProjectID, CreationDate = DateTime.Now };
+                lQRCode.QRCodeAttributeValues.Add(new QRCodeAttributeValue { AttributeID = lCentral.AttributeID, Value = "qr", CreationDate = DateTime.Now });
+                lContext.QRCodes.Add(lQRCode);
                 lContext.SaveChanges();
             }
 
@@ -143,6 +147,10 @@ namespace Gartetix.GartetixX.Data.Tests
                 var lCopy = lContext.Attributes.Single(a => a.ProjectID == lGraph.ProjectID && a.AttributeShort == lCentral.AttributeShort);
                 Assert.True(lCopy.IsProject);
                 Assert.Equal("d", lCopy.DefaultValue);
+                // auch die Werte der QR-Codes gehören danach zur Kopie, am selben QR-Code
+                var lQRValue = lContext.QRCodeAttributeValues.Single(v => v.Value == "qr" && v.QRCode.ProjectID == lGraph.ProjectID);
+                Assert.Equal(lCopy.AttributeID, lQRValue.AttributeID);
+                Assert.Equal(lQRCode.QRCodeID, lQRValue.QRCodeID);
             }
         }
 
