@@ -271,7 +271,7 @@ namespace Gartetix.GartetixX.Data {
                     && s.Report.ReportCode.CompareTo(reportCode) == 0
                     && s.NotPrintWholeItem == false
                     && s.ChangesWereMade
-                    && ((s.HistoricItemIdsToNotBePrintedAsString != null && !s.HistoricItemIdsToNotBePrintedAsString.Contains(s.ReportItemID.ToString())) || s.HistoricItemIdsToNotBePrintedAsString == null)
+                    && ((s.HistoricItemIdsToNotBePrintedAsString != null && !("," + s.HistoricItemIdsToNotBePrintedAsString + ",").Contains("," + s.ReportItemID.ToString() + ",")) || s.HistoricItemIdsToNotBePrintedAsString == null)
                     )
                 ) 
             {

@@ -318,6 +318,9 @@ namespace Gartetix.GartetixX.Data.Tests
                 lChapterB = lB.ChapterID;
                 lItemInB = NewItem(lContext, lIds, lIds.ReportID, "2", ReportItemStatusType.Open, lChapterB);
                 lItemInA = NewItem(lContext, lIds, lIds.ReportID, "3", ReportItemStatusType.Open, lChapterA);
+                // eine andere ID, die die eigene als Teil enthält, schließt den Punkt nicht vom Druck aus
+                lContext.ReportItems.Find(lItemInA).HistoricItemIdsToNotBePrintedAsString = lItemInA + "0";
+                lContext.SaveChanges();
             }
 
             using (var lContext = Store.Context())
