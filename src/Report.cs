@@ -1726,8 +1726,8 @@ namespace Gartetix.GartetixX.Data
             @"LEFT JOIN ReportCollections ON ReportCollections.ReportCollectionID = Reports.ReportCollectionID
  		            LEFT JOIN ReportCollectionSettings ON ReportCollectionSettings.ReportCollectionSettingID = ReportCollections.ReportCollectionID
  		            LEFT JOIN TemplateReportCoreDatas ON TemplateReportCoreDatas.TemplateReportCoreDataID = ReportCollectionSettings.TemplateReportCoreDataID
-		            LEFT JOIN Folders ON Folders.FolderID = ReportCollections.ReportCollectionID
-		            LEFT JOIN Projects ON Projects.ProjectID = Folders.FolderID
+		            LEFT JOIN Folders ON Folders.FolderID = ReportCollections.FolderID
+		            LEFT JOIN Projects ON Projects.ProjectID = Folders.ProjectID
 		            LEFT JOIN ReportCollectionHeaderFooterImages ON ReportCollectionHeaderFooterImages.ReportCollectionID = ReportCollections.ReportCollectionID
 	                LEFT JOIN ProjectHeaderFooterImages ON ProjectHeaderFooterImages.ProjectID = Projects.ProjectID
 		            LEFT JOIN EmployeeProjectDatas AS Author ON Author.EmployeeProjectDataID = Reports.AuthorID

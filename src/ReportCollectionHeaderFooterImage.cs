@@ -29,8 +29,8 @@ namespace Gartetix.GartetixX.Data
 		            LEFT JOIN ReportCollections ON ReportCollections.ReportCollectionID = Reports.ReportCollectionID
  		            LEFT JOIN ReportCollectionSettings ON ReportCollectionSettings.ReportCollectionSettingID = ReportCollections.ReportCollectionID
  	                LEFT JOIN TemplateHeaderFooters ON TemplateHeaderFooters.TemplateHeaderFooterID = ReportCollectionSettings.TemplateHeaderFooterID
-		            LEFT JOIN Folders ON Folders.FolderID = ReportCollections.ReportCollectionID
-		            LEFT JOIN Projects ON Projects.ProjectID = Folders.FolderID
+		            LEFT JOIN Folders ON Folders.FolderID = ReportCollections.FolderID
+		            LEFT JOIN Projects ON Projects.ProjectID = Folders.ProjectID
 		            LEFT JOIN ReportCollectionHeaderFooterImages ON ReportCollectionHeaderFooterImages.ReportCollectionID = ReportCollections.ReportCollectionID
 	                LEFT JOIN ProjectHeaderFooterImages ON ProjectHeaderFooterImages.ProjectID = Projects.ProjectID
 		            LEFT JOIN CompanyProjectDatas AS ProjectAuthor ON ProjectAuthor.CompanyProjectDataID = Projects.ProjectAuthorID
@@ -61,8 +61,8 @@ namespace Gartetix.GartetixX.Data
 		            JOIN ReportCollections ON ReportCollections.ReportCollectionID = Reports.ReportCollectionID
  		            JOIN ReportCollectionSettings ON ReportCollectionSettings.ReportCollectionSettingID = ReportCollections.ReportCollectionID
  	                LEFT JOIN TemplateHeaderFooters ON TemplateHeaderFooters.TemplateHeaderFooterID = ReportCollectionSettings.TemplateHeaderFooterID
-		            JOIN Folders ON Folders.FolderID = ReportCollections.ReportCollectionID
-		            JOIN Projects ON Projects.ProjectID = Folders.FolderID
+		            JOIN Folders ON Folders.FolderID = ReportCollections.FolderID
+		            JOIN Projects ON Projects.ProjectID = Folders.ProjectID
 		            LEFT JOIN ReportCollectionHeaderFooterImages ON ReportCollectionHeaderFooterImages.ReportCollectionID = ReportCollections.ReportCollectionID
 	                LEFT JOIN ProjectHeaderFooterImages ON ProjectHeaderFooterImages.ProjectID = Projects.ProjectID
 		            LEFT JOIN CompanyProjectDatas AS ProjectAuthor ON ProjectAuthor.CompanyProjectDataID = Projects.ProjectAuthorID
