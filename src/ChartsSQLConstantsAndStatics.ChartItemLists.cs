@@ -42,7 +42,7 @@ namespace Gartetix.GartetixX.Data
                 and rc.ProtocolType = 0
                 and r.ReportID in (select Reports.ReportID from (select Max(ReportCode) as [maxcode], ReportCollectionID from Reports   where               IsDeleted =     0   group     by ReportCollectionID) as [maxrep] left join Reports on [maxrep].   [maxcode] =   Reports.ReportCode and      [maxrep].ReportCollectionID     =   Reports.ReportCollectionID)
                 group by epd.EmployeeProjectDataID, ris.ItemStatusID) as [ReportItemAmounts]
-                left join 
+                full join 
                 (select epd.EmployeeProjectDataID, tis.TaskItemStatusID, count(ti.TaskItemID) as [Open TaskItems]
                 from TaskItemInvolveds as ie 
                 left join taskitems as ti on ie.TaskItemID = ti.TaskItemID
@@ -54,8 +54,8 @@ namespace Gartetix.GartetixX.Data
                 and ti.IsDeleted = 0
                 and (tis.Name = 'StatusOpen' or tis.Name = 'StatusInProgress')
                 group by epd.EmployeeProjectDataID, tis.TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].EmployeeProjectDataID = [ReportItemAmounts].EmployeeProjectDataID
-                left join EmployeeProjectDatas as epd on [ReportItemAmounts].EmployeeProjectDataID = epd.EmployeeProjectDataID
+                on 1 = 0
+                left join EmployeeProjectDatas as epd on COALESCE([ReportItemAmounts].EmployeeProjectDataID, [TaskItemAmounts].EmployeeProjectDataID) = epd.EmployeeProjectDataID
                 left join Employees as e on epd.EmployeeID = e.EmployeeID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;"},
@@ -93,7 +93,7 @@ namespace Gartetix.GartetixX.Data
                 and r.ReportID in (select Reports.ReportID from (select Max(ReportCode) as [maxcode], ReportCollectionID from Reports where IsDeleted = 0 group by ReportCollectionID) as [maxrep] left join Reports     on             [maxrep].[maxcode] = Reports.ReportCode and [maxrep].ReportCollectionID = Reports.ReportCollectionID)
                 group by cpd.CompanyProjectDataID, ri.ReportItemID, ris.ItemStatusID) as [companyreportitems]
                 group by [companyreportitems].CompanyProjectDataID, [companyreportitems].ItemStatusID) as [ReportItemAmounts]
-                left join 
+                full join 
                 (select [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID, count([companytaskitems].TaskItemID) as [Open TaskItems]
                 from 
                 (select epd.CompanyProjectDataID, ti.TaskItemID, tis.TaskItemStatusID
@@ -108,8 +108,8 @@ namespace Gartetix.GartetixX.Data
                 and (tis.Name = 'StatusOpen' or tis.Name = 'StatusInProgress')
                 group by epd.CompanyProjectDataID, ti.TaskItemID, tis.TaskItemStatusID) as [companytaskitems]
                 group by [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].CompanyProjectDataID = [ReportItemAmounts].CompanyProjectDataID
-                left join CompanyProjectDatas as cpd on [ReportItemAmounts].CompanyProjectDataID = cpd.CompanyProjectDataID
+                on 1 = 0
+                left join CompanyProjectDatas as cpd on COALESCE([ReportItemAmounts].CompanyProjectDataID, [TaskItemAmounts].CompanyProjectDataID) = cpd.CompanyProjectDataID
                 left join Companies as c on cpd.CompanyID = c.CompanyID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;"},
@@ -146,7 +146,7 @@ namespace Gartetix.GartetixX.Data
                 and ie.DueDateIsToBe < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.EmployeeProjectDataID, ris.ItemStatusID) as [ReportItemAmounts]
                 
-                left join 
+                full join 
                 (select epd.EmployeeProjectDataID, tis.TaskItemStatusID, count(ti.TaskItemID) as [Overdue TaskItems]
                 from TaskItemInvolveds as ie 
                 left join taskitems as ti on ie.TaskItemID = ti.TaskItemID
@@ -159,9 +159,9 @@ namespace Gartetix.GartetixX.Data
                 and (tis.Name = 'StatusOpen' or tis.Name = 'StatusInProgress')
                 and ti.EndDateTime < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.EmployeeProjectDataID, tis.TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].EmployeeProjectDataID = [ReportItemAmounts].EmployeeProjectDataID
+                on 1 = 0
                 
-                left join EmployeeProjectDatas as epd on [ReportItemAmounts].EmployeeProjectDataID = epd.EmployeeProjectDataID
+                left join EmployeeProjectDatas as epd on COALESCE([ReportItemAmounts].EmployeeProjectDataID, [TaskItemAmounts].EmployeeProjectDataID) = epd.EmployeeProjectDataID
                 left join Employees as e on epd.EmployeeID = e.EmployeeID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;"},
@@ -200,7 +200,7 @@ namespace Gartetix.GartetixX.Data
                 and ie.DueDateIsToBe < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by cpd.CompanyProjectDataID, ri.ReportItemID, ris.ItemStatusID) as [companyreportitems]
                 group by [companyreportitems].CompanyProjectDataID, [companyreportitems].ItemStatusID) as [ReportItemAmounts]
-                left join 
+                full join 
                 (select [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID, count([companytaskitems].TaskItemID) as [Overdue TaskItems]
                 from 
                 (select epd.CompanyProjectDataID, tis.TaskItemStatusID, ti.TaskItemID
@@ -216,8 +216,8 @@ namespace Gartetix.GartetixX.Data
                 and ti.EndDateTime < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.CompanyProjectDataID, ti.TaskItemID, tis.TaskItemStatusID) as [companytaskitems]
                 group by [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].CompanyProjectDataID = [ReportItemAmounts].CompanyProjectDataID
-                left join CompanyProjectDatas as cpd on [ReportItemAmounts].CompanyProjectDataID = cpd.CompanyProjectDataID
+                on 1 = 0
+                left join CompanyProjectDatas as cpd on COALESCE([ReportItemAmounts].CompanyProjectDataID, [TaskItemAmounts].CompanyProjectDataID) = cpd.CompanyProjectDataID
                 left join Companies as c on cpd.CompanyID = c.CompanyID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;"},
@@ -255,7 +255,7 @@ namespace Gartetix.GartetixX.Data
                 and ie.DueDateIsToBe < r.MeetingDate
                 group by epd.EmployeeProjectDataID, ris.ItemStatusID) as [ReportItemAmounts]
                 
-                left join 
+                full join 
                 (select epd.EmployeeProjectDataID, tis.TaskItemStatusID, count(ti.TaskItemID) as [Overdue TaskItems]
                 from TaskItemInvolveds as ie 
                 left join taskitems as ti on ie.TaskItemID = ti.TaskItemID
@@ -268,9 +268,9 @@ namespace Gartetix.GartetixX.Data
                 and (tis.Name = 'StatusOpen' or tis.Name = 'StatusInProgress')
                 and ti.EndDateTime < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.EmployeeProjectDataID, tis.TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].EmployeeProjectDataID = [ReportItemAmounts].EmployeeProjectDataID
+                on 1 = 0
                 
-                left join EmployeeProjectDatas as epd on [ReportItemAmounts].EmployeeProjectDataID = epd.EmployeeProjectDataID
+                left join EmployeeProjectDatas as epd on COALESCE([ReportItemAmounts].EmployeeProjectDataID, [TaskItemAmounts].EmployeeProjectDataID) = epd.EmployeeProjectDataID
                 left join Employees as e on epd.EmployeeID = e.EmployeeID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;"},
@@ -310,7 +310,7 @@ namespace Gartetix.GartetixX.Data
                 and ie.DueDateIsToBe < r.MeetingDate
                 group by cpd.CompanyProjectDataID, ri.ReportItemID, ris.ItemStatusID) as [companyreportitems]
                 group by [companyreportitems].CompanyProjectDataID, [companyreportitems].ItemStatusID) as [ReportItemAmounts]
-                left join 
+                full join 
                 (select [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID, count([companytaskitems].TaskItemID) as [Overdue TaskItems]
                 from 
                 (select epd.CompanyProjectDataID, tis.TaskItemStatusID, ti.TaskItemID
@@ -326,8 +326,8 @@ namespace Gartetix.GartetixX.Data
                 and ti.EndDateTime < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.CompanyProjectDataID, ti.TaskItemID, tis.TaskItemStatusID) as [companytaskitems]
                 group by [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].CompanyProjectDataID = [ReportItemAmounts].CompanyProjectDataID
-                left join CompanyProjectDatas as cpd on [ReportItemAmounts].CompanyProjectDataID = cpd.CompanyProjectDataID
+                on 1 = 0
+                left join CompanyProjectDatas as cpd on COALESCE([ReportItemAmounts].CompanyProjectDataID, [TaskItemAmounts].CompanyProjectDataID) = cpd.CompanyProjectDataID
                 left join Companies as c on cpd.CompanyID = c.CompanyID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;"},
@@ -909,6 +909,7 @@ and h.ReportItemID not in (select ReportItemID from ReportItems where reportid i
 				(select ProjectID from Projects where ProjectShort like '%Vorlage%')))))
 and h.ChangedFromID in (select ItemStatusID from ReportItemStatus where StatusType = 7 and ItemStatusName like 'offen%')
 and not exists (select * from StatusHistories where ReportItemID = h.ReportItemID and ChangeDate < h.ChangeDate)
+and DATEPART(yyyy, ReportItems.CreationDate) = {1}
 group by ReportItems.CreationDate)
 union all
 (select 'geparkt' as [Status], (case when StatusHistories.StatusHistoryID is not null then (DATEPART(ISOWK, StatusHistories.ChangeDate)) else (DATEPART(ISOWK, ReportItems.CreationDate)) end) as KW
@@ -943,6 +944,7 @@ and h.ReportItemID not in (select ReportItemID from ReportItems where reportid i
 				(select ProjectID from Projects where ProjectShort like '%Vorlage%')))))
 and h.ChangedFromID in (select ItemStatusID from ReportItemStatus where StatusType = 7 and ItemStatusName like 'Geparkt')
 and not exists (select * from StatusHistories where ReportItemID = h.ReportItemID and ChangeDate < h.ChangeDate)
+and DATEPART(yyyy, h.ChangeDate) = {1}
 group by ReportItems.CreationDate)
 union all
 (select 'abbruch' as [Status], (case when StatusHistories.StatusHistoryID is not null then (DATEPART(ISOWK, StatusHistories.ChangeDate)) else (DATEPART(ISOWK, ReportItems.CreationDate)) end) as KW
@@ -977,6 +979,7 @@ and h.ReportItemID not in (select ReportItemID from ReportItems where reportid i
 				(select ProjectID from Projects where ProjectShort like '%Vorlage%')))))
 and h.ChangedFromID in (select ItemStatusID from ReportItemStatus where StatusType = 6 and (ItemStatusName like 'Abruch' or ItemStatusName like 'Abbruch'))
 and not exists (select * from StatusHistories where ReportItemID = h.ReportItemID and ChangeDate < h.ChangeDate)
+and DATEPART(yyyy, h.ChangeDate) = {1}
 group by ReportItems.CreationDate)
 union all
 (select 'fertig' as [Status], (case when StatusHistories.StatusHistoryID is not null then (DATEPART(ISOWK, StatusHistories.ChangeDate)) else (DATEPART(ISOWK, ReportItems.CreationDate)) end) as KW
@@ -1011,6 +1014,7 @@ and h.ReportItemID not in (select ReportItemID from ReportItems where reportid i
 				(select ProjectID from Projects where ProjectShort like '%Vorlage%')))))
 and h.ChangedFromID in (select ItemStatusID from ReportItemStatus where StatusType = 4)
 and not exists (select * from StatusHistories where ReportItemID = h.ReportItemID and ChangeDate < h.ChangeDate)
+and DATEPART(yyyy, h.ChangeDate) = {1}
 group by ReportItems.CreationDate)
 ) as [inner]
 group by [Status], KW"},
@@ -1024,7 +1028,7 @@ BEGIN
 	INSERT INTO @Out
 	select 'Interesse Suchkreis', @cnt, count(distinct ReportItemID) from ReportItemAttributeValues 
 	left join (
-	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
 	) as avh
 	on ReportItemAttributeValues.ReportItemAttributeValueID = avh.AttributeValueID
 	left join AttributeValueHistories on ReportItemAttributeValues.ReportItemAttributeValueID = AttributeValueHistories.AttributeValueID and avh.ChangeDate = AttributeValueHistories.ChangeDate 
@@ -1049,7 +1053,7 @@ BEGIN
          and not exists (select * from AttributeValueHistories as h where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID)
 		or (AttributeValueHistories.AttributeValueHistoryID is null
 		 and exists (select * from AttributeValueHistories as h right join (
-		 select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+		 select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
 		 ) as hi on h.AttributeValueID = hi.AttributeValueID and h.ChangeDate = hi.ChangeDate 
 		 where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID 
 		 and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB - Bewertung') 
@@ -1063,7 +1067,7 @@ BEGIN
 	INSERT INTO @Out
 	select 'Kein Interesse Suchkreis', @cnt, count(distinct ReportItemID) from ReportItemAttributeValues 
 	left join (
-	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
 	) as avh
 	on ReportItemAttributeValues.ReportItemAttributeValueID = avh.AttributeValueID
 	left join AttributeValueHistories on ReportItemAttributeValues.ReportItemAttributeValueID = AttributeValueHistories.AttributeValueID and avh.ChangeDate = AttributeValueHistories.ChangeDate 
@@ -1088,7 +1092,7 @@ BEGIN
          and not exists (select * from AttributeValueHistories as h where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID)
 		or (AttributeValueHistories.AttributeValueHistoryID is null
 		 and exists (select * from AttributeValueHistories as h right join (
-		 select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+		 select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
 		 ) as hi on h.AttributeValueID = hi.AttributeValueID and h.ChangeDate = hi.ChangeDate 
 		 where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID 
 		 and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB - Bewertung') 
@@ -1102,7 +1106,7 @@ BEGIN
 	INSERT INTO @Out
 	select 'Abfrage Suchkreis', @cnt, count(distinct ReportItemID) from ReportItemAttributeValues 
 	left join (
-	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
 	) as avh
 	on ReportItemAttributeValues.ReportItemAttributeValueID = avh.AttributeValueID
 	left join AttributeValueHistories on ReportItemAttributeValues.ReportItemAttributeValueID = AttributeValueHistories.AttributeValueID and avh.ChangeDate = AttributeValueHistories.ChangeDate 
@@ -1127,7 +1131,7 @@ BEGIN
          and not exists (select * from AttributeValueHistories as h where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID)
 		or (AttributeValueHistories.AttributeValueHistoryID is null
 		 and exists (select * from AttributeValueHistories as h right join (
-		 select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+		 select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
 		 ) as hi on h.AttributeValueID = hi.AttributeValueID and h.ChangeDate = hi.ChangeDate 
 		 where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID 
 		 and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB - Bewertung') 
@@ -1143,7 +1147,7 @@ BEGIN
 (select distinct ReportItems.ReportID from ReportItemAttributeValues 
 	left join ReportItems on ReportItemAttributeValues.ReportItemID = ReportItems.ReportItemID
 	left join (
-	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
 	) as avh
 	on ReportItemAttributeValues.ReportItemAttributeValueID = avh.AttributeValueID
 	left join AttributeValueHistories on ReportItemAttributeValues.ReportItemAttributeValueID = AttributeValueHistories.AttributeValueID and avh.ChangeDate = AttributeValueHistories.ChangeDate 
@@ -1168,7 +1172,7 @@ BEGIN
          and not exists (select * from AttributeValueHistories as h where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID)
 		or (AttributeValueHistories.AttributeValueHistoryID is null
 		 and exists (select * from AttributeValueHistories as h right join (
-		 select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+		 select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
 		 ) as hi on h.AttributeValueID = hi.AttributeValueID and h.ChangeDate = hi.ChangeDate 
 		 where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID 
 		 and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB Status ') 
@@ -1202,7 +1206,7 @@ BEGIN
 				and not exists (select * from StatusHistories as h where ReportItems.ReportItemID = h.ReportItemID)
 			or (StatusHistories.StatusHistoryID is null
 				and exists (select * from StatusHistories as h right join (
-				select ReportItemID, max(ChangeDate) as ChangeDate from StatusHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by ReportItemID
+				select ReportItemID, max(ChangeDate) as ChangeDate from StatusHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by ReportItemID
 				) as hi on h.ReportItemID = hi.ReportItemID and h.ChangeDate = hi.ChangeDate 
 				where StatusHistories.ReportItemID = h.ReportItemID 
 				and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB Status ') 

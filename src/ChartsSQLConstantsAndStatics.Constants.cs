@@ -32,7 +32,7 @@ namespace Gartetix.GartetixX.Data
                 and rc.ProtocolType = 0
                 and r.ReportID in (select Reports.ReportID from (select Max(ReportCode) as [maxcode], ReportCollectionID from Reports   where               IsDeleted =     0   group     by ReportCollectionID) as [maxrep] left join Reports on [maxrep].   [maxcode] =   Reports.ReportCode and      [maxrep].ReportCollectionID     =   Reports.ReportCollectionID)
                 group by epd.EmployeeProjectDataID, ris.ItemStatusID) as [ReportItemAmounts]
-                left join 
+                full join 
                 (select epd.EmployeeProjectDataID, tis.TaskItemStatusID, count(ti.TaskItemID) as [Open TaskItems]
                 from TaskItemInvolveds as ie 
                 left join taskitems as ti on ie.TaskItemID = ti.TaskItemID
@@ -44,8 +44,8 @@ namespace Gartetix.GartetixX.Data
                 and ti.IsDeleted = 0
                 and (tis.Name = 'StatusOpen' or tis.Name = 'StatusInProgress')
                 group by epd.EmployeeProjectDataID, tis.TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].EmployeeProjectDataID = [ReportItemAmounts].EmployeeProjectDataID
-                left join EmployeeProjectDatas as epd on [ReportItemAmounts].EmployeeProjectDataID = epd.EmployeeProjectDataID
+                on 1 = 0
+                left join EmployeeProjectDatas as epd on COALESCE([ReportItemAmounts].EmployeeProjectDataID, [TaskItemAmounts].EmployeeProjectDataID) = epd.EmployeeProjectDataID
                 left join Employees as e on epd.EmployeeID = e.EmployeeID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;
@@ -85,7 +85,7 @@ namespace Gartetix.GartetixX.Data
                 and r.ReportID in (select Reports.ReportID from (select Max(ReportCode) as [maxcode], ReportCollectionID from Reports where IsDeleted = 0 group by ReportCollectionID) as [maxrep] left join Reports     on             [maxrep].[maxcode] = Reports.ReportCode and [maxrep].ReportCollectionID = Reports.ReportCollectionID)
                 group by cpd.CompanyProjectDataID, ri.ReportItemID, ris.ItemStatusID) as [companyreportitems]
                 group by [companyreportitems].CompanyProjectDataID, [companyreportitems].ItemStatusID) as [ReportItemAmounts]
-                left join 
+                full join 
                 (select [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID, count([companytaskitems].TaskItemID) as [Open TaskItems]
                 from 
                 (select epd.CompanyProjectDataID, ti.TaskItemID, tis.TaskItemStatusID
@@ -100,8 +100,8 @@ namespace Gartetix.GartetixX.Data
                 and (tis.Name = 'StatusOpen' or tis.Name = 'StatusInProgress')
                 group by epd.CompanyProjectDataID, ti.TaskItemID, tis.TaskItemStatusID) as [companytaskitems]
                 group by [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].CompanyProjectDataID = [ReportItemAmounts].CompanyProjectDataID
-                left join CompanyProjectDatas as cpd on [ReportItemAmounts].CompanyProjectDataID = cpd.CompanyProjectDataID
+                on 1 = 0
+                left join CompanyProjectDatas as cpd on COALESCE([ReportItemAmounts].CompanyProjectDataID, [TaskItemAmounts].CompanyProjectDataID) = cpd.CompanyProjectDataID
                 left join Companies as c on cpd.CompanyID = c.CompanyID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;
@@ -140,7 +140,7 @@ namespace Gartetix.GartetixX.Data
                 and ie.DueDateIsToBe < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.EmployeeProjectDataID, ris.ItemStatusID) as [ReportItemAmounts]
                 
-                left join 
+                full join 
                 (select epd.EmployeeProjectDataID, tis.TaskItemStatusID, count(ti.TaskItemID) as [Overdue TaskItems]
                 from TaskItemInvolveds as ie 
                 left join taskitems as ti on ie.TaskItemID = ti.TaskItemID
@@ -153,9 +153,9 @@ namespace Gartetix.GartetixX.Data
                 and (tis.Name = 'StatusOpen' or tis.Name = 'StatusInProgress')
                 and ti.EndDateTime < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.EmployeeProjectDataID, tis.TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].EmployeeProjectDataID = [ReportItemAmounts].EmployeeProjectDataID
+                on 1 = 0
                 
-                left join EmployeeProjectDatas as epd on [ReportItemAmounts].EmployeeProjectDataID = epd.EmployeeProjectDataID
+                left join EmployeeProjectDatas as epd on COALESCE([ReportItemAmounts].EmployeeProjectDataID, [TaskItemAmounts].EmployeeProjectDataID) = epd.EmployeeProjectDataID
                 left join Employees as e on epd.EmployeeID = e.EmployeeID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;
@@ -196,7 +196,7 @@ namespace Gartetix.GartetixX.Data
                 and ie.DueDateIsToBe < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by cpd.CompanyProjectDataID, ri.ReportItemID, ris.ItemStatusID) as [companyreportitems]
                 group by [companyreportitems].CompanyProjectDataID, [companyreportitems].ItemStatusID) as [ReportItemAmounts]
-                left join 
+                full join 
                 (select [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID, count([companytaskitems].TaskItemID) as [Overdue TaskItems]
                 from 
                 (select epd.CompanyProjectDataID, tis.TaskItemStatusID, ti.TaskItemID
@@ -212,8 +212,8 @@ namespace Gartetix.GartetixX.Data
                 and ti.EndDateTime < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.CompanyProjectDataID, ti.TaskItemID, tis.TaskItemStatusID) as [companytaskitems]
                 group by [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].CompanyProjectDataID = [ReportItemAmounts].CompanyProjectDataID
-                left join CompanyProjectDatas as cpd on [ReportItemAmounts].CompanyProjectDataID = cpd.CompanyProjectDataID
+                on 1 = 0
+                left join CompanyProjectDatas as cpd on COALESCE([ReportItemAmounts].CompanyProjectDataID, [TaskItemAmounts].CompanyProjectDataID) = cpd.CompanyProjectDataID
                 left join Companies as c on cpd.CompanyID = c.CompanyID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;
@@ -253,7 +253,7 @@ namespace Gartetix.GartetixX.Data
                 and ie.DueDateIsToBe < r.MeetingDate
                 group by epd.EmployeeProjectDataID, ris.ItemStatusID) as [ReportItemAmounts]
                 
-                left join 
+                full join 
                 (select epd.EmployeeProjectDataID, tis.TaskItemStatusID, count(ti.TaskItemID) as [Overdue TaskItems]
                 from TaskItemInvolveds as ie 
                 left join taskitems as ti on ie.TaskItemID = ti.TaskItemID
@@ -266,9 +266,9 @@ namespace Gartetix.GartetixX.Data
                 and (tis.Name = 'StatusOpen' or tis.Name = 'StatusInProgress')
                 and ti.EndDateTime < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.EmployeeProjectDataID, tis.TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].EmployeeProjectDataID = [ReportItemAmounts].EmployeeProjectDataID
+                on 1 = 0
                 
-                left join EmployeeProjectDatas as epd on [ReportItemAmounts].EmployeeProjectDataID = epd.EmployeeProjectDataID
+                left join EmployeeProjectDatas as epd on COALESCE([ReportItemAmounts].EmployeeProjectDataID, [TaskItemAmounts].EmployeeProjectDataID) = epd.EmployeeProjectDataID
                 left join Employees as e on epd.EmployeeID = e.EmployeeID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;
@@ -310,7 +310,7 @@ namespace Gartetix.GartetixX.Data
                 and ie.DueDateIsToBe < r.MeetingDate
                 group by cpd.CompanyProjectDataID, ri.ReportItemID, ris.ItemStatusID) as [companyreportitems]
                 group by [companyreportitems].CompanyProjectDataID, [companyreportitems].ItemStatusID) as [ReportItemAmounts]
-                left join 
+                full join 
                 (select [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID, count([companytaskitems].TaskItemID) as [Overdue TaskItems]
                 from 
                 (select epd.CompanyProjectDataID, tis.TaskItemStatusID, ti.TaskItemID
@@ -326,8 +326,8 @@ namespace Gartetix.GartetixX.Data
                 and ti.EndDateTime < convert(datetime, convert(nvarchar(10), getdate(), 112), 112)
                 group by epd.CompanyProjectDataID, ti.TaskItemID, tis.TaskItemStatusID) as [companytaskitems]
                 group by [companytaskitems].CompanyProjectDataID, [companytaskitems].TaskItemStatusID) as [TaskItemAmounts]
-                on [TaskItemAmounts].CompanyProjectDataID = [ReportItemAmounts].CompanyProjectDataID
-                left join CompanyProjectDatas as cpd on [ReportItemAmounts].CompanyProjectDataID = cpd.CompanyProjectDataID
+                on 1 = 0
+                left join CompanyProjectDatas as cpd on COALESCE([ReportItemAmounts].CompanyProjectDataID, [TaskItemAmounts].CompanyProjectDataID) = cpd.CompanyProjectDataID
                 left join Companies as c on cpd.CompanyID = c.CompanyID
                 left join ReportItemStatus as ris on [ReportItemAmounts].ItemStatusID = ris.ItemStatusID
                 left join TaskItemStatus as tis on [TaskItemAmounts].TaskItemStatusID = tis.TaskItemStatusID;
@@ -922,6 +922,7 @@ namespace Gartetix.GartetixX.Data
             				(select ProjectID from Projects where ProjectShort like '%Vorlage%')))))
             and h.ChangedFromID in (select ItemStatusID from ReportItemStatus where StatusType = 7 and ItemStatusName like 'offen%')
             and not exists (select * from StatusHistories where ReportItemID = h.ReportItemID and ChangeDate < h.ChangeDate)
+            and DATEPART(yyyy, ReportItems.CreationDate) = {1}
             group by ReportItems.CreationDate)
             union all
             (select 'geparkt' as [Status], (case when StatusHistories.StatusHistoryID is not null then (DATEPART(ISOWK, StatusHistories.ChangeDate)) else (DATEPART(ISOWK, ReportItems.CreationDate)) end) as KW
@@ -956,6 +957,7 @@ namespace Gartetix.GartetixX.Data
             				(select ProjectID from Projects where ProjectShort like '%Vorlage%')))))
             and h.ChangedFromID in (select ItemStatusID from ReportItemStatus where StatusType = 7 and ItemStatusName like 'Geparkt')
             and not exists (select * from StatusHistories where ReportItemID = h.ReportItemID and ChangeDate < h.ChangeDate)
+            and DATEPART(yyyy, h.ChangeDate) = {1}
             group by ReportItems.CreationDate)
             union all
             (select 'abbruch' as [Status], (case when StatusHistories.StatusHistoryID is not null then (DATEPART(ISOWK, StatusHistories.ChangeDate)) else (DATEPART(ISOWK, ReportItems.CreationDate)) end) as KW
@@ -990,6 +992,7 @@ namespace Gartetix.GartetixX.Data
             				(select ProjectID from Projects where ProjectShort like '%Vorlage%')))))
             and h.ChangedFromID in (select ItemStatusID from ReportItemStatus where StatusType = 6 and (ItemStatusName like 'Abruch' or ItemStatusName like 'Abbruch'))
             and not exists (select * from StatusHistories where ReportItemID = h.ReportItemID and ChangeDate < h.ChangeDate)
+            and DATEPART(yyyy, h.ChangeDate) = {1}
             group by ReportItems.CreationDate)
             union all
             (select 'fertig' as [Status], (case when StatusHistories.StatusHistoryID is not null then (DATEPART(ISOWK, StatusHistories.ChangeDate)) else (DATEPART(ISOWK, ReportItems.CreationDate)) end) as KW
@@ -1024,6 +1027,7 @@ namespace Gartetix.GartetixX.Data
             				(select ProjectID from Projects where ProjectShort like '%Vorlage%')))))
             and h.ChangedFromID in (select ItemStatusID from ReportItemStatus where StatusType = 4)
             and not exists (select * from StatusHistories where ReportItemID = h.ReportItemID and ChangeDate < h.ChangeDate)
+            and DATEPART(yyyy, h.ChangeDate) = {1}
             group by ReportItems.CreationDate)
             ) as [inner]
             group by [Status], KW
@@ -1039,7 +1043,7 @@ namespace Gartetix.GartetixX.Data
             	INSERT INTO @Out
             	select 'Interesse Suchkreis', @cnt, count(distinct ReportItemID) from ReportItemAttributeValues 
             	left join (
-            	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+            	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
             	) as avh
             	on ReportItemAttributeValues.ReportItemAttributeValueID = avh.AttributeValueID
             	left join AttributeValueHistories on ReportItemAttributeValues.ReportItemAttributeValueID = AttributeValueHistories.AttributeValueID and avh.ChangeDate = AttributeValueHistories.ChangeDate 
@@ -1064,7 +1068,7 @@ namespace Gartetix.GartetixX.Data
             			and not exists (select * from AttributeValueHistories as h where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID)
             		or (AttributeValueHistories.AttributeValueHistoryID is null
             			and exists (select * from AttributeValueHistories as h right join (
-            			select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+            			select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
             			) as hi on h.AttributeValueID = hi.AttributeValueID and h.ChangeDate = hi.ChangeDate 
             			where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID 
             			and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB - Bewertung') 
@@ -1078,7 +1082,7 @@ namespace Gartetix.GartetixX.Data
             	INSERT INTO @Out
             	select 'Kein Interesse Suchkreis', @cnt, count(distinct ReportItemID) from ReportItemAttributeValues 
             	left join (
-            	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+            	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
             	) as avh
             	on ReportItemAttributeValues.ReportItemAttributeValueID = avh.AttributeValueID
             	left join AttributeValueHistories on ReportItemAttributeValues.ReportItemAttributeValueID = AttributeValueHistories.AttributeValueID and avh.ChangeDate = AttributeValueHistories.ChangeDate 
@@ -1103,7 +1107,7 @@ namespace Gartetix.GartetixX.Data
             			and not exists (select * from AttributeValueHistories as h where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID)
             		or (AttributeValueHistories.AttributeValueHistoryID is null
             			and exists (select * from AttributeValueHistories as h right join (
-            			select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+            			select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
             			) as hi on h.AttributeValueID = hi.AttributeValueID and h.ChangeDate = hi.ChangeDate 
             			where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID 
             			and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB - Bewertung') 
@@ -1117,7 +1121,7 @@ namespace Gartetix.GartetixX.Data
             	INSERT INTO @Out
             	select 'Abfrage Suchkreis', @cnt, count(distinct ReportItemID) from ReportItemAttributeValues 
             	left join (
-            	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+            	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
             	) as avh
             	on ReportItemAttributeValues.ReportItemAttributeValueID = avh.AttributeValueID
             	left join AttributeValueHistories on ReportItemAttributeValues.ReportItemAttributeValueID = AttributeValueHistories.AttributeValueID and avh.ChangeDate = AttributeValueHistories.ChangeDate 
@@ -1142,7 +1146,7 @@ namespace Gartetix.GartetixX.Data
             			and not exists (select * from AttributeValueHistories as h where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID)
             		or (AttributeValueHistories.AttributeValueHistoryID is null
             			and exists (select * from AttributeValueHistories as h right join (
-            			select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+            			select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
             			) as hi on h.AttributeValueID = hi.AttributeValueID and h.ChangeDate = hi.ChangeDate 
             			where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID 
             			and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB - Bewertung') 
@@ -1158,7 +1162,7 @@ namespace Gartetix.GartetixX.Data
             (select distinct ReportItems.ReportID from ReportItemAttributeValues 
             	left join ReportItems on ReportItemAttributeValues.ReportItemID = ReportItems.ReportItemID
             	left join (
-            	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+            	select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
             	) as avh
             	on ReportItemAttributeValues.ReportItemAttributeValueID = avh.AttributeValueID
             	left join AttributeValueHistories on ReportItemAttributeValues.ReportItemAttributeValueID = AttributeValueHistories.AttributeValueID and avh.ChangeDate = AttributeValueHistories.ChangeDate 
@@ -1183,7 +1187,7 @@ namespace Gartetix.GartetixX.Data
             			and not exists (select * from AttributeValueHistories as h where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID)
             		or (AttributeValueHistories.AttributeValueHistoryID is null
             			and exists (select * from AttributeValueHistories as h right join (
-            			select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
+            			select AttributeValueID, max(ChangeDate) as ChangeDate from AttributeValueHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by AttributeValueID
             			) as hi on h.AttributeValueID = hi.AttributeValueID and h.ChangeDate = hi.ChangeDate 
             			where ReportItemAttributeValues.ReportItemAttributeValueID = h.AttributeValueID 
             			and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB Status ') 
@@ -1217,7 +1221,7 @@ namespace Gartetix.GartetixX.Data
             				and not exists (select * from StatusHistories as h where ReportItems.ReportItemID = h.ReportItemID)
             			or (StatusHistories.StatusHistoryID is null
             				and exists (select * from StatusHistories as h right join (
-            				select ReportItemID, max(ChangeDate) as ChangeDate from StatusHistories where DATEPART(ISOWK, ChangeDate) <= @cnt and DATEPART(yyyy, ChangeDate) <= {1} group by ReportItemID
+            				select ReportItemID, max(ChangeDate) as ChangeDate from StatusHistories where (DATEPART(yyyy, ChangeDate) < {1} or DATEPART(ISOWK, ChangeDate) <= @cnt) and DATEPART(yyyy, ChangeDate) <= {1} group by ReportItemID
             				) as hi on h.ReportItemID = hi.ReportItemID and h.ChangeDate = hi.ChangeDate 
             				where StatusHistories.ReportItemID = h.ReportItemID 
             				and h.ChangedFromID in (select AttributeOptionID from AttributeOptions where AttributeID in (select AttributeID from Attributes where AttributeShort like 'MNB Status ') 
