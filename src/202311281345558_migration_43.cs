@@ -87,8 +87,7 @@ namespace Gartetix.GartetixX.Data
             DropColumn("dbo.PersonnelTransaction", "ArchiveReference");
             DropColumn("dbo.PersonnelTransaction", "DocumentReference");
             DropColumn("dbo.Personnel", "StateWork");
-            DropColumn("dbo.PersonnelTransaction", "State");
-            AddColumn("dbo.PersonnelTransaction", "State", c => c.Byte(nullable: false));
+            AlterColumn("dbo.PersonnelTransaction", "State", c => c.Byte(nullable: false));
             AlterColumn("dbo.PersonnelWorkflow", "AccountReference", c => c.String());
             AlterColumn("dbo.PersonnelWorkflow", "SafeReference", c => c.String());
             AlterColumn("dbo.PersonnelWorkflow", "AccountantReference", c => c.String());
@@ -248,8 +247,7 @@ namespace Gartetix.GartetixX.Data
             AlterColumn("dbo.PersonnelWorkflow", "AccountantReference", c => c.String());
             AlterColumn("dbo.PersonnelWorkflow", "SafeReference", c => c.String());
             AlterColumn("dbo.PersonnelWorkflow", "AccountReference", c => c.String());
-            DropColumn("dbo.PersonnelTransaction", "State");
-            AddColumn("dbo.PersonnelTransaction", "State", c => c.Byte());
+            AlterColumn("dbo.PersonnelTransaction", "State", c => c.Byte());
             AddColumn("dbo.Personnel", "StateWork", c => c.Byte(nullable: false));
             AddColumn("dbo.PersonnelTransaction", "DocumentReference", c => c.String());
             AddColumn("dbo.PersonnelTransaction", "ArchiveReference", c => c.String());
