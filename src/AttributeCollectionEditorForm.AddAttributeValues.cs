@@ -641,7 +641,8 @@ namespace Gartetix.GartetixX.Data
                     }
                     catch (Exception ex)
                     {
-                        ErrorLogger.StaticLogger.Log(ErrorLogLevel.Debug, "AttributeCollectionEditorForm.dropDownListAdd_Click(object sender, EventArgs e)", ex.Message);
+                        ErrorLogger.StaticLogger.Log(ErrorLogLevel.Error, "AttributeCollectionEditorForm.dropDownListAdd_Click(object sender, EventArgs e)", ex.Message);
+                        MessageDialog.Show(ex.Message, this.Text, System.Windows.Forms.MessageBoxButtons.OK, MessageDialogIcon.Warning);
                     }
 
                 }
