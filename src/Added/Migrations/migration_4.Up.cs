@@ -404,6 +404,13 @@ namespace Gartetix.GartetixX.Data
             AddForeignKey("dbo.ReportItemStatus", "DeletedByID", "dbo.Users", "UserID");
             AddForeignKey("dbo.ReportItemStatus", "LastModifiedByID", "dbo.Users", "UserID");
             AddForeignKey("dbo.ReportItemStatus", "ReportCollectionID", "dbo.ReportCollections", "ReportCollectionID");
+            // Vorhandene Punkte bekommen den offenen Standardstatus ihrer Sammlung (wie ReportItemStatus.GetOrCreateDefaultOpenStatus);
+            // mit ItemStatusID 0 verletzten sie den Fremdschlüssel auf die noch leere Statustabelle
+            Sql(string.Format("INSERT INTO dbo.ReportItemStatus (StatusType, ItemStatusName, FontName, FontSize, FontItalic, FontUnderline, FontBold, IsDefaultType, Alignment, FontForeColorArgb, FontBackColorArgb, ReportCollectionID, LastModifiedDate, CreationDate, IsDeleted) " +
+                "SELECT 7, '{0}', 'Calibri', 12, 0, 0, 0, 1, 1, -16777216, 16777215, ReportCollectionID, GETDATE(), GETDATE(), 0 FROM dbo.ReportCollections " +
+                "WHERE ReportCollectionID IN (SELECT Reports.ReportCollectionID FROM dbo.ReportItems JOIN dbo.Reports ON Reports.ReportID = ReportItems.ReportID)",
+                (Gartetix.GartetixX.Localization.ProLocalization.resMan.GetString("StatusOpen") + "_" + Gartetix.GartetixX.Localization.ProLocalization.resMan.GetString("Default")).Replace("'", "''")));
+            Sql("UPDATE dbo.ReportItems SET ItemStatusID = (SELECT MIN(ReportItemStatus.ItemStatusID) FROM dbo.ReportItemStatus JOIN dbo.Reports ON Reports.ReportCollectionID = ReportItemStatus.ReportCollectionID WHERE Reports.ReportID = ReportItems.ReportID) WHERE ItemStatusID = 0");
             AddForeignKey("dbo.ReportItems", "ItemStatusID", "dbo.ReportItemStatus", "ItemStatusID");
             AddForeignKey("dbo.FolderLocks", "LockID", "dbo.Folders", "FolderID");
             AddForeignKey("dbo.FolderLocks", "UserID", "dbo.Users", "UserID");
